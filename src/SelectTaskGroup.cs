@@ -1,0 +1,154 @@
+using CPF;
+using CPF.Controls;
+using CPF.Drawing;
+using CPF.Platform;
+using System.IO;
+using System.Linq;
+using System;
+
+namespace LRCJQ
+{
+    /// <summary>
+    /// Chooses an existing task group folder for a new task; IsModal on the main window blocks a
+    /// second add while one is open.
+    /// </summary>
+    public class SelectTaskGroup : Window
+    {
+        public string GroupName { get; set; }
+        public string TaskName { get; set; }
+        System.Collections.IList IListItems { get; set; }
+        protected override void InitializeComponent()
+        {
+            this.Icon = new Bitmap("avares://CPFManager/Resources/Curl.ico");
+
+            this.Background = Brushes.GhostWhite;
+            this.Title = "任务分组";
+            this.Width = 500;
+            this.Height = 300;
+            this.Left = (Desktop.Width - Width) / 2;
+            this.Top = (Desktop.Height - Height) / 2;
+            this.StartupLocation = WindowStartupLocation.CenterScreen;
+            this.Padding = new Thickness(1);
+            //mainPanel用于包含所有内容
+            StackPanel mainPanel = new StackPanel
+            {
+                Orientation = Orientation.Vertical,
+                Background = new SolidColorBrush(new Color(248, 249, 250)),
+                Margin = new Thickness { Horizontal = 5, Vertical = 10 },
+            };
+            StackPanel stackpanel1 = new StackPanel
+            {
+                Orientation = Orientation.Vertical,
+                Margin = new Thickness { Horizontal = 15, Vertical = 10 },
+            };
+            mainPanel.Children.Add(stackpanel1);
+
+            stackpanel1.Children.Add(new Label() { Content = "选择分组", FontSize = 20 });
+            stackpanel1.Children.Add(new Label() { Content = "任务将被归到一个已有的分组或新建分组下", FontSize = 12, Margin = new Thickness().SetTop(20) });
+            ComboBox comboBox = new ComboBox() { Height = 25 };
+            ControlTemplate vg = new levelTwoVideoGroup();
+            comboBox.ControlTemplate = vg;
+
+            stackpanel1.Children.Add(comboBox);
+
+            StackPanel stackpanel4 = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+            };
+            mainPanel.Children.Add(stackpanel4);
+            Button btnDicideTask = new Button
+            {
+                Width = 100,
+                Height = 30,
+                Background = Colors.DodgerBlue,
+                Foreground = Colors.White,
+                ParentType = "SelectTaskGroup",
+                Content = "确认"
+            };
+            btnDicideTask.Click.Subscribe((s, e) =>
+            {
+                string groupName = comboBox.SelectedText?.Trim().ToString();
+                if (string.IsNullOrEmpty(groupName) == true)
+                {
+                    MessageBox.Show("请先设置任务组名称");
+                    return;
+                }
+                var mainWindow = FindParent<MainWindow>();
+                var modal = mainWindow.IsModal;
+                if (modal == true)
+                {
+                    MessageBox.Show("已经添加了一个任务,请先关闭弹出任务窗口!");
+                    return;
+                }
+                mainWindow.IsModal = true;
+
+                string batDir = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + groupName + "/";
+                if (Directory.Exists(batDir))
+                {
+                    TaskItem t4 = IListItems[IListItems.Count - 1] as TaskItem;
+                    t4.ChkSelect = false;
+                    t4.State = "采集完成";
+                    int num = new Taskmgrs().TaskCount(groupName);
+                    t4.TaskNum = num.ToString();
+                    t4.GroupName = groupName;
+                    t4.TaskName = "单网站采集";
+                    t4.IsConfigTask = "已配置";
+                    TaskGroups tg = new TaskGroups();
+                    tg.GroupName = groupName;
+                    tg.TaskName = "单网站采集";
+
+                    string strFrom = AppDomain.CurrentDomain.BaseDirectory + "任务组/配置快捷配置";
+                    string strTo = batDir + "单网站采集";
+                    //复制目录及文件
+                    Taskmgrs.CopyDirectory(strFrom, strTo);
+                    IListItems.RemoveAt(IListItems.Count - 1);
+                    IListItems.Add(t4);
+                    this.Close();
+                    mainWindow.IsModal = false;
+                    return;
+                }
+                SelectedDataCollector s2 = new SelectedDataCollector();
+                s2.DataCollectorWebSite("单网站采集", groupName, "fromconfigfile");
+                this.Close();
+                mainWindow.IsModal = false;
+            });
+
+            Button btnCancel1 = new Button
+            {
+                Width = 100,
+                Height = 30,
+                Margin = new Thickness { Left = 20 },
+                Background = Colors.LightGray,
+                Foreground = Colors.White,
+                ParentType = "SelectTaskGroup",
+                Content = "取消"
+            };
+            btnCancel1.Click.Subscribe((s, e) =>
+            {
+                this.Close();
+            });
+            stackpanel4.Children.Add(btnDicideTask);
+            stackpanel4.Children.Add(btnCancel1);
+            this.Children.Add(mainPanel);
+
+            DirectoryInfo directoryInfo = new DirectoryInfo("./任务组");
+            DirectoryInfo[] directoryInfos = directoryInfo.GetDirectories();
+            var items = from d in directoryInfos select d.Name;
+            for (int i = 0; i < directoryInfos.Length; i++)
+            {
+                comboBox.Items.Add(new ListItem
+                {
+                    Value = directoryInfos[i].Name,
+                    Content = directoryInfos[i].Name,
+                });
+            }
+            if (directoryInfos.Length >= 0)
+            {
+                comboBox.SelectedIndex = directoryInfos.Length - 1;
+            }
+        }
+        protected override void OnInitialized()
+        {
+        }
+    }
+}

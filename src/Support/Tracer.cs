@@ -1,0 +1,8 @@
+namespace Support
+{
+    internal class Tracer
+    {
+        public static void Trace(string message)
+        { }
+    }
+}

@@ -1,0 +1,17 @@
+using CPF;
+using CPF.Controls;
+using CPF.Design;
+
+namespace LRCJQ
+{
+    /// <summary>
+    /// Script-editing control; Js holds the script text.
+    /// </summary>
+    [DesignerLoadStyle("res://$safeprojectname$/Stylesheet1.css")]
+    public class acJs : Control
+    {
+        public string Js { get; set; }
+        protected override void InitializeComponent() { }
+        protected override void OnInitialized() { }
+    }
+}
