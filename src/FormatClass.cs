@@ -2,7 +2,6 @@ using LRCJQ.BigData;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using TaskModel;
 using ObrarioCrawler.helper;
 
 namespace LRCJQ

@@ -1,4 +1,3 @@
-using TaskModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -50,7 +49,7 @@ namespace LRCJQ
         /// </summary>
         /// <param name="taskModel"></param>
         /// <param name="taskPath"></param>
-        public static void SaveTaskModel(TaskModel.TaskModel taskModel, string taskPath)
+        public static void SaveTaskModel(TaskModel taskModel, string taskPath)
         {
             if (string.IsNullOrEmpty(taskPath))
             {
@@ -73,23 +72,23 @@ namespace LRCJQ
         /// </summary>
         /// <param name="taskPath"></param>
         /// <returns></returns>
-        public static TaskModel.TaskModel GetTaskModel(string taskPath)
+        public static TaskModel GetTaskModel(string taskPath)
         {
             if (string.IsNullOrEmpty(taskPath))
             {
-                return TaskModel.TaskModel.New();
+                return TaskModel.New();
             }
 
             using var sr = new StreamReader(taskPath);
             var c = sr.ReadToEnd();
-            var taskModel = JsonConvert.DeserializeObject<TaskModel.TaskModel>(c);
+            var taskModel = JsonConvert.DeserializeObject<TaskModel>(c);
             if (taskModel != null)
             {
                 taskModel.TaskFilePath = taskPath;
                 return taskModel;
 
             }
-            return TaskModel.TaskModel.New();
+            return TaskModel.New();
         }
         /// <summary>
         /// 获取任务路径
