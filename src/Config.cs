@@ -76,7 +76,7 @@ namespace LRCJQ
 
         private static string GetCurrentLocalPath()
         {
-            return default;
+            return AppContext.BaseDirectory;
         }
     }
 
@@ -93,7 +93,7 @@ namespace LRCJQ
         /// <param name="parentNode"> 父节点 </param>
         /// <param name="nodeName"> 节点名称 </param>
         /// <param name="innerText"> 节点文本 </param>
-        public static void AddNode(XmlDocument xmlDoc, XmlNode parentNode, string nodeName, string innerText) { }
+        public static void AddNode(XmlDocument xmlDoc, XmlNode parentNode, string nodeName, string innerText) { parentNode.AppendChild(xmlDoc.CreateElement(nodeName)).InnerText = innerText; }
 
         /// <summary>
         /// 读取XML节点内容，返回串
@@ -101,28 +101,28 @@ namespace LRCJQ
         /// <param name="targetNode">XML节点</param>
         /// <param name="tagName">标签名</param>
         /// <param name="DefaultValue">默认值</param>
-        public static string GetInnerTextToString(XmlNode targetNode, string tagName, string DefaultValue = "") { return default; }
+        public static string GetInnerTextToString(XmlNode targetNode, string tagName, string DefaultValue = "") { return targetNode.SelectSingleNode(tagName)?.InnerText ?? DefaultValue; }
 
         /// <summary>
         /// 读取XML节点内容，转换整型
         /// </summary>
         /// <param name="selNode">XML节点</param>
         /// <param name="tagName">标签名</param>
-        public static int GetInnerTextToInt(XmlNode selNode, string tagName, int DefaultValue = 0) { return default; }
+        public static int GetInnerTextToInt(XmlNode selNode, string tagName, int DefaultValue = 0) { return int.TryParse(GetInnerTextToString(selNode, tagName), out var v) ? v : DefaultValue; }
 
         /// <summary>
         /// 读取XML节点内容，转换布尔
         /// </summary>
         /// <param name="selNode">XML节点</param>
         /// <param name="tagName">标签名</param>
-        public static bool GetInnerTextToBool(XmlNode selNode, string tagName, bool DefaultValue = false) { return default; }
+        public static bool GetInnerTextToBool(XmlNode selNode, string tagName, bool DefaultValue = false) { return bool.TryParse(GetInnerTextToString(selNode, tagName), out var v) ? v : DefaultValue; }
 
         /// <summary>
         /// 读取XML节点内容，转换日期
         /// </summary>
         /// <param name="selNode">XML节点</param>
         /// <param name="tagName">标签名</param>
-        public static DateTime GetInnerTextToDateTime(XmlNode selNode, string tagName, DateTime DefaultValue) { return default; }
+        public static DateTime GetInnerTextToDateTime(XmlNode selNode, string tagName, DateTime DefaultValue) { return DateTime.TryParse(GetInnerTextToString(selNode, tagName), out var v) ? v : DefaultValue; }
 
         /// <summary>
         /// 读取Element节点属性，返回串
@@ -130,43 +130,43 @@ namespace LRCJQ
         /// <param name="xele">XML节点</param>
         /// <param name="strAttributeName">Element节点属性</param>
         /// <param name="DefaultValue">默认值</param>
-        public static string GetAttributeToString(XmlElement xele, string strAttributeName, string DefaultValue = "") { return default; }
+        public static string GetAttributeToString(XmlElement xele, string strAttributeName, string DefaultValue = "") { return xele.HasAttribute(strAttributeName) ? xele.GetAttribute(strAttributeName) : DefaultValue; }
 
         /// <summary>
         /// 读取Element节点属性，转换整型
         /// </summary>
         /// <param name="xele">XML节点</param>
         /// <param name="strAttributeName">Element节点属性</param>
-        public static int GetAttributeToInt(XmlElement xele, string strAttributeName, int DefaultValue = 0) { return default; }
+        public static int GetAttributeToInt(XmlElement xele, string strAttributeName, int DefaultValue = 0) { return int.TryParse(xele.GetAttribute(strAttributeName), out var v) ? v : DefaultValue; }
 
         /// <summary>
         /// 读取Element节点属性，转换布尔
         /// </summary>
         /// <param name="xele">XML节点</param>
         /// <param name="strAttributeName">XML节点属性</param>
-        public static bool GetAttributeToBool(XmlElement xele, string strAttributeName, bool DefaultValue = false) { return default; }
+        public static bool GetAttributeToBool(XmlElement xele, string strAttributeName, bool DefaultValue = false) { return bool.TryParse(xele.GetAttribute(strAttributeName), out var v) ? v : DefaultValue; }
 
         /// <summary>
         /// EditNode
         /// </summary>
-        public static void EditNodeValue(XmlDocument objXmlDoc, string nodPath, string NewValue) { }
+        public static void EditNodeValue(XmlDocument objXmlDoc, string nodPath, string NewValue) { objXmlDoc.SelectSingleNode(nodPath).InnerText = NewValue; }
 
 
         /// <summary>
         /// EditChildNode
         /// </summary>
-        public static void EditChildNodeValue(XmlNode xn, string strChildName, string strValue) { }
+        public static void EditChildNodeValue(XmlNode xn, string strChildName, string strValue) { xn.SelectSingleNode(strChildName).InnerText = strValue; }
 
         /// <summary>
         /// xml文件内容转换成DataSet
         /// </summary>
         /// <param name="xmlFile">xml文件名（包括路径）</param>
         /// <returns>DataSet</returns>
-        public static System.Data.DataSet ConvertXMLToDataSet(string xmlFile) { return default; }
+        public static System.Data.DataSet ConvertXMLToDataSet(string xmlFile) { var ds = new System.Data.DataSet(); ds.ReadXml(xmlFile); return ds; }
 
         /// <summary>
         /// xpath内容重写  &amp;符号转换
         /// </summary>
-        public static string EncaseXpathString(string input) { return default; }
+        public static string EncaseXpathString(string input) { return StrDeal.EncaseXpathString(input); }
     }
 }

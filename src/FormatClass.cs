@@ -32,7 +32,7 @@ namespace LRCJQ
                     }
                     foreach (string varName in matches)
                     {
-                        IEnumerable<TaskModel.Variable> rvars = variables.Where(a => a.name == varName).ToList();
+                        IEnumerable<TaskModel.Variable> rvars = variables.Where(a => a.VarName == varName).ToList();
                         if (rvars != null)
                         {
                             foreach (TaskModel.Variable item in rvars)
@@ -40,7 +40,7 @@ namespace LRCJQ
                                 if (item != null)
                                 {
                                     string realVarName = "{" + varName + "}";
-                                    reStr = reStr.Replace(realVarName, item.value);
+                                    reStr = reStr.Replace(realVarName, item.VarValue);
                                 }
                             }
                         }
@@ -86,7 +86,7 @@ namespace LRCJQ
                 {
                     strReStartUrls += string.Format("{0}|", FormatStr(t));
                 }
-                urls = FormartStartUrls(strReStartUrls);
+                urls = FormartStartUrls("{startUrl}" + strReStartUrls);
             }
             else if (StartUrls.StartsWith("{startFile}"))
             {
@@ -94,11 +94,12 @@ namespace LRCJQ
                 if (strReStartUrls.Length > 0)
                 {
                     var list = ConvertFileList(strReStartUrls.Split('|').ToList());
+                    strReStartUrls = "";
                     foreach (var t in list)
                     {
                         strReStartUrls += string.Format("{0}|", FormatStr(t));
                     }
-                    urls = FormartStartUrls(strReStartUrls);
+                    urls = FormartStartUrls("{startUrl}" + strReStartUrls);
                 }
             }
             return urls;
@@ -402,7 +403,7 @@ namespace LRCJQ
             byte[] byStr = Encoding.GetEncoding(strEncoding).GetBytes(str); //默认是System.Text.Encoding.Default.GetBytes(str)
             for (int i = 0; i < byStr.Length; i++)
             {
-                sb.Append(@"%" + Convert.ToString(byStr[i], 16));
+                sb.Append(@"%" + byStr[i].ToString("x2"));
             }
 
             return (sb.ToString());
@@ -414,7 +415,7 @@ namespace LRCJQ
         /// <param name="input"></param>
         /// <param name="length"></param>
         /// <returns></returns>
-        private static string GetMd5Hash(string input, int length)
+        internal static string GetMd5Hash(string input, int length)
         {
             using System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
             byte[] data = md5.ComputeHash(Encoding.Default.GetBytes(input));
@@ -464,7 +465,7 @@ namespace LRCJQ
                     {
                         t += 1;
                     }
-                    str = str.Replace(match.Value, t.ToString());
+                    str = str.Remove(match.Index, match.Length).Insert(match.Index, t.ToString());
                     match = Regex.Match(str, @"\{i\}");
                 }
 
@@ -479,7 +480,7 @@ namespace LRCJQ
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{md5(.+?)\}");
                 }
-                match = Regex.Match(str, @"\{base64(.+?)\}");
+                match = Regex.Match(str, @"\{base64(?!d:)(.+?)\}");
                 while (match.Success)
                 {
                     string mdString = match.Value.Substring(7);
@@ -487,9 +488,9 @@ namespace LRCJQ
 
                     string lastResult = Convert.ToBase64String(Encoding.Default.GetBytes(strmd5));
                     str = str.Replace(match.Value, lastResult);
-                    match = Regex.Match(str, @"\{base64(.+?)\}");
+                    match = Regex.Match(str, @"\{base64(?!d:)(.+?)\}");
                 }
-                match = Regex.Match(str, @"\{AESEncrypt(.+?)\}");
+                match = Regex.Match(str, @"\{AESEncrypt(\{.+?\}.*?)\}");
                 while (match.Success)
                 {
                     string mdString = match.Value.Substring(11);
@@ -498,12 +499,12 @@ namespace LRCJQ
                     if (matchkey.Success)
                     {
                         using SKCEncryptClass encre = new SKCEncryptClass();
-                        string lastResult = encre.Encrypt(strmd5, RSACodeClass.ConvertHex(matchkey.Value));
+                        string lastResult = encre.Encrypt(strmd5.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
                         str = str.Replace(match.Value, lastResult);
                     }
-                    match = Regex.Match(str, @"\{AESEncrypt(.+?)\}");
+                    match = Regex.Match(str, @"\{AESEncrypt(\{.+?\}.*?)\}");
                 }
-                match = Regex.Match(str, @"\{AESDecrypt(.+?)\}");
+                match = Regex.Match(str, @"\{AESDecrypt(\{.+?\}.*?)\}");
                 while (match.Success)
                 {
                     string mdString = match.Value.Substring(11);
@@ -512,10 +513,10 @@ namespace LRCJQ
                     if (matchkey.Success)
                     {
                         using SKCEncryptClass encre = new SKCEncryptClass();
-                        string lastResult = encre.Decrypt(strmd5, RSACodeClass.ConvertHex(matchkey.Value));
+                        string lastResult = encre.Decrypt(strmd5.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
                         str = str.Replace(match.Value, lastResult);
                     }
-                    match = Regex.Match(str, @"\{AESDecrypt(.+?)\}");
+                    match = Regex.Match(str, @"\{AESDecrypt(\{.+?\}.*?)\}");
                 }
                 match = Regex.Match(str, @"\{base64d(.+?)\}");
                 while (match.Success)
@@ -537,7 +538,7 @@ namespace LRCJQ
                     Match matchenco = Regex.Match(strmd5, @"(?<=\()(.+?)(?=\))");
                     if (matchenco.Success)
                     {
-                        strmd5 = strmd5.Replace(matchenco.Value, "");
+                        strmd5 = strmd5.Replace("(" + matchenco.Value + ")", "");
                         enco = matchenco.Value;
                     }
                     string lastResult = System.Web.HttpUtility.UrlDecode(strmd5, Encoding.GetEncoding(enco));
@@ -554,7 +555,7 @@ namespace LRCJQ
                     Match matchenco = Regex.Match(strmd5, @"(?<=\()(.+?)(?=\))");
                     if (matchenco.Success)
                     {
-                        strmd5 = strmd5.Replace(matchenco.Value, "");
+                        strmd5 = strmd5.Replace("(" + matchenco.Value + ")", "");
                         enco = matchenco.Value;
                     }
 
@@ -609,7 +610,7 @@ namespace LRCJQ
         public static long ConvertDateTimeToInt(DateTime time)
         {
 
-            DateTime startTime = TimeZoneInfo.ConvertTime(new DateTime(1970, 1, 1), TimeZoneInfo.Local);
+            DateTime startTime = TimeZoneInfo.ConvertTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc), TimeZoneInfo.Local);
             long t = (time.Ticks - startTime.Ticks) / 10000;   //除10000调整为13位      
             return t;
         }

@@ -56,7 +56,7 @@ namespace LRCJQ
             Match match = _regBody.Match(html);
             string text = match.Success ? match.Value : html;
             text = _regCSS.Replace(text, Html2Article.FixDisplayStyle);
-            result.Title = Html2Article.GetTitle(text);
+            result.Title = Html2Article.GetTitle(html);
             try
             {
                 result.CreateTime = Html2Article.ParseDate(
@@ -204,7 +204,7 @@ namespace LRCJQ
                 '\u3000'
                 };
                 Queue<HtmlAgilityPack.HtmlNodeCollection> queue = new Queue<HtmlAgilityPack.HtmlNodeCollection>();
-                queue.Enqueue(bodyText == null ? null : body.ChildNodes);
+                queue.Enqueue(body == null ? null : body.ChildNodes);
                 int num = 0;
                 StringBuilder warpWithTag = new StringBuilder();
                 StringBuilder stringBuilder = new StringBuilder();

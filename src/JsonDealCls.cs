@@ -58,9 +58,10 @@ namespace LRCJQ
             var newJson = JsonConvert.SerializeObject(taskModel);
             newJson = ReplaceLastOccurrence(newJson, @"\r\n", @"\\r\\n");
             string resJson;
-            using (var sr = new StreamReader(taskPath))
+            using (var sr = new StreamReader(new FileStream(taskPath, FileMode.OpenOrCreate)))
             {
                 var tJson = sr.ReadToEnd();
+                if (tJson.Trim() == "") tJson = "{}";
                 resJson = ResetJson(tJson, newJson);
             }
             using var sw = new StreamWriter(taskPath, false);
@@ -99,9 +100,9 @@ namespace LRCJQ
         /// <returns></returns>
         public static Tuple<string, string> GetTaskPath(string strGroupName, string strTaskName, bool isAutoTaskName)
         {
-            var AddTask_path = Environment.CurrentDirectory + "\\dataBase\\Task";
-            var AddData_path = Environment.CurrentDirectory + "\\dataBase\\Data";
-            var AddExcel_Path = Environment.CurrentDirectory + "\\dataBase\\Excel";
+            var AddTask_path = Path.Combine(Environment.CurrentDirectory, "dataBase", "Task");
+            var AddData_path = Path.Combine(Environment.CurrentDirectory, "dataBase", "Data");
+            var AddExcel_Path = Path.Combine(Environment.CurrentDirectory, "dataBase", "Excel");
 
             if (!Directory.Exists(AddTask_path))
             {
@@ -118,7 +119,7 @@ namespace LRCJQ
 
             if (string.IsNullOrEmpty(strGroupName))
                 strGroupName = strTaskName;
-            strGroupName = Variable.FormatStr(strGroupName);
+            strGroupName = FormatClass.FormatStr(strGroupName);
 
             var groupPath = Path.Combine(AddTask_path, strGroupName);
             Directory.CreateDirectory(groupPath);
@@ -132,11 +133,13 @@ namespace LRCJQ
         /// </summary>
         public static ExportModel GetExportModels()
         {
-            return new ExportModel();
+            var path = Path.Combine(Config.ConfigDir, "ExportModels.json");
+            return System.IO.File.Exists(path) ? JsonConvert.DeserializeObject<ExportModel>(System.IO.File.ReadAllText(path)) : new ExportModel();
         }
 
         public static void SaveExportModels(ExportModel exportModel)
         {
+            System.IO.File.WriteAllText(Path.Combine(Config.ConfigDir, "ExportModels.json"), JsonConvert.SerializeObject(exportModel));
         }
 
         /// <summary>
@@ -145,11 +148,13 @@ namespace LRCJQ
         /// <returns></returns>
         public static AppModel GetAppModel()
         {
-            return new AppModel();
+            var path = Path.Combine(Config.ConfigDir, "AppModel.json");
+            return System.IO.File.Exists(path) ? JsonConvert.DeserializeObject<AppModel>(System.IO.File.ReadAllText(path)) : new AppModel();
         }
 
         public static void SaveAppModel(AppModel appModel)
         {
+            System.IO.File.WriteAllText(Path.Combine(Config.ConfigDir, "AppModel.json"), JsonConvert.SerializeObject(appModel));
         }
 
 
@@ -172,7 +177,9 @@ namespace LRCJQ
                 {
                     oldobj[jToken.Key!] = jToken.Value;
                 }
-                strOutJson = JsonConvert.SerializeObject(oldobj).Replace("null", "\"\"");
+                foreach (var v in oldobj.Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.Null).ToList())
+                    v.Value = "";
+                strOutJson = JsonConvert.SerializeObject(oldobj);
 
             }
             catch (Exception ex)

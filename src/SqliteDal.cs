@@ -10,8 +10,8 @@ namespace LRCJQ
     public partial class SqliteDal
     {
         /// <summary>
-        /// Empty until CreateEncryptionConn or CreateConn runs; every query method below opens its
-        /// own connection from this string.
+        /// Empty until CreateEncryptionConn or CreateConn runs (or a subclass sets m_Conn); every
+        /// query method below opens its own connection from this string.
         /// </summary>
         private string connStr = "";
 
@@ -52,7 +52,7 @@ namespace LRCJQ
         /// </summary>
         public void CreateConn(string sConn)
         {
-            this.connStr = sConn + ";Version=3;Password=YOUR_DB_PASSWORD;Pooling = true; FailIfMissing = false;";
+            this.connStr = sConn + ";Version=3;Pooling = true; FailIfMissing = false;";
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace LRCJQ
 
         public void Update(string tableName, Dictionary<string, object> dicData, Dictionary<string, object> dicCond)
         {
-            string strSql = string.Format("Update {0} ", tableName);
+            string strSql = string.Format("Update {0} set ", tableName);
             Dictionary<string, object> dicAll=new Dictionary<string, object>();
             Dictionary<string, object> dicParameters = new Dictionary<string, object>();
             Dictionary<string, object> dicParameters1 = new Dictionary<string, object>();
@@ -214,10 +214,10 @@ namespace LRCJQ
                     strField=strField.Substring(1);
                 if(strField.Contains(".value"))
                     strField=strField.Substring(0,strField.Length-".value".Length);
-                strSql += " [" + strField + "]" + "=@" + key + ",";
+                strSql += " [" + strField + "]" + "=@" + strField + ",";
                 dicParameters.Add(strField, dicData[key]);
 
-                dicAll[key] = dicData[key];
+                dicAll[strField] = dicData[key];
             }
             // Removes the trailing comma after the last SET item.
             strSql = strSql.Substring(0, strSql.Length - 1);
@@ -229,10 +229,10 @@ namespace LRCJQ
                     strField=strField.Substring(1);
                 if(strField.Contains(".value"))
                     strField=strField.Substring(0,strField.Length-".value".Length);
-                strSql += " [" + strField + "]" + "=@" + key + " and";
+                strSql += " [" + strField + "]" + "=@w_" + strField + " and";
                 dicParameters1.Add(strField, dicCond[key]);
 
-                dicAll[key] = dicCond[key];
+                dicAll["w_" + strField] = dicCond[key];
             }
             // Removes the trailing "and" (3 characters) after the last condition.
             strSql = strSql.Substring(0, strSql.Length - 3);
@@ -257,9 +257,7 @@ namespace LRCJQ
             using (SQLiteConnection conn = new SQLiteConnection(this.connStr))
             {
                 conn.Open();
-                // sqlite_master also lists indexes, views and triggers, so the result holds more
-                // than table names.
-                using (SQLiteCommand cmd = new SQLiteCommand("select name from sqlite_master", conn))
+                using (SQLiteCommand cmd = new SQLiteCommand("select name from sqlite_master where type='table' and name not like 'sqlite_%'", conn))
                 {
                     using SQLiteDataReader rdr = cmd.ExecuteReader();
                     while (rdr.Read())
@@ -334,7 +332,7 @@ namespace LRCJQ
         /// <returns></returns>
         public bool Exist(string strTbName, string strFieldName, string strFieldValue)
         {
-            return false;
+            return Exist(strTbName, new Dictionary<string, object> { { strFieldName, strFieldValue } });
         }
 
         /// <summary>
@@ -352,7 +350,7 @@ namespace LRCJQ
                     strField=strField.Substring(1);
                 if(strField.Contains(".value"))
                     strField=strField.Substring(0,strField.Length-".value".Length);
-                strSql += $" and {strField}=@{key}";
+                strSql += $" and {strField}=@{strField}";
                 dicParameters.Add(strField, dic[key]);
             }
 

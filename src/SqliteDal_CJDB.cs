@@ -26,7 +26,9 @@ namespace LRCJQ
                 // flag is left as it was. No tables are created here.
                 if (!DBclassHelper.DBpath_Exist_database(".s3db", "提取数据库/" + filePath))
                 {
-                    if (SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db") == true)
+                    Directory.CreateDirectory(DBclassHelper.database_folder + "/提取数据库");
+                    SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db");
+                    if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db"))
                     {
                         MessageShow.Show("创建成功 ： " + filePath + " 数据库文件");
                         this.intNEWold = 1;

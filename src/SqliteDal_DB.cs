@@ -27,7 +27,9 @@ namespace LRCJQ
                     // shows a message, and intNEWold stays untouched.
                     if (sConn == "数据库")
                     {
-                        if (SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/" + sConn + ".s3db" ) == true)
+                        Directory.CreateDirectory(DBclassHelper.database_folder);
+                        SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/" + sConn + ".s3db" );
+                        if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/" + sConn + ".s3db"))
                         {
                             MessageShow.Show("创建成功 ： " + sConn + " 数据库文件");
                             this.intNEWold = 1;

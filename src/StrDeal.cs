@@ -16,7 +16,7 @@ namespace LRCJQ
         /// <returns></returns>
         public static bool IsNumeric(string value)
         {
-            if (value.Length == 0)
+            if (value.Length == 0 || value == "-")
             {
                 return false;
             }
@@ -129,7 +129,7 @@ namespace LRCJQ
                 return null;
 
             int length = oldStr.Length;
-            if (length >= maxLength)
+            if (length > maxLength)
             {
                 var newStr = oldStr.Substring(0, maxLength) + endWith;
                 return newStr;
@@ -171,17 +171,12 @@ namespace LRCJQ
                         if (arraySplit[i].Contains("\'"))
                         {
                             var arraySplit_Child = arraySplit[i].Split(new[] { "\'" }, StringSplitOptions.None);
-                            for (int j = 0; j < arraySplit_Child.Length; j++)
-                            {
-                                if (j != arraySplit_Child.Length - 1)
-                                    arraySplit_Child[j] += "\'";
-                            }
-                            arraySplit[i] = String.Join("\"'\"", arraySplit_Child);
+                            arraySplit[i] = "\'" + String.Join("\', \"'\", \'", arraySplit_Child) + "\'";
                         }
                         else
                             arraySplit[i] = "\'" + arraySplit[i] + "\'";
                     }
-                    var concatinput = String.Join("", arraySplit);
+                    var concatinput = String.Join(",", arraySplit);
                     return "concat(" + concatinput + ")";
                 }
                 else
@@ -225,7 +220,7 @@ namespace LRCJQ
             {
                 if (!(content[index] > 47 && content[index] < 58))
                 {
-                    if (!((content[index] > '\u4e00' && content[index] < '\u9fa5')
+                    if (!((content[index] >= '\u4e00' && content[index] <= '\u9fa5')
                         || ((content[index] >= '0' && content[index] <= '9') 
                         || (content[index] >= 'a' && content[index] <= 'z') 
                         || (content[index] >= 'A' && content[index] <= 'Z'))))
@@ -295,7 +290,7 @@ namespace LRCJQ
                 str = regObj.convert(str);
                 regObj = new UBBCode(@"<(\/?)del(\s[^>]*)?\/?>", @"[$1s]");
                 str = regObj.convert(str);
-                regObj = new UBBCode(@"(\r\n)*<(\/?)([^ibus][a-z]*)(\s[^>]*)?\/?>(\r\n)*", @"");
+                regObj = new UBBCode(@"(\r\n)*<(\/?)((?![ibus]\b)[a-z]+)(\s[^>]*)?\/?>(\r\n)*", @"");
                 str = regObj.convert(str);
                 return str.Trim();
 
@@ -338,7 +333,7 @@ namespace LRCJQ
                 return strOut + strInsert;
             }
 
-            Match match = regEx.Match(strSource);
+            Match match = regEx.Match(strOut);
             if (bIsDisableHtmlIn)
             {
                 while (match.Success)

@@ -73,6 +73,12 @@ public class TaskModel : CpfObject
 
     public List<Page> Pages { get; set; }
     public RunScheduleModel RunSchedule { get; set; }
+    /// <summary>
+    /// 任务文件路径（读取时设置，不保存）
+    /// </summary>
+    [Newtonsoft.Json.JsonIgnore]
+    public string TaskFilePath { get; set; }
+    public static TaskModel New() => new TaskModel();
     public class BrowserSettingModel:CpfObject
     {
         public bool DisablePrompt { get; set; }

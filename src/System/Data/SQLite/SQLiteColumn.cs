@@ -14,10 +14,13 @@ namespace System.Data.SQLite
         public string DefaultValue;
 
         public SQLiteColumn() { }
-        public SQLiteColumn(string colName) { }
-        public SQLiteColumn(string colName, ColType colDataType) { }
-        public SQLiteColumn(string colName, bool autoIncrement) { }
+        public SQLiteColumn(string colName) { ColumnName = colName; }
+        public SQLiteColumn(string colName, ColType colDataType) { ColumnName = colName; ColDataType = colDataType; }
+        public SQLiteColumn(string colName, bool autoIncrement) { ColumnName = colName; AutoIncrement = autoIncrement; }
 
-        public SQLiteColumn(string colName, ColType colDataType, bool primaryKey, bool autoIncrement, bool notNull, string defaultValue) { }
+        public SQLiteColumn(string colName, ColType colDataType, bool primaryKey, bool autoIncrement, bool notNull, string defaultValue)
+        {
+            ColumnName = colName; ColDataType = colDataType; PrimaryKey = primaryKey; AutoIncrement = autoIncrement; NotNull = notNull; DefaultValue = defaultValue;
+        }
     }
 }

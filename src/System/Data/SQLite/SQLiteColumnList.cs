@@ -8,7 +8,7 @@ namespace System.Data.SQLite
     /// </summary>
     public class SQLiteColumnList : IList<SQLiteColumn>
     {
-        private List<SQLiteColumn> _items;
+        private List<SQLiteColumn> _items = new List<SQLiteColumn>();
 
         /// <summary>
         /// Always throws ArgumentNullException, with the given name followed by "cannot be null!"
@@ -19,27 +19,27 @@ namespace System.Data.SQLite
             throw new ArgumentNullException(a + " cannot be null!");
         }
 
-        public int IndexOf(SQLiteColumn item) { return default; }
-        public void Insert(int index, SQLiteColumn item) { }
-        public void RemoveAt(int index) { }
+        public int IndexOf(SQLiteColumn item) { return _items.IndexOf(item); }
+        public void Insert(int index, SQLiteColumn item) { _items.Insert(index, item); }
+        public void RemoveAt(int index) { _items.RemoveAt(index); }
         public SQLiteColumn this[int index]
         {
-            get { return default; }
-            set { }
+            get { return _items[index]; }
+            set { _items[index] = value; }
         }
 
-        public void Add(SQLiteColumn item) { }
-        public void Clear() { }
-        public bool Contains(SQLiteColumn item) { return default; }
-        public void CopyTo(SQLiteColumn[] array, int arrayIndex) { }
-        public int Count => default;
+        public void Add(SQLiteColumn item) { _items.Add(item); }
+        public void Clear() { _items.Clear(); }
+        public bool Contains(SQLiteColumn item) { return _items.Contains(item); }
+        public void CopyTo(SQLiteColumn[] array, int arrayIndex) { _items.CopyTo(array, arrayIndex); }
+        public int Count => _items.Count;
 
-        public bool IsReadOnly => default;
+        public bool IsReadOnly => false;
 
-        public bool Remove(SQLiteColumn item) { return default; }
+        public bool Remove(SQLiteColumn item) { return _items.Remove(item); }
 
-        public IEnumerator<SQLiteColumn> GetEnumerator() { return default; }
+        public IEnumerator<SQLiteColumn> GetEnumerator() { return _items.GetEnumerator(); }
 
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return default; }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }
     }
 }

@@ -8,8 +8,8 @@ namespace System.Data.SQLite
         public string TableName;
         public SQLiteColumnList Columns;
 
-        public SQLiteTable() { }
+        public SQLiteTable() { Columns = new SQLiteColumnList(); }
 
-        public SQLiteTable(string name) { }
+        public SQLiteTable(string name) : this() { TableName = name; }
     }
 }

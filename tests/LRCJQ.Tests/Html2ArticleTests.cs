@@ -1,0 +1,18 @@
+using LRCJQ;
+using Xunit;
+
+public class Html2ArticleTests
+{
+    [Fact]
+    public void GetArticle_ReadsTitleTimeAndBody()
+    {
+        var text = string.Concat(Enumerable.Repeat("这是正文的一句话，用来测试正文提取。", 20));
+        var html = "<html><head><title>标题T</title></head><body><div>发布时间：2024年3月5日 10:20</div><div><p>" + text + "</p><p>" + text + "</p></div></body></html>";
+        var a = Html2Article.GetArticle(html);
+        Assert.Equal("标题T", a.Title);
+        Assert.Equal(new DateTime(2024, 3, 5, 10, 20, 0), a.CreateTime);
+        Assert.Contains("用来测试正文提取", a.Body);
+        Assert.Contains("<p>", a.BodyWithTag);
+        Assert.Null(Html2Article.GetArticle(""));
+    }
+}
