@@ -39,7 +39,7 @@ namespace System.Management
                 throw new ManagementException("Not found: " + path);
             var id = path.Substring(q1 + 1, path.LastIndexOf('"') - q1 - 1);
             var buf = new byte[256];
-            if (!Directory.Exists(id)) throw new ManagementException("Not found: " + path);
+            if (!Path.Exists(id)) throw new ManagementException("Not found: " + path);
             Properties.values["DeviceID"] = id;
             // struct statfs on 64-bit Linux (x86_64 and arm64): seven 8-byte words, then f_fsid (two ints)
             Properties.values["VolumeSerialNumber"] = statfs(id, buf) != 0 ? "" : BitConverter.ToUInt32(buf, 56).ToString("X8") + BitConverter.ToUInt32(buf, 60).ToString("X8");
