@@ -1,0 +1,60 @@
+// Stand-in for CPF.Cef (CEF, which no registry serves): the runtime, written from the calls in
+// Program.cs. The work is handed on to Debian's Chromium (/usr/bin/chromium) through PuppeteerSharp:
+// one headless browser per process, launched on first use, with CefSettings.CachePath as its
+// user-data folder. There are no helper processes, so ExecuteProcess always returns -1.
+using PuppeteerSharp;
+
+namespace CPF.Cef
+{
+    public partial class CpfCefMainArgs
+    {
+        public CpfCefMainArgs(string[] args) { }
+    }
+
+    public partial class CpfCefApp
+    {
+    }
+
+    public partial class CefSettings
+    {
+        public string CachePath { get; set; }
+        public bool PersistSessionCookies { get; set; }
+    }
+
+    public static partial class CefRuntime
+    {
+        static CefSettings settings;
+        static Task<IBrowser> browser;
+        static readonly object gate = new object();
+
+        public static int ExecuteProcess(CpfCefMainArgs args, CpfCefApp application, IntPtr windowsSandboxInfo) => -1;
+
+        public static void Initialize(CpfCefMainArgs args, CefSettings settings, CpfCefApp application, IntPtr windowsSandboxInfo)
+        {
+            CefRuntime.settings = settings;
+        }
+
+        /// <summary>Closes the browser; a later page launches a new one.</summary>
+        public static void Shutdown()
+        {
+            Task<IBrowser> b;
+            lock (gate) { b = browser; browser = null; }
+            b?.Result.CloseAsync().Wait();
+        }
+
+        internal static Task<IBrowser> Browser
+        {
+            get
+            {
+                lock (gate)
+                    return browser ??= Puppeteer.LaunchAsync(new LaunchOptions
+                    {
+                        Headless = true,
+                        ExecutablePath = "/usr/bin/chromium",
+                        UserDataDir = settings?.CachePath,
+                        Args = new[] { "--no-sandbox", "--disable-gpu", "--disable-quic", "--no-first-run", "--disable-background-networking", "--disable-component-update", "--disable-sync" },
+                    });
+            }
+        }
+    }
+}
