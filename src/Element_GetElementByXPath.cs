@@ -18,6 +18,12 @@ namespace LRCJQ
         public string outerHTML { get; set; }
         public string innerText { get; set; }
         public string value { get; set; }
+        public double x { get; set; }
+        public double y { get; set; }
+        public double width { get; set; }
+        public double height { get; set; }
+        public string innerXML { get; set; }
+        public string outerXML { get; set; }
     }
 
     /// <summary>

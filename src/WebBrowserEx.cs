@@ -11,6 +11,7 @@ namespace LRCJQ
         /// Assigned only in OnCreateWebBrowser; Wait dereferences it, so it must run first.
         /// </summary>
         MyCpfCefLoadHandler cefLoadHandler;
+        public static string XpathFrameName;
         protected override CpfCefClient OnCreateWebBrowser(CefBrowserSettings settings)
         {
             var tmp = new CpfCefClient(settings.url, settings);
@@ -67,7 +68,7 @@ namespace LRCJQ
             RequestContextSettings settings = new()
             {
                 javascript = true,
-                cache_path = System.IO.AppContext.BaseDirectory + "/proxy_cache/",
+                cache_path = System.AppContext.BaseDirectory + "/proxy_cache/",
             };
             this.requestContext = new CefRequestContext(settings);
             // Cleared before the override so stale credentials are not reused for the new proxy.
@@ -85,7 +86,7 @@ namespace LRCJQ
             RequestContextSettings settings = new()
             {
                 javascript = true,
-                cache_path = System.IO.AppContext.BaseDirectory + "/proxy_cache/",
+                cache_path = System.AppContext.BaseDirectory + "/proxy_cache/",
                 
             };
             this.requestContext = new CefRequestContext(settings);

@@ -344,16 +344,14 @@ namespace LRCJQ
                             {
                                 num++;
 
-                                // SelectNodes("/").ToString() gives the .NET type name of the node
-                                // list, not a path.
-                                return Element3.SelectNodes("/").ToString() + "[1]";
+                                return rowxpath + "/" + xpath;
                             }
                             else
                             {
                                 frame.SetFocus(true);
                                 num++;
 
-                                return Element3.SelectNodes("/").ToString() + "[1]";
+                                return rowxpath + "/" + xpath;
                             }
                         }
                         catch
@@ -395,7 +393,7 @@ namespace LRCJQ
                     }
                 }
 
-                return Element3.SelectNodes("/").ToString() + "[1]";
+                return rowxpath + "/" + xpath;
             }
 
             frame.SetFocus(true);
@@ -486,7 +484,7 @@ namespace LRCJQ
         {
             //javascript先获取xpath路径下的元素数量
 
-            var result = await frame.ExecuteJavaScriptAsync("var iterator = document.evaluate(\"" + xpath + "\",document,null,window.XPathResult.ORDERED_NODE_ITERATOR_TYPE,null);var thisNode = iterator.iterateNext();var num = 0; while (thisNode){num++;thisNode = iterator.iterateNext();} return num;");
+            var result = await frame.ExecuteJavaScriptAsync("var iterator = document.evaluate(\"" + xpath + "\",document,null,window.XPathResult.ORDERED_NODE_ITERATOR_TYPE,null);var thisNode = iterator.iterateNext();var num = 0; while (thisNode){num++;thisNode = iterator.iterateNext();} num;");
             List<Element_WebLoadList> 数据集 = new List<Element_WebLoadList>();
             for (int 循环i = 1; 循环i <= (int)result; 循环i++)
             {
@@ -499,7 +497,7 @@ namespace LRCJQ
                     try
                     {
 
-                        var result2 = await frame.ExecuteJavaScriptAsync("const rect = document.evaluate(\"" + xpath + "[" + 循环i + "]\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.getBoundingClientRect();"
+                        var result2 = await frame.ExecuteJavaScriptAsync("var rect = document.evaluate(\"" + xpath + "[" + 循环i + "]\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.getBoundingClientRect();"
 
                         + "data = {'x' : rect.left + document.documentElement.scrollLeft,"
                + "'y' : rect.top + document.documentElement.scrollTop}");
@@ -566,7 +564,7 @@ namespace LRCJQ
      "    xpath,\r\n" +
      "    document,\r\n" +
      "    null,\r\n" +
-     "    document.ORDERED_NODE_SNAPSHOT_TYPE,\r\n" +
+     "    XPathResult.ORDERED_NODE_SNAPSHOT_TYPE,\r\n" +
      "    null\r\n" +
      ");\r\n" +
      "\r\n" +
@@ -626,7 +624,7 @@ var elements = document.evaluate(
     xpath, 
     document, 
     null, 
-    document.ORDERED_NODE_SNAPSHOT_TYPE, 
+    XPathResult.ORDERED_NODE_SNAPSHOT_TYPE, 
     null
 );
 

@@ -9,6 +9,9 @@ namespace CPF
     }
 }
 
-namespace CPF.Design { }
+// Namespaces that the browser files import; a namespace is seen from another assembly only by its types.
+namespace CPF.Design { class NamespacePlaceholder { } }
 
-namespace CPF.Utilities { }
+namespace CPF.Utilities { class NamespacePlaceholder { } }
+
+namespace CPF.Shapes { class NamespacePlaceholder { } }
