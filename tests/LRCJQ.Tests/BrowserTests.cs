@@ -80,6 +80,15 @@ public class BrowserTests
     }
 
     [Fact]
+    public async Task PopUpsAreClosed()
+    {
+        var frame = await fx.Load("/page");
+        await frame.ExecuteJavaScriptAsync("window.w = window.open('/inner'); 0");
+        for (var i = 0; i < 100 && await frame.ExecuteJavaScriptAsync("w.closed") is "false"; i++) await Task.Delay(100);
+        Assert.Equal("true", await frame.ExecuteJavaScriptAsync("w.closed"));
+    }
+
+    [Fact]
     public async Task SetCefProxy_SendsTheNextLoadsThroughTheProxy_CloseCefProxy_GoesDirect()
     {
         // A proxy on 127.0.0.1 that asks for user u, password p and answers with the request target.

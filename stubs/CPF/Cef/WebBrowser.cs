@@ -70,8 +70,11 @@ namespace CPF.Cef
                 if (e.Request.IsNavigationRequest && e.Request.Frame == page.MainFrame) client.loadHandler?.LoadingStateChange(cb, true);
             };
             page.Load += (_, _) => client.loadHandler?.LoadingStateChange(cb, false);
+            IPage lastPopup = null; // PuppeteerSharp may report one pop-up twice
             page.Popup += (_, e) =>
             {
+                if (e.PopupPage == lastPopup) return;
+                lastPopup = e.PopupPage;
                 if (client.lifeSpanHandler?.BeforePopup(cb, cb.Frame(page.MainFrame), e.PopupPage.Url) == true) e.PopupPage.CloseAsync();
             };
             var target = CommandContext;
