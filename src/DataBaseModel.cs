@@ -107,7 +107,30 @@ namespace LRCJQ
         public string DbName { get; set; }
 
         public string TableName { get; set; }
-   
+
+        /// <summary>
+        /// The setting as one connection string: server, then Windows sign-in for DbAuthType 0 or
+        /// the user and password otherwise, the database, and the TableName part that query reads.
+        /// </summary>
+        public string ConncetionString
+        {
+            get
+            {
+                var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = Server };
+                if (DbAuthType == 0) builder["Integrated Security"] = "True";
+                else { builder["User ID"] = UserName; builder["Password"] = PassWord; }
+                if (!string.IsNullOrEmpty(DbName)) builder["Database"] = DbName;
+                if (!string.IsNullOrEmpty(TableName)) builder["TableName"] = TableName;
+                return builder.ConnectionString;
+            }
+        }
+
+        /// <summary>The value of one part (e.g. "TableName") of a connection string; "" when it has none.</summary>
+        public static string query(string connectionString, string key)
+        {
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+            return builder.TryGetValue(key, out var value) ? value?.ToString() : "";
+        }
 
         [PropertyMetadata(0)]
         public int TargetDataType  { get; set; }
@@ -122,8 +145,13 @@ namespace LRCJQ
 
     public class MySQLModel : CpfObject
     {
-        public List<MappingField> listMappingField { get; set; }
+        public List<MappingField> ListMappingField { get; set; }
         public string ExportName { get; set; }
+        public string ModelName { get; set; }
+        public string SheetName { get; set; }
+        public string TemplateId { get; set; }
+        public string ExportPath { get; set; }
+        public string ImgExportPath { get; set; }
 
 
         private string _Server;
@@ -180,5 +208,26 @@ namespace LRCJQ
         /// Marks the target column as part of a unique index.
         /// </summary>
         public bool UniqueIndex { get; set; }
+
+        // The MySQL page's field description, one string each as the page writes them.
+        public string Id { get; set; }
+        public string FieldId { get; set; }
+        public string FieldName { get; set; }
+        public string ListName { get; set; }
+        public string TabelName { get; set; }
+        public string SheetIndex { get; set; }
+        public string UseSheetName { get; set; }
+        public string FieldType { get; set; }
+        public string SubType { get; set; }
+        public string DefaultValue { get; set; }
+        public string ImgWidthLimit { get; set; }
+        public string IsJson { get; set; }
+        public string RichText { get; set; }
+        public string TitleSplit { get; set; }
+        public string NoImage { get; set; }
+        public string RemoveCode { get; set; }
+        public string RemoveLine { get; set; }
+        public string RemoveSpace { get; set; }
+        public string RemoveStyle { get; set; }
     }
 }

@@ -1,10 +1,10 @@
-using LRCJQ.Http;
+using LRCJQ.Net;
 using Newtonsoft.Json;
 using RestSharp;
 
 namespace LRCJQ
 {
-    public class LoginCls
+    public partial class LoginCls
     {
         /// <summary>
         /// 登录方法
@@ -19,10 +19,10 @@ namespace LRCJQ
             using (var client = new RestClient(options))
             {
                 var request = new RestRequest("collector/kaijia", Method.Post);
-                string pwdmd5 = (MachineCode.GetMachineCode() + "YOUR_PASSWORD_SALT" + sPwd).MD5Encrypt();
+                string machineCode = MachineCode.GetMachineCode(), pwdmd5 = (machineCode + "YOUR_PASSWORD_SALT" + sPwd).MD5Encrypt();
                 request.AddParameter("username", userName);
                 request.AddParameter("password", pwdmd5);
-                request.AddParameter("machinecode", MachineCode.GetMachineCode());
+                request.AddParameter("machinecode", machineCode);
                 request.AddParameter("action", "login");
                 request.AddParameter("version", HttpManager.Instance.Version);
 
@@ -44,7 +44,7 @@ namespace LRCJQ
                 {
                     lastResult = false;
                 }
-                else
+                else if (_rModel != null)
                 {
                     lastResult = true;
                 }
@@ -59,11 +59,11 @@ namespace LRCJQ
             using (var client = new RestClient(options))
             {
                 var request = new RestRequest("collector/kaijia", Method.Post);
-                string pwdmd5 = (MachineCode.GetMachineCode() + "YOUR_PASSWORD_SALT" + sPwd).MD5Encrypt();
+                string machineCode = MachineCode.GetMachineCode(), pwdmd5 = (machineCode + "YOUR_PASSWORD_SALT" + sPwd).MD5Encrypt();
                 request.AddParameter("username", userName);
                 request.AddParameter("password", pwdmd5);
                 request.AddParameter("platform", platform);
-                request.AddParameter("machinecode", MachineCode.GetMachineCode());
+                request.AddParameter("machinecode", machineCode);
                 request.AddParameter("action", "login");
                 request.AddParameter("version", HttpManager.Instance.Version);
 
