@@ -107,6 +107,7 @@ namespace LRCJQ
         public string DbName { get; set; }
 
         public string TableName { get; set; }
+   
 
         /// <summary>
         /// The setting as one connection string: server, then Windows sign-in for DbAuthType 0 or
