@@ -19,6 +19,7 @@ namespace CPF
     public class CpfObject : INotifyPropertyChanged
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<(Type, string), PropertyMetadataAttribute> metas = new();
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -35,7 +36,7 @@ namespace CPF
             }
         }
 
-        static object ConvertTo(object value, Type type)
+        internal static object ConvertTo(object value, Type type)
         {
             if (value == null || type.IsInstanceOfType(value)) return value;
             var target = Nullable.GetUnderlyingType(type) ?? type;
@@ -46,7 +47,8 @@ namespace CPF
         public T GetValue<T>([CallerMemberName] string propertyName = null)
         {
             if (values.TryGetValue(propertyName, out var v)) return (T)v;
-            var meta = GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetCustomAttribute<PropertyMetadataAttribute>();
+            var meta = metas.GetOrAdd((GetType(), propertyName), k => k.Item1.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(p => p.Name == k.Item2)?.GetCustomAttribute<PropertyMetadataAttribute>());
             return meta == null ? default : (T)ConvertTo(meta.DefaultValue, typeof(T));
         }
 
