@@ -120,6 +120,8 @@ namespace CPF.Controls
         public Color SelectionBackgroundColor { get => GetValue<Color>(); set => SetValue(value); }
         public Pen Border { get => GetValue<Pen>(); set => SetValue(value); }
         public Action<Rect, Rect, bool> LayoutAction { get => GetValue<Action<Rect, Rect, bool>>(); set => SetValue(value); }
+        /// <summary>The box's drop-down (an empty popup until one is set).</summary>
+        public Popup CurrentPopup { get => GetValue<Popup>() ?? (CurrentPopup = new Popup { PlacementTarget = this }); set => SetValue(value); }
 
         protected override void OnPropertyChanged(string propertyName, object oldValue, object newValue)
         {

@@ -97,7 +97,7 @@ namespace CPF
         /// <summary>True when a constructor of the element's own classes calls InitializeComponent itself.</summary>
         static bool CtorCallsInit(Type type) => ctorInits.GetOrAdd(type, t =>
         {
-            for (var x = t; x != null && x.Assembly != typeof(UIElement).Assembly; x = x.BaseType)
+            for (var x = t; x != null && x != typeof(UIElement); x = x.BaseType)
                 foreach (var c in x.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var il = c.GetMethodBody()?.GetILAsByteArray() ?? Array.Empty<byte>();

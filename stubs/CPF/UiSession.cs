@@ -181,7 +181,7 @@ namespace CPF
             throw new InvalidOperationException("no element \"" + name + "\" in the front-most window");
         }
 
-        static IEnumerable<UIElement> Visible(UIElement root)
+        internal static IEnumerable<UIElement> Visible(UIElement root)
         {
             foreach (var c in root.VisibleChildren())
             {

@@ -42,7 +42,7 @@ namespace CPF.Controls
         [PropertyMetadata(WindowResizeType.CanResize)] public WindowResizeType WindowResizeType { get => GetValue<WindowResizeType>(); set => SetValue(value); }
         /// <summary>True while a modal dialog of this window is open.</summary>
         public bool Blocked { get => GetValue<bool>(); set => SetValue(value); }
-        public object DialogResult { get => GetValue<object>(); set => SetValue(value); }
+        public bool DialogResult { get => GetValue<bool>(); set => SetValue(value); }
         public Window Owner { get; private set; }
         /// <summary>The caption's close button (a template part).</summary>
         public Button CloseButton { get; } = new Button { Name = "CloseButton", IsTemplatePart = true, Visibility = Visibility.Collapsed };
@@ -51,7 +51,11 @@ namespace CPF.Controls
         public UIEvent<ClosingEventArgs> Closing { get => Ev<ClosingEventArgs>(); set { } }
         public UIEvent<EventArgs> Closed { get => Ev<EventArgs>(); set { } }
 
-        public Window() { AttachChild(CloseButton); }
+        public Window()
+        {
+            AttachChild(CloseButton);
+            CloseButton.Click += (s, e) => Close(null);
+        }
 
         internal override IEnumerable<UIElement> LogicalChildren() => base.LogicalChildren().Prepend(CloseButton);
 
@@ -84,7 +88,8 @@ namespace CPF.Controls
         /// with the caption of the button clicked to close it, or null when it closes otherwise.</summary>
         public async Task<string> ShowDialog(Window owner, params string[] buttons)
         {
-            var shown = new HashSet<string>(Descendants().Where(e => e is Button && e.Visibility == Visibility.Visible).Select(e => e.ShownText()));
+            Attach();
+            var shown = new HashSet<string>(UiSession.Visible(this).OfType<Button>().Select(e => e.ShownText()));
             foreach (var caption in buttons.Where(b => !shown.Contains(b)))
             {
                 var b = new Button { Content = caption };
@@ -95,7 +100,8 @@ namespace CPF.Controls
             return result as string;
         }
 
-        public void Close() => Close(ClickedButtonText ?? DialogResult);
+        /// <summary>Closes with the caption of the button last clicked in the window (a dialog's result).</summary>
+        public void Close() => Close(ClickedButtonText);
 
         public void Close(object result)
         {
@@ -104,7 +110,6 @@ namespace CPF.Controls
             OnClosing(e);
             if (e.Cancel) return;
             closed = true;
-            DialogResult = result;
             if (Owner != null) Owner.Blocked = false;
             (Session ?? UiSession.Current).Close(this);
             RaiseEvent(nameof(Closed), EventArgs.Empty);
