@@ -408,7 +408,7 @@ namespace CPF.Controls
         public void Hide()
         {
             IsOpen = false;
-            UiSession.Current.Close(this);
+            UiSession.Close(this);
         }
         public void Close() => Hide();
     }

@@ -4,7 +4,7 @@
 // Tree: Children / Content / Child (Items of list-like controls are their Children), Parent, FindParent<T>,
 // and lookup by Name (Find, FindName, FindItem, FindPresenterByName search the same tree).
 // Lifecycle: InitializeComponent runs once (not again when a constructor of the class calls it itself),
-// then OnInitialized, when the element is first shown (Window.Show) or attached to a shown tree.
+// then OnInitialized (and one OnLayoutUpdated), when the element is first shown (Window.Show) or attached to a shown tree.
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
@@ -124,6 +124,7 @@ namespace CPF
                 if (!CtorCallsInit(GetType())) InitializeComponent();
                 OnInitialized();
                 RaiseEvent(nameof(Initialized), EventArgs.Empty);
+                OnLayoutUpdated();
             }
             foreach (var c in LogicalChildren().ToList()) c.Attach();
         }

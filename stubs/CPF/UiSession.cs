@@ -65,15 +65,16 @@ namespace CPF
         {
             lock (Lock)
             {
-                if (layer is Window w) w.Session = this;
+                layer.OpenIn = this;
                 lock (layers) { layers.Remove(layer); layers.Add(layer); }
                 Print(Render(layer));
             }
         }
 
-        internal void Close(UIElement layer)
+        internal static void Close(UIElement layer)
         {
-            lock (layers) layers.Remove(layer);
+            var s = layer.OpenIn;
+            if (s != null) lock (s.layers) s.layers.Remove(layer);
         }
 
         internal void Print(string text)
@@ -103,7 +104,7 @@ namespace CPF
             {
                 var context = SynchronizationContext.Current;
                 var flow = current.Value;
-                SynchronizationContext.SetSynchronizationContext(null);
+                SynchronizationContext.SetSynchronizationContext(new LoopContext(this));
                 current.Value = this;
                 try { Dispatch(line?.Trim() ?? ""); }
                 catch (Exception e) { Print("error: " + e.GetBaseException().Message); }
@@ -279,8 +280,25 @@ namespace CPF
         }
     }
 
+    /// <summary>Runs continuations of the handlers at once where they complete; a handler's exception is printed.</summary>
+    sealed class LoopContext : SynchronizationContext
+    {
+        readonly UiSession session;
+        public LoopContext(UiSession session) { this.session = session; }
+        public override void Post(SendOrPostCallback d, object state) => Send(d, state);
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            try { d(state); }
+            catch (Exception e) { session.Print("error: " + e.GetBaseException().Message); }
+        }
+        public override SynchronizationContext CreateCopy() => this;
+    }
+
     public partial class UIElement
     {
+        /// <summary>The session whose open layers (windows, popups) hold this element.</summary>
+        internal UiSession OpenIn;
+
         /// <summary>The text a user sees on the element (null when none).</summary>
         internal virtual string ShownText()
         {

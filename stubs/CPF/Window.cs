@@ -21,7 +21,6 @@ namespace CPF.Controls
         TaskCompletionSource<object> dialog;
         bool closed;
         internal string ClickedButtonText;
-        internal UiSession Session;
 
         public string Title { get => GetValue<string>(); set => SetValue(value); }
         public Image Icon { get => GetValue<Image>(); set => SetValue(value); }
@@ -111,14 +110,14 @@ namespace CPF.Controls
             if (e.Cancel) return;
             closed = true;
             if (Owner != null) Owner.Blocked = false;
-            (Session ?? UiSession.Current).Close(this);
+            UiSession.Close(this);
             RaiseEvent(nameof(Closed), EventArgs.Empty);
             dialog?.TrySetResult(result);
         }
 
         protected virtual void OnClosing(ClosingEventArgs e) => RaiseEvent(nameof(Closing), e);
 
-        public void Activate() => (Session ?? UiSession.Current).Open(this);
+        public void Activate() => (OpenIn ?? UiSession.Current).Open(this);
     }
 
     /// <summary>A message box: a window with the text and its buttons; Show completes with the clicked caption.</summary>
