@@ -9,14 +9,14 @@ namespace CPF
 {
     /// <summary>Default value of a CpfObject property, applied when the object is made.</summary>
     [AttributeUsage(AttributeTargets.Property)]
-    public class PropertyMetadataAttribute : Attribute
+    public partial class PropertyMetadataAttribute : Attribute
     {
         public PropertyMetadataAttribute(object defaultValue) { DefaultValue = defaultValue; }
         public object DefaultValue { get; }
     }
 
     /// <summary>Object with a property store keyed by property name, and change notification.</summary>
-    public class CpfObject : INotifyPropertyChanged
+    public partial class CpfObject : INotifyPropertyChanged
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         static readonly System.Collections.Concurrent.ConcurrentDictionary<(Type, string), PropertyMetadataAttribute> metas = new();
@@ -75,7 +75,7 @@ namespace CPF
 namespace CPF
 {
     /// <summary>CPF's observable list.</summary>
-    public class Collection<T> : ObservableCollection<T>
+    public partial class Collection<T> : ObservableCollection<T>
     {
         public Collection() { }
         public Collection(IEnumerable<T> items) : base(items) { }

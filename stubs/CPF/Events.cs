@@ -8,7 +8,7 @@ using CPF.Input;
 
 namespace CPF
 {
-    public interface IUIEvent
+    public partial interface IUIEvent
     {
         void Add(Delegate key, Action<CpfObject, object> call);
         void Remove(Delegate key);
@@ -52,7 +52,7 @@ namespace CPF
 
     public enum CommandParameter { EventSender, EventArgs }
 
-    public class CPFPropertyChangedEventArgs : EventArgs
+    public partial class CPFPropertyChangedEventArgs : EventArgs
     {
         public CPFPropertyChangedEventArgs(string propertyName, object oldValue, object newValue)
         {
@@ -63,7 +63,7 @@ namespace CPF
         public object NewValue { get; }
     }
 
-    public class RoutedEventArgs : EventArgs
+    public partial class RoutedEventArgs : EventArgs
     {
         public RoutedEventArgs() { }
         public RoutedEventArgs(object source) { OriginalSource = source; }
@@ -149,7 +149,7 @@ namespace CPF.Input
 {
     public enum MouseButton { Left, Middle, Right }
 
-    public class MouseButtonEventArgs : RoutedEventArgs
+    public partial class MouseButtonEventArgs : RoutedEventArgs
     {
         public MouseButtonEventArgs() { }
         public MouseButtonEventArgs(MouseButton button) { MouseButton = button; }
@@ -158,7 +158,7 @@ namespace CPF.Input
 
     public enum Keys { None, Enter, Escape, Tab, Back, Delete, Space, Up, Down, Left, Right }
 
-    public class KeyEventArgs : RoutedEventArgs
+    public partial class KeyEventArgs : RoutedEventArgs
     {
         public KeyEventArgs() { }
         public KeyEventArgs(Keys key) { Key = key; }
@@ -166,7 +166,7 @@ namespace CPF.Input
     }
 
     /// <summary>Dragged data by type.</summary>
-    public class DataObject
+    public partial class DataObject
     {
         readonly Dictionary<Type, object> data = new Dictionary<Type, object>();
         public DataObject() { }
@@ -176,7 +176,7 @@ namespace CPF.Input
         public void Set(Type type, object value) => data[type] = value;
     }
 
-    public class DragEventArgs : RoutedEventArgs
+    public partial class DragEventArgs : RoutedEventArgs
     {
         public DragEventArgs() { }
         public DragEventArgs(DataObject data) { Data = data; }

@@ -29,7 +29,7 @@ namespace CPF
         public static void LoadFromXaml(UIElement target, Type type) => Loader.Load(target, type);
     }
 
-    internal static class Loader
+    internal static partial class Loader
     {
         public static void Load(UIElement owner, Type type)
         {

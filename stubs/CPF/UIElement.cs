@@ -17,7 +17,7 @@ using CPF.Input;
 namespace CPF
 {
     /// <summary>Key of a property for SetValue, Bind and property commands.</summary>
-    public sealed class UIProperty
+    public sealed partial class UIProperty
     {
         public UIProperty(string name) { Name = name; }
         public string Name { get; }
@@ -237,7 +237,7 @@ namespace CPF
             commands?.RaiseProperty(propertyName, oldValue, newValue);
         }
 
-        sealed class Binding
+        sealed partial class Binding
         {
             readonly UIElement target;
             readonly object source;

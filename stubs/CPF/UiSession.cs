@@ -281,7 +281,7 @@ namespace CPF
     }
 
     /// <summary>Runs continuations of the handlers at once where they complete; a handler's exception is printed.</summary>
-    sealed class LoopContext : SynchronizationContext
+    sealed partial class LoopContext : SynchronizationContext
     {
         readonly UiSession session;
         public LoopContext(UiSession session) { this.session = session; }

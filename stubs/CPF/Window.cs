@@ -11,7 +11,7 @@ namespace CPF.Controls
     public enum WindowStartPosition { Manual, CenterScreen, CenterParent }
     public enum WindowResizeType { None, CanResize, CanMinimize }
 
-    public class ClosingEventArgs : EventArgs
+    public partial class ClosingEventArgs : EventArgs
     {
         public bool Cancel { get; set; }
     }
