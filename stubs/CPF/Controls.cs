@@ -350,6 +350,7 @@ namespace CPF.Controls
         public bool IsSelected => FindParent<TreeView>()?.SelectedItem == this;
         internal override string ShownText() => HeaderText.Of(Header) ?? base.ShownText();
         internal override void OnLoopClick() => FindParent<TreeView>()?.Select(this);
+        internal override IEnumerable<UIElement> VisibleChildren() => IsExpanded ? base.VisibleChildren() : Enumerable.Empty<UIElement>();
         internal override string Extra() => IsSelected ? " (selected)" : "";
     }
 
