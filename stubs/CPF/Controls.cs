@@ -278,7 +278,7 @@ namespace CPF.Controls
             }
         }
         /// <summary>The text of the selected entry.</summary>
-        public string SelectedText => SelectedItem is object o ? EntryText(o) : null;
+        public string SelectedText => IsEditable ? Text : SelectedItem is object o ? EntryText(o) : null;
         public string Text { get => GetValue<string>(); set => SetValue(value); }
         public string PlaceholderText { get => GetValue<string>(); set => SetValue(value); }
         public bool IsEditable { get => GetValue<bool>(); set => SetValue(value); }

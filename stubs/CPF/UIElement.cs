@@ -158,7 +158,7 @@ namespace CPF
 
         public T FindParent<T>() where T : class
         {
-            for (var p = Parent; p != null; p = p.Parent)
+            for (var p = Parent ?? (this as Window)?.Owner; p != null; p = p.Parent ?? (p as Window)?.Owner)
                 if (p is T t) return t;
             return null;
         }
