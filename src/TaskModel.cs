@@ -6,7 +6,7 @@ namespace LRCJQ;
 /// <summary>
 /// 采集任务对象
 /// </summary>
-public class TaskModel : CpfObject
+public partial class TaskModel : CpfObject
 {
     /// <summary>
     /// 任务名称
