@@ -59,7 +59,10 @@ namespace LRCJQ
 
         public Task LoadHTML(string html) => LoadURL("data:text/html;charset=utf-8;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(html)));
 
-        CefFrame MainFrame => webBrowser1.GetFrame(webBrowser1.GetFrameIdentifiers()[0]);
+        /// <summary>
+        /// The page's top frame (the browser lists its frames in no set order).
+        /// </summary>
+        CefFrame MainFrame => webBrowser1.GetFrameIdentifiers().Select(webBrowser1.GetFrame).First(f => f.ExecuteJavaScriptAsync("window===top").Result + "" == "true");
 
         public async Task<JavascriptResponse> EvaluateScript(string script)
         {
