@@ -9,10 +9,8 @@ using CPF.Input;
 using CPF.Designer;
 using RestSharp;
 using System.Threading.Tasks;
-using Medo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Sync;
 using CPF.Drawing;
 using Path = System.IO.Path;
 using static System.Net.Mime.MediaTypeNames;
@@ -41,6 +39,9 @@ namespace LRCJQ
         private Ellipse unreadDot;
         private Popup msgPopup;
         private ContextMenu leftCxtMenu;
+        public bool IsModal { get; set; }
+        bool isFormMax;
+        public bool skinSettingLoadSuccess;
 
         public TreeView tvTask
         {
@@ -56,12 +57,14 @@ namespace LRCJQ
 
         public MainWindow()
         {
+            LoginCls.Instance.LocalMainWindow = this;
             this.InitializeComponent();
         }
 
         #region InitializeComponent
         protected override void InitializeComponent()
         {
+            CPF.Resources.ResourceLoader.LoadFromClassKey(this);
             tabMain = this.Find<TabControl>("tabMain");
             tvTask = LoadTaskTree();
             for (int j = 0; j < tabMain.Items.Count; j++)
@@ -80,8 +83,6 @@ namespace LRCJQ
             this.unreadDot = this.Find<Ellipse>("unreadDot");
 
             this.msgPopup = new MessagePopup();
-
-            this.taskTree = this.Find<TreeView>("tvTask");
         }
         #endregion
 
@@ -115,10 +116,10 @@ namespace LRCJQ
         private TreeView LoadTaskTree()
         {
             string strPath = Sys.AppPath + "Data" + Sys.PathSeparator + "treeviewTask.xml";
-            // A missing file gives an empty TreeView. Otherwise the whole file is deserialized as
-            // a TreeView.
+            // A missing file gives a TreeView holding only its root item. Otherwise the whole file
+            // is deserialized as a TreeView.
             if (!File.Exists(strPath))
-                return new TreeView();
+                return new TreeView { Items = { new TreeViewItem() } };
             string content = File.ReadAllText(strPath);
 
             var reader = System.Xml.XmlReader.Create(new StringReader(content));
@@ -184,10 +185,10 @@ namespace LRCJQ
             }
             else
             {
-                // taskPath must contain a backslash. If it has none, LastIndexOf gives -1 and
-                // Substring throws. For "D:\Tasks\Shop\a.xml" the group path is "D:\Tasks\Shop"
-                // and the group name is "Shop".
-                var lastIndex = taskPath.LastIndexOf("\\");
+                // taskPath must contain a path separator. If it has none, LastIndexOf gives -1 and
+                // Substring throws. For "/Tasks/Shop/a.xml" the group path is "/Tasks/Shop" and the
+                // group name is "Shop".
+                var lastIndex = taskPath.LastIndexOf(Sys.PathSeparator);
                 var groupPath = taskPath.Substring(0, lastIndex);
                 string groupName = Path.GetFileName(groupPath);
                 for (int i = 0; i < ti.Items.Count; i++)
@@ -569,27 +570,44 @@ namespace LRCJQ
     {
         private string message;
         private string title;
+        private string[] buttons = new string[0];
+        private string clicked;
 
         public MessageBoxEx(string _message)
         {
+            this.message = _message;
+            this.title = "消息";
             InitializeComponent();
             Button button = this.Find<Button>("Ok");
-            this.message = _message;
             button.Click += OkClick;
-            this.title = "消息";
         }
 
         public MessageBoxEx(string _message, string _title)
         {
+            this.message = _message;
+            this.title = _title;
             InitializeComponent();
             Button button = this.Find<Button>("Ok");
-            this.message = _message;
             button.Click += OkClick;
-            this.title = _title;
+        }
+
+        /// <summary>
+        /// Shows the box with the given button captions (Ok, btnSelect, btnClose in that order) and
+        /// gives the caption of the button clicked, or null when it closes otherwise.
+        /// </summary>
+        public async Task<string> ShowDialog(Window owner, params string[] buttons)
+        {
+            this.buttons = buttons;
+            string[] names = { "Ok", "btnSelect", "btnClose" };
+            for (int i = 0; i < buttons.Length; i++)
+                this.Find<Button>(names[i]).Content = buttons[i];
+            await base.ShowDialog(owner);
+            return clicked;
         }
 
         protected override void InitializeComponent()
         {
+            CPF.Resources.ResourceLoader.LoadFromClassKey(this);
             Label label = this.Find<Label>("Message");
             label.Text = this.message + "";
             Label titleLabel = this.Find<Label>("titleLabel");
@@ -599,9 +617,9 @@ namespace LRCJQ
 
         protected override void OnInitialized()
         {
-            // Only the Ok button stays visible in this box.
-            this.Find("btnSelect").Visibility = Visibility.Hidden;
-            this.Find("btnClose").Visibility = Visibility.Hidden;
+            // Only the buttons given to ShowDialog stay visible; with none given, only Ok.
+            if (buttons.Length < 2) this.Find("btnSelect").Visibility = Visibility.Hidden;
+            if (buttons.Length < 3) this.Find("btnClose").Visibility = Visibility.Hidden;
         }
 
         private void AdjustLayout(CpfObject a, object b)
@@ -627,6 +645,7 @@ namespace LRCJQ
 
         private void OkClick(CpfObject a, object b)
         {
+            clicked = (a as Button).Content + "";
             // Close runs on the UI thread, and Blocked is cleared so the caller awaiting
             // ShowDialog can continue.
             CpfApp.RunForUI((o) =>

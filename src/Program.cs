@@ -14,6 +14,7 @@ namespace LRCJQ
         [STAThread]
         static void Main(string[] args)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             // The UI platform is initialised before CEF so the same entry point can serve CEF's
             // child processes.
             Application.Initialize(
