@@ -1,0 +1,68 @@
+using CPF.Controls;
+
+namespace LRCJQ
+{
+    /// <summary>
+    /// 任务页：主界面一个任务标签页的内容，持有该任务的 WebWindow（cefPage 即其浏览器）
+    /// </summary>
+    public class TaskForm : Control
+    {
+        MainWindow mainWindow;
+        TaskItem taskItem;
+        public WebWindow webWindow;
+        public WebBrowserEx cefPage => webWindow.webBrowser1;
+        /// <summary>
+        /// 采集完成后自动关闭
+        /// </summary>
+        public bool IsAutoClose { get; set; } = true;
+        /// <summary>
+        /// 采集完成后自动下载
+        /// </summary>
+        public bool IsAutoDown { get; set; } = true;
+
+        public TaskForm(MainWindow mainWindow, TaskItem taskItem)
+        {
+            this.mainWindow = mainWindow;
+            this.taskItem = taskItem;
+            webWindow = new WebWindow(JsonDealCls.GetTaskModel(taskItem?.lrcqPath), taskItem?.lrcqPath);
+        }
+
+        /// <summary>
+        /// 从任务文件打开任务（无文件时为新任务），并在主界面新开其标签页
+        /// </summary>
+        public static void OpenTaskPath(MainWindow mainWindow, TaskItem taskItem, string lrcqPath, CJItem parent)
+        {
+            taskItem.lrcqPath = lrcqPath;
+            taskItem.TaskModel = JsonDealCls.GetTaskModel(lrcqPath);
+            TabItem tabItem = new TabItem { Header = taskItem.inputValue, Content = new TaskForm(mainWindow, taskItem) };
+            mainWindow.tabMain.Items.Add(tabItem);
+            mainWindow.tabMain.SelectedIndex = mainWindow.tabMain.Items.Count - 1;
+        }
+
+        public void RunTask()
+        {
+            webWindow.StartRun();
+        }
+
+        public void StopTask()
+        {
+            webWindow.StopRun();
+        }
+
+        public void DevTools(bool open)
+        {
+        }
+
+        /// <summary>
+        /// 关闭任务的浏览器；浏览器在运行时返回任务名，否则返回空串
+        /// </summary>
+        public string cprobDriverDispose()
+        {
+            if (cefPage.webBrowser == null)
+                return "";
+            webWindow.StopRun();
+            cefPage.Dispose();
+            return taskItem?.inputValue ?? "";
+        }
+    }
+}
