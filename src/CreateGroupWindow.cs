@@ -35,12 +35,12 @@ namespace LRCJQ
                                 VerticalAlignment = VerticalAlignment.Center,
                                 Text="名称"
                             },
-                            txtGroupName ??= new TextBox
+                            (txtGroupName ??= new TextBox
                             {
                                 Margin = new Thickness(10d,0d,10d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                                 Text = "新任务组"
-                            }
+                            })
                         }
                     },
                     new StackPanel
@@ -94,7 +94,7 @@ namespace LRCJQ
                 return;
             }
             // taskPath must end with a separator, since the name is appended to it directly.
-            string newPath = $@"{CSPath.taskPath}{groupName}\";
+            string newPath = $@"{CSPath.taskPath}{groupName}{Path.DirectorySeparatorChar}";
             Directory.CreateDirectory(newPath);
 
             string taskJsonPath = $@"{CSPath.modelPath}TaskModel.json";

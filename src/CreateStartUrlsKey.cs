@@ -39,13 +39,13 @@ namespace LRCJQ
                                 Width=35,
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numStartNum??=new NumericUpDown
+                            (numStartNum??=new NumericUpDown
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=0
-                            },
+                            }),
                             new TextBlock
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
@@ -54,13 +54,13 @@ namespace LRCJQ
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numEndNum??=new NumericUpDown
+                            (numEndNum??=new NumericUpDown
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=20
-                            },
+                            }),
                             new TextBlock
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
@@ -69,13 +69,13 @@ namespace LRCJQ
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numStepLength??=new NumericUpDown
+                            (numStepLength??=new NumericUpDown
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=1
-                            },
+                            }),
                         }
                     },
                     new StackPanel

@@ -120,11 +120,11 @@ namespace LRCJQ
                                                     DockAlign = Direction.Left,
                                                     VerticalAlignment = VerticalAlignment.Center
                                                 },
-                                                cbbGroupName ??= new ComboBox
+                                                (cbbGroupName ??= new ComboBox
                                                 {
                                                     Height = 30,
                                                     MenuMaxHeight = 130,
-                                                }
+                                                })
                                             }
                                         },
                                         new DockPanel
@@ -140,10 +140,10 @@ namespace LRCJQ
                                                     DockAlign = Direction.Left,
                                                     VerticalAlignment = VerticalAlignment.Center
                                                 },
-                                                title ??= new TextBox
+                                                (title ??= new TextBox
                                                 {
                                                     Height = 30
-                                                }
+                                                })
                                             }
                                         },
                                         new DockPanel
@@ -158,7 +158,7 @@ namespace LRCJQ
                                                     Text = "起始链接：",
                                                     DockAlign = Direction.Left
                                                 },
-                                                startUrls ??= new TextBoxMultiple
+                                                (startUrls ??= new TextBoxMultiple
                                                 {
                                                     LayoutAction=new Action<Rect, Rect, bool>((oldFinalRect, finalRect, arrangeRequest) =>
                                                     {
@@ -167,7 +167,7 @@ namespace LRCJQ
                                                     }),
                                                     AcceptsReturn=true,
                                                     ContextMenu=CreateContextMenu(startUrls)
-                                                }
+                                                })
                                             }
                                         },
                                         new DockPanel
@@ -182,10 +182,10 @@ namespace LRCJQ
                                                     DockAlign = Direction.Left,
                                                     Width = 80
                                                 },
-                                                listXPath ??= new TextBoxMultiple
+                                                (listXPath ??= new TextBoxMultiple
                                                 {
                                                     ContextMenu=CreateContextMenu(listXPath)
-                                                }
+                                                })
                                             }
                                         },
                                         new DockPanel
@@ -200,10 +200,10 @@ namespace LRCJQ
                                                     Text = "链接XPath：",
                                                     DockAlign = Direction.Left
                                                 },
-                                                nextLinkXPath??=new TextBoxMultiple
+                                                (nextLinkXPath??=new TextBoxMultiple
                                                 {
                                                     ContextMenu=CreateContextMenu(nextLinkXPath)
-                                                }
+                                                })
                                             }
                                         },
                                         new DockPanel
@@ -219,13 +219,13 @@ namespace LRCJQ
                                                     DockAlign = Direction.Left,
                                                     VerticalAlignment = VerticalAlignment.Center
                                                 },
-                                                ckbIsPost ??= new CheckBox
+                                                (ckbIsPost ??= new CheckBox
                                                 {
                                                     HorizontalAlignment = HorizontalAlignment.Left,
                                                     VerticalAlignment = VerticalAlignment.Center,
                                                     Width = 20,
                                                     Height = 20
-                                                }
+                                                })
                                             }
                                         },
                                     }

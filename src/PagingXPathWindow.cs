@@ -50,7 +50,7 @@ namespace LRCJQ
             ControlTemplate vg1 = new levelTwoVideoGroup();
             txtPagingXPath.ControlTemplate = vg1;
             mainPanel.Bind(StackPanel.DataContextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
-            txtPagingXPath.Bind(TextBox.TextProperty, mainPanel, nameof(PagingXPath), BindingMode.TwoWay);
+            txtPagingXPath.Bind(TextBox.TextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
             StackPanel panelK = new StackPanel
             {
                 Margin = new Thickness { Horizontal = 10, Vertical = 10 },

@@ -16,7 +16,7 @@ namespace LRCJQ
     {
         public string GroupName { get; set; }
         public string TaskName { get; set; }
-        System.Collections.IList IListItems { get; set; }
+        public System.Collections.IList IListItems { get; set; }
         protected override void InitializeComponent()
         {
             this.Icon = new Bitmap("avares://CPFManager/Resources/Curl.ico");
@@ -131,7 +131,7 @@ namespace LRCJQ
             stackpanel4.Children.Add(btnCancel1);
             this.Children.Add(mainPanel);
 
-            DirectoryInfo directoryInfo = new DirectoryInfo("./任务组");
+            DirectoryInfo directoryInfo = new DirectoryInfo(Bll.CSPath.taskPath);
             DirectoryInfo[] directoryInfos = directoryInfo.GetDirectories();
             var items = from d in directoryInfos select d.Name;
             for (int i = 0; i < directoryInfos.Length; i++)

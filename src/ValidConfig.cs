@@ -9,7 +9,6 @@ using CPF.Compiler;
 using CPF.Design;
 using RestSharp;
 using Newtonsoft.Json;
-using TaskModel;
 using System;
 using System.Net;
 using System.Net.Http;
@@ -152,13 +151,13 @@ namespace LRCJQ
 			{
 				style.ReloadStyle(type.Name);
 				style.ReloadStyle(window.TaskData.taskPage.FileName + "." + type.Name);
-				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.Name, this);
+				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 			else
 			{
 				TaskModel.Page.CreateStyle(this, type.Name);
 				TaskModel.Page.CreateStyle(this, window.TaskData.taskPage.FileName + "." + type.Name);
-				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.Name, this);
+				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 			this.AcceptsReturn = true;
 		}
@@ -219,13 +218,13 @@ namespace LRCJQ
 			{
 				style.ReloadStyle(type.Name);
 				style.ReloadStyle(window.TaskData.taskPage.FileName + "." + type.Name);
-				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.Name, this);
+				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 			else
 			{
 				TaskModel.Page.CreateStyle(this, type.Name);
 				TaskModel.Page.CreateStyle(this, window.TaskData.taskPage.FileName + "." + type.Name);
-				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.Name, this);
+				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 		}
 		protected override void OnInitialized()
@@ -284,13 +283,13 @@ namespace LRCJQ
 			{
 				style.ReloadStyle(type.Name);
 				style.ReloadStyle(window.TaskData.taskPage.FileName + "." + type.Name);
-				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.Name, this);
+				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 			else
 			{
 				TaskModel.Page.CreateStyle(this, type.Name);
 				TaskModel.Page.CreateStyle(this, window.TaskData.taskPage.FileName + "." + type.Name);
-				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.Name, this);
+				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 		}
 		protected override void OnInitialized()
@@ -331,13 +330,13 @@ namespace LRCJQ
 			{
 				style.ReloadStyle(type.Name);
 				style.ReloadStyle(window.TaskData.taskPage.FileName + "." + type.Name);
-				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.Name, this);
+				style.ReloadStyle((this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 			else
 			{
 				TaskModel.Page.CreateStyle(this, type.Name);
 				TaskModel.Page.CreateStyle(this, window.TaskData.taskPage.FileName + "." + type.Name);
-				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.Name, this);
+				TaskModel.Page.CreateStyle(this, (this.DataContext as TaskModel.Variable)?.VarName, this);
 			}
 		}
 		protected override void OnLayoutUpdated()
