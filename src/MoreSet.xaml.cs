@@ -122,13 +122,14 @@ namespace LRCJQ
 
             TimePicker timePickerStartTime = new TimePicker
             {
+                Name = "timePickerStartTime",
                 Bounds = new Rectangle(100, 10, 110, 30),
                 Padding = new Thickness { Vertical = 5, Horizontal = 10, },
                 BorderThickness = new Thickness() { Horizontal = 1, Vertical = 2 },
             };
             levelTwoVideoGroup vg1 = new levelTwoVideoGroup();
             timePickerStartTime.ControlTemplate = vg1;
-            timePickerStartTime.Bind(TimePicker.TimeSpanProperty, mainPanel, nameof(_taskModel.ScheduleStartTime), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
+            timePickerStartTime.Bind(TimePicker.TimeSpanProperty, _taskModel, nameof(_taskModel.ScheduleStartTime), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
 
             panel1.Children.Add(timePickerStartTime);
 
@@ -157,7 +158,7 @@ namespace LRCJQ
             };
             levelTwoVideoGroup vgAfterminutes = new levelTwoVideoGroup();
             timePickerAfterminutes.ControlTemplate = vgAfterminutes;
-            timePickerAfterminutes.Bind(TimePicker.TimeSpanProperty, mainPanel, nameof(_taskModel.ScheduleAfterminutes), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
+            timePickerAfterminutes.Bind(TimePicker.TimeSpanProperty, _taskModel, nameof(_taskModel.ScheduleAfterminutes), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
             panelEveryDay.Children.Add(timePickerAfterminutes);
 
             panelEveryWeek = new Panel
@@ -178,6 +179,7 @@ namespace LRCJQ
 
             cbbWeeks = new ComboBox
             {
+                Name = "cbbWeeks",
                 Bounds = new Rectangle(50, 10, 100, 30),
                 Padding = new Thickness { Vertical = 5, Horizontal = 10, }
             };
@@ -238,8 +240,10 @@ namespace LRCJQ
             {
                 Bounds = new Rectangle(50, 0, 270, 80),
             };
+            cbbMonths = new ComboBox { Name = "cbbMonths" };
             for (int i = 1; i <= 31; i++)
             {
+                cbbMonths.Items.Add(new ListItem { Content = i.ToString(), Value = i.ToString() });
                 Button btnSelectMonth = new Button
                 {
                     Width = 30,
@@ -249,6 +253,7 @@ namespace LRCJQ
                 panelMonth.Children.Add(btnSelectMonth);
             }
             panelEveryMonth.Children.Add(panelMonth);
+            panelEveryMonth.Children.Add(cbbMonths);
 
             Panal4 = new Panel
             {
@@ -273,7 +278,7 @@ namespace LRCJQ
             };
             levelTwoVideoGroup vg2 = new levelTwoVideoGroup();
             datePickerHisDate.ControlTemplate = vg2;
-            datePickerHisDate.Bind(DatePicker.SelectedDateProperty, mainPanel, nameof(_taskModel.ScheduleHisDate), BindingMode.TwoWay);
+            datePickerHisDate.Bind(DatePicker.SelectedDateProperty, _taskModel, nameof(_taskModel.ScheduleHisDate), BindingMode.TwoWay);
             Panal4.Children.Add(datePickerHisDate);
 
             Panel panelAway = new Panel
@@ -422,6 +427,7 @@ namespace LRCJQ
         /// </summary>
         protected override void OnInitialized()
         {
+            RadioButtonGroupAttribute.Bind(this);
             var value = _taskModel;
             FindPresenterByName<TextBlock>("labelTask").Text = value.TaskName;
             // Uses value.GroupName here, while the OK handler builds the path from the
@@ -439,6 +445,8 @@ namespace LRCJQ
                 value.RepeatType = taskObj.RepeatType;
                 value.ScheduleHisDate = taskObj.ScheduleHisDate;
             }
+            cbbWeeks.SelectedIndex = int.TryParse(value.ScheduleWeek, out int week) ? week - 1 : -1;
+            cbbMonths.SelectedIndex = int.TryParse(value.ScheduleMonths?.Replace(" 号", ""), out int day) ? day - 1 : -1;
             //定时或指定时间
             if (value.Schedule == "Timer")
             {

@@ -92,6 +92,7 @@ namespace LRCJQ
                 Height = 90,
             };
             mainPanel.Children.Add(panelTop1);
+            panelTop1.Children.Add(labelSpecifyOrder); panelTop1.Children.Add(labelDataSource);
             mainPanel.Children.Add(panelTop);
 
             Panel panelRunScheduleType = new Panel
@@ -104,6 +105,7 @@ namespace LRCJQ
             ControlTemplate vg = new levelTwoVideoGroup();
             Button btnTimedTask = new Button
             {
+                Name = "btnTimedTask",
                 IconFont = "\ue641",
                 ForegroundIconFont = new SolidColorBrush(new Color(33, 150, 243)),
                 Height = 32,
@@ -123,8 +125,8 @@ namespace LRCJQ
                     MessageBox.Show("请先选择任务！");
                     return;
                 }
-                timerControlTask.Schedule = "Timer";
-                timerControlTask.ScheduleType = "定时采集";
+                taskModel.Schedule = timerControlTask.Schedule = "Timer";
+                taskModel.ScheduleType = timerControlTask.ScheduleType = "定时采集";
                 labelRunScheduleType.Text = "定时采集";
                 string conPath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + timerControlTask.TaskName + "/" + timerControlTask.TaskName + ".lrc";
                 JsonHelper.WriteJson<TaskModel>(taskModel, conPath);
@@ -135,6 +137,7 @@ namespace LRCJQ
             panelRunScheduleType.Children.Add(btnTimedTask);
             Button btnPlanTimer = new Button
             {
+                Name = "btnPlanTimer",
                 IconFont = "\ue629",
                 ForegroundIconFont = new SolidColorBrush(new Color(33, 150, 243)),
                 Height = 32,
@@ -154,7 +157,7 @@ namespace LRCJQ
                     MessageBox.Show("请先选择任务！");
                     return;
                 }
-                planControlTask.Schedule = "Interval";
+                taskModel.Schedule = planControlTask.Schedule = "Interval";
                 labelRunScheduleType.Text = "计划任务";
                 string conPath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + planControlTask.TaskName + "/" + planControlTask.TaskName + ".lrc";
                 JsonHelper.WriteJson<TaskModel>(taskModel, conPath);
@@ -176,6 +179,7 @@ namespace LRCJQ
 
             Button btnTaskMoreSet = new Button
             {
+                Name = "btnTaskMoreSet",
                 IconFont = "\ue67a",
                 ForegroundIconFont = new SolidColorBrush(new Color(33, 150, 243)),
                 Height = 32,
@@ -197,11 +201,7 @@ namespace LRCJQ
                     MessageBox.Show("请选择一个任务");
                     return;
                 }
-                TaskModel taskModel = new TaskModel()
-                {
-                    TaskName = TimerTask.TaskName,
-                    GroupName = this.GroupName
-                };
+                TaskModel taskModel = this.taskModel;
                 mainwindow.IsModal = true;
                 MoreSet moreSet = new MoreSet(taskModel, GroupName);
                 moreSet.Title = "计划定时";
@@ -260,7 +260,6 @@ namespace LRCJQ
                     case "暂停":
                         btnStart.Text = "启动";
                         btnStart.ToolTip = "启动";
-                        btnStart.IsEnable = false;
                         webWindow1.BeginEvaluateScript("javascript:appCollection.Stop();");
                         string str = $"----{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----任务暂停----";
                         this.WriteLog(str);
@@ -420,6 +419,7 @@ namespace LRCJQ
             tabControl1.Children.Add(tabItem2);
             tabControl1.Children.Add(tabItem3);
             tabControl1.Children.Add(tabItem4);
+            tabControl1.SelectionChanged += (s, e) => { if (tabItem2.IsSelected) RefreshTable(true); };
 
             //任务组名称和任务名称为0时的初始值，避免报空错误
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + ".lrc";
@@ -428,7 +428,7 @@ namespace LRCJQ
                 TaskModel taskModel2 = JsonHelper.ReadJson<TaskModel>(filePath);
                 if (taskModel2 != null)
                 {
-                    taskModel.TaskTimerNumber = taskModel2.TaskTimerNumber;
+                    taskModel = taskModel2;
                 }
             }
             #region 设置任务属性值
@@ -496,8 +496,7 @@ namespace LRCJQ
                 labelRunScheduleType.Text = taskModel.Schedule == "Timer" ? "定时采集" : "计划采集";
                 textBox2.Text = $"{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }  任务加载成功";
 
-                // Only the schedule fields plus names are saved, so this write replaces whatever
-                // else the .lrc file held.
+                // The task is saved whole, with its schedule fields and names.
                 TaskModel saveTk = new TaskModel
                 {
                     RepeatType = taskModel.RepeatType,
@@ -513,7 +512,8 @@ namespace LRCJQ
                     TaskTimerNumber = taskModel.TaskTimerNumber
                 };
                 string filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + ".lrc";
-                JsonHelper.WriteJson<TaskModel>(saveTk, filePath);
+                JsonHelper.WriteJson<TaskModel>(taskModel, filePath);
+                LoadDataGrid();
             }
             else
             {
@@ -672,7 +672,7 @@ namespace LRCJQ
                                     //根据配置的XPath路径跳转到起始页面
                                     this.Update(() =>
                                     {
-                                        webWindow1.LoadURL(taskModel.StartUrl);
+                                        webWindow1.LoadURL(t5.StartUrl);
                                     });
                                 }
                                 else
@@ -699,11 +699,13 @@ namespace LRCJQ
             hTask.RunNumber = taskModel.TaskRuns;
             hTask.RunScheduleType = taskModel.Schedule;
             hTask.StartTime = DateTime.Now.ToString();
+            hTask.TaskName = TaskName;
 
             // The "~" prefix marks the run history file; entries are appended and later filtered
             // by RunId in RefreshTable.
             filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + "~" + TaskName + ".lrc";
             JsonHelper.AppendJson(hTask, filePath);
+            RefreshTable();
             #endregion
         }
         /// <summary>
@@ -712,7 +714,8 @@ namespace LRCJQ
         /// </summary>
         public void LoadDataGrid()
         {
-            taskItemFilter tq = new taskItemFilter();
+            taskItemFilter tq = new taskItemFilter { controlT = JsonHelper.ReadJson<taskmodelMager>(TaskFile()) };
+            _taskItem = JsonHelper.ReadJson<TaskItem>(TaskFile()) ?? new TaskItem();
 
             if ((_taskItem.chkfilter) && (_taskItem.ChkSelect == true))
             {//添加确认升降级
