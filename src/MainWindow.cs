@@ -106,6 +106,8 @@ namespace LRCJQ
                             // first match is used. Its path goes to AddToTree, which takes the
                             // group from that path and gives the new entry an empty name.
                             AddToTree("", "", taskItem.taskPath);
+                            tabMain.Items.Add(new TabItem { Header = taskName, Content = new RunTaskControl(groupName, taskName, RunId) });
+                            tabMain.SelectedIndex = tabMain.Items.Count - 1;
                             return;
                         }
                     }
@@ -390,6 +392,9 @@ namespace LRCJQ
             mis.Add(m2);
             mis.Add(m3);
             mis.Add(m4);
+            MenuItem m5 = new MenuItem { Header = "运行任务", Tag = taskItem };
+            m5.Click += (s1, e1) => RunTask(null, (taskItem.Parent as TaskItem).inputValue, taskItem.inputValue);
+            mis.Add(m5);
 
             taskItem.Menus = mis;
             groupItem.Items.Add(taskItem);

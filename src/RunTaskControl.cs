@@ -705,7 +705,6 @@ namespace LRCJQ
             // by RunId in RefreshTable.
             filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + "~" + TaskName + ".lrc";
             JsonHelper.AppendJson(hTask, filePath);
-            RefreshTable();
             #endregion
         }
         /// <summary>

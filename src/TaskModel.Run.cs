@@ -8,7 +8,6 @@ namespace LRCJQ;
 /// </summary>
 public partial class TaskModel
 {
-    public string GroupName { get; set; }
     /// <summary>The task's start address: the first URL its StartUrls rule gives.</summary>
     [JsonIgnore]
     public string StartUrl => FormatClass.FormartStartUrls(StartUrls ?? "").FirstOrDefault() ?? StartUrls;

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using CPF.Controls;
 
 namespace LRCJQ;
 
@@ -66,8 +67,19 @@ public class TaskTimer
         }
     }
 
-    /// <summary>Runs the task on the UI thread: its run panel in the main window, opened when needed, starts.</summary>
+    /// <summary>Runs the task: its run panel in the main window (opened by MainWindow.RunTask when needed) starts, unless it runs already.</summary>
     static void Run(TaskModel task)
     {
+        MainWindow main = LoginCls.Instance.LocalMainWindow;
+        main?.Update(() =>
+        {
+            var panel = Panel(main, task);
+            if (panel == null) main.RunTask(null, task.GroupName, task.TaskName);
+            panel ??= Panel(main, task);
+            if (panel?.btnStart.Text == "启动") panel.btnStart.RaiseEvent("Click", null);
+        });
     }
+
+    static RunTaskControl Panel(MainWindow main, TaskModel task) => main.tabMain.Items.OfType<TabItem>().Select(t => t.Content as RunTaskControl)
+        .LastOrDefault(p => p?.taskModel.GroupName == task.GroupName && p.taskModel.TaskName == task.TaskName);
 }

@@ -20,8 +20,15 @@ namespace LRCJQ
         public WebWindow(string html)
         {
             InitializeComponent();
+            pageScript = html + "\n";
             LoadHTML(html);
         }
+
+        /// <summary>
+        /// The page script runs before each script evaluated here, so its functions are there on
+        /// whatever page is loaded.
+        /// </summary>
+        string pageScript = "";
 
         /// <summary>
         /// The window of one task: the task file, and the name of the collected-data file
@@ -66,7 +73,7 @@ namespace LRCJQ
 
         public async Task<JavascriptResponse> EvaluateScript(string script)
         {
-            return new JavascriptResponse { Result = (await MainFrame.ExecuteJavaScriptAsync(script)) + "" };
+            return new JavascriptResponse { Result = (await MainFrame.ExecuteJavaScriptAsync(pageScript + script)) + "" };
         }
 
         public void BeginEvaluateScript(string script) => EvaluateScript(script);
