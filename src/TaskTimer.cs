@@ -29,9 +29,6 @@ public class TaskTimer
         }
     }
 
-    /// <summary>The scheduled tasks (group/name).</summary>
-    public static string[] Tasks { get { lock (manager) return manager.Keys.ToArray(); } }
-
     /// <summary>
     /// The next run after now. Interval (计划采集) runs once, at the first-run time (today, else tomorrow). Timer
     /// (定时运行) repeats from the first-run time: AfterMinutes every ScheduleAfterminutes ("hh:mm:ss", a day when

@@ -71,14 +71,19 @@ namespace LRCJQ
         /// </summary>
         CefFrame MainFrame => webBrowser1.GetFrameIdentifiers().Select(webBrowser1.GetFrame).First(f => f.ExecuteJavaScriptAsync("window===top").Result + "" == "true");
 
+        /// <summary>
+        /// A script that a navigation cuts off runs again on the page that replaces it.
+        /// </summary>
         public async Task<JavascriptResponse> EvaluateScript(string script)
         {
-            return new JavascriptResponse { Result = (await MainFrame.ExecuteJavaScriptAsync(pageScript + script)) + "" };
+            for (int i = 0; ; i++)
+                try { return new JavascriptResponse { Result = (await MainFrame.ExecuteJavaScriptAsync(pageScript + script)) + "" }; }
+                catch (Exception e) when (i < 100 && e.ToString().Contains("Execution context was destroyed")) { await Task.Delay(50); }
         }
 
         public void BeginEvaluateScript(string script) => EvaluateScript(script);
 
-        public void GoBack() => BeginEvaluateScript("history.back()");
+        public void GoBack() => EvaluateScript("history.back()").Wait();
 
         /// <summary>
         /// Collects the task: each start URL, with each of the task's pages on it and its next pages,

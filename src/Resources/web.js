@@ -6,10 +6,10 @@
     function take(key) { var s = store(), v = s && s.getItem(key); if (v) s.removeItem(key); return v; }
 
     window.appCollection = {
-        // The loaded page's text, URL-encoded. While there is none (a blank page, the placeholder page, a page
-        // being left) it is "Error", or "Stop" once after Stop().
+        // The loaded page's text, URL-encoded. While there is none (no web page, the placeholder page, an empty
+        // page) it is "Error", or "Stop" once after Stop().
         GetRequiredData: function () {
-            var body = document.body, text = body && !window.leaving && !document.getElementById('catching') ? body.innerText.trim() : '';
+            var body = document.body, text = /^https?:$/.test(location.protocol) && body && !document.getElementById('catching') ? body.innerText.trim() : '';
             if (text) { take(stopKey); return encodeURIComponent(text); }
             return take(stopKey) ? 'Stop' : 'Error';
         },
@@ -19,13 +19,23 @@
     // A simulated run starts from a clean state.
     window.py = { CopyTestTask: function () { take(stopKey); message = null; return true; } };
 
-    // Carries out the message sent to the page: "SimulationReset|<url>" loads the url.
+    // Carries out the message sent to the page: "SimulationReset|<url>" puts the url's page in place of this one
+    // at once (read by the next GetRequiredData).
     window.qq_dispatcher = function () {
         var m = message, i = m ? m.indexOf('|') : -1;
         message = null;
         if (i < 0 || m.slice(0, i) !== 'SimulationReset') return false;
-        window.leaving = true;
-        location.href = m.slice(i + 1);
+        var url = m.slice(i + 1), request = new XMLHttpRequest();
+        try {
+            request.open('GET', url, false);
+            request.send();
+        } catch (e) {
+            location.href = url;  // a page that may not read the url loads it instead
+            return true;
+        }
+        document.open();
+        document.write(request.responseText);
+        document.close();
         return true;
     };
 
