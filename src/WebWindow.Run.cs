@@ -57,9 +57,20 @@ namespace LRCJQ
         /// <summary>
         /// The window is ready (isInit) once its first page has loaded.
         /// </summary>
-        public async Task LoadURL(string url)
+        public Task LoadURL(string url)
         {
             IsLoaded = false;
+            return loading = Load(loading, url);
+        }
+
+        /// <summary>
+        /// Loads follow one another, so the page last asked for is the one that stays.
+        /// </summary>
+        Task loading = Task.CompletedTask;
+
+        async Task Load(Task previous, string url)
+        {
+            await previous;
             await webBrowser1.LoadAsync(url);
             IsLoaded = isInit = true;
         }

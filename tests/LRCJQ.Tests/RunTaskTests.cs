@@ -8,11 +8,15 @@ using Xunit;
 
 namespace LRCJQ.Tests
 {
+    /// <summary>TaskTimer runs tasks in the one main window (LoginCls.Instance.LocalMainWindow): no other test makes one meanwhile.</summary>
+    [CollectionDefinition("main window", DisableParallelization = true)]
+    public class MainWindowCollection { }
+
     /// <summary>
     /// A task's run panel (RunTaskControl), opened from the main window's task menu (运行任务) and driven with the
     /// loop's commands, over pages served from 127.0.0.1.
     /// </summary>
-    public class RunTaskTests : IDisposable
+    public abstract class RunPanelFixture : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         protected readonly string root;
@@ -23,7 +27,7 @@ namespace LRCJQ.Tests
         protected readonly UiSession ui = UiSession.Begin();
         protected MainWindow main;
 
-        public RunTaskTests()
+        protected RunPanelFixture()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -52,7 +56,7 @@ namespace LRCJQ.Tests
             foreach (var panel in Panels()) panel.webWindow1.webBrowser1.Dispose();
             listener.Close();
             ui.Dispose();
-            Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "任务组/" + group, true);
+            if (main != null) Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "任务组/" + group, true);
         }
 
         protected int Hits(string path) { lock (hits) return hits.GetValueOrDefault(path); }
@@ -84,6 +88,29 @@ namespace LRCJQ.Tests
 
         protected List<HisTaskModel> Runs(string task) => JsonHelper.ReadJsonList<HisTaskModel>(TaskFile(task, "~"));
 
+        /// <summary>The title of the panel's page, null before its browser has one.</summary>
+        protected static string Title(RunTaskControl panel)
+        {
+            try { return panel.webWindow1.EvaluateScript("document.title").Result.Result; }
+            catch (AggregateException) { return null; }
+        }
+
+        protected TaskModel Saved(string task) => JsonHelper.ReadJson<TaskModel>(TaskFile(task));
+
+        /// <summary>Runs of the task already in its history (run ids are group/task).</summary>
+        protected void History(string task, params HisTaskModel[] runs)
+        {
+            foreach (var run in runs)
+            {
+                (run.TaskId, run.TaskName) = (group + "/" + task, task);
+                JsonHelper.AppendJson(run, TaskFile(task, "~"));
+            }
+        }
+    }
+
+    [Collection("main window")]
+    public class RunTaskTests : RunPanelFixture
+    {
         [Fact]
         public async Task StartReadsThePageRecordsTheRunAndPauses()
         {
@@ -122,7 +149,7 @@ namespace LRCJQ.Tests
             var task = new TaskModel { TaskName = "多线程", StartUrls = root + "start", AcquisitionType = "多线程采集", TaskState = true, IsFlash = true,
                 ScheduleStartTime = DateTime.Now.AddSeconds(3).ToString("HH:mm:ss"),
                 DataTable4 = { new TaskItem { StartUrl = root + "a" }, new TaskItem { StartUrl = root + "b" } } };
-            JsonHelper.AppendJson(new HisTaskModel { TaskId = group + "/多线程", RunNumber = 1 }, TaskFile("多线程", "~"));
+            History("多线程", new HisTaskModel { RunNumber = 1 });
             var panel = Open(task);
             Assert.Contains("Button \"启动\" (disabled)", ui.Execute("show"));
 
@@ -133,6 +160,84 @@ namespace LRCJQ.Tests
             await Until(() => rows[1].State == "重新采集" && panel.taskModel.no_data_stop == 5);
             Assert.Equal("停止采集", rows[0].State);
             Assert.True(Hits("/a") >= 1 && Hits("/b") >= 1);
+        }
+
+        [Fact]
+        public async Task TheRowMenuAndExportWorkOnTheHistory()
+        {
+            var panel = Open(new TaskModel { TaskName = "菜单", StartUrls = root + "m", TaskState = true });
+            History("菜单", new HisTaskModel { RunNumber = 1 }, new HisTaskModel { RunNumber = 2 }, new HisTaskModel { RunNumber = 3 });
+            await Until(() => Title(panel) == "page");
+            ui.Execute("click 运行日志");
+            ui.Execute("click 日志台账");
+
+            ui.Execute("menu False 删除记录");
+            Assert.Equal(new[] { 2, 3 }, Runs("菜单").Select(r => r.RunNumber));
+            Assert.Equal(2, panel.dataGridTable.Datas.Count);
+            ui.Execute("menu False 计划采集");
+            Assert.Equal("Interval", Saved("菜单").Schedule);
+            ui.Execute("menu False 定时采集");
+            Assert.Equal(("Timer", "定时采集"), (Saved("菜单").Schedule, Saved("菜单").ScheduleType));
+            Assert.Contains("Window MoreSet \"计划定时\"", ui.Execute("menu False 定时设置"));
+            ui.Execute("click 取消");
+
+            ui.Execute("click 添加导出数据");
+            await Until(() => Title(panel) == "added");
+            ui.Execute("click 运行日志");
+            Assert.Contains("导出数据", ui.Execute("show"));
+
+            ui.Execute("click 日志台账");
+            ui.Execute("menu False 清空记录");
+            Assert.Empty(Runs("菜单"));
+            Assert.Empty(panel.dataGridTable.Datas);
+        }
+
+        [Fact]
+        public void TheTablesAndTheHistoryAreFilteredByTheTasksSavedFilter()
+        {
+            var task = new TaskModel { TaskName = "筛选", StartUrls = root + "f" };
+            for (int n = 1; n <= 4; n++)
+            {
+                task.DataTable1.Add(new TaskItem { Number = n, StartUrl = "/p?id=" + n });
+                task.DataTable2.Add(new TaskItem { Number = n, StartUrl = "/p?id=" + n });
+                task.DataTable3.Add(new TaskItem { Number = n });
+            }
+            JsonHelper.WriteJson(task, TaskFile("筛选"));
+            JsonHelper.WriteJson(new { ChkSelect = true, chkfilter = true, ChkSelect1 = true, chkfilter1 = true, TaskFilterToNumbers = 2, TaskFilterToNumbere = 3 }, TaskFile("筛选"));
+            History("筛选", new HisTaskModel { RunNumber = 1 }, new HisTaskModel { RunNumber = 2 }, new HisTaskModel { RunNumber = 3 });
+
+            var panel = Open(JsonHelper.ReadJson<TaskModel>(TaskFile("筛选")));
+            Assert.Equal(new[] { 2, 3 }, panel.taskModel.DataTable1.Select(r => r.Number));
+            Assert.Equal(2, panel.taskModel.TotalItems1);
+            Assert.Equal(4, panel.taskModel.DataTable3.Count);
+            Assert.Contains("TextBlock #labelDataSource \"2\"", ui.Execute("show"));
+
+            ui.Execute("click 日志台账");
+            Assert.Equal(new[] { 2, 3 }, panel.dataGridTable.Datas.Cast<HisTaskModel>().Select(r => r.RunNumber));
+        }
+
+        [Fact]
+        public void TheFilterRules()
+        {
+            var rows = new List<TaskItem>
+            {
+                new TaskItem { Number = 1, StartUrl = "a?x=1", TaskName = "苹果", OperaDate = "2024-01-01" },
+                new HisTaskModel { RunNumber = 2, StartUrl = "http://h/b?x=2", TaskName = "香蕉", StartTime = "2024-03-01" },
+                new TaskItem { Number = 3, StartUrl = "c?x=2&y=1", TaskName = "苹果派", OperaDate = "2024-05-01" },
+            };
+            List<int> Pass(taskmodelMager settings, bool byUrl = false)
+            {
+                var filter = new taskItemFilter { controlT = settings };
+                filter.urlCombine("http://h/list/");
+                return rows.CommonFilter(byUrl ? filter.FilterTaskGatherByUrlRegex : filter.FilterTaskGather, 0).Select(r => r is HisTaskModel h ? h.RunNumber : r.Number).ToList();
+            }
+            Assert.Equal(new[] { 2, 3 }, Pass(new taskmodelMager { _StartNumbers = 2 }));
+            Assert.Equal(new[] { 2, 3 }, Pass(new taskmodelMager { _NumberHisDate = new DateTime(2024, 2, 1) }));
+            Assert.Equal(new[] { 2 }, Pass(new taskmodelMager { _From = 2, _To = 2 }));
+            Assert.Equal(new[] { 1 }, Pass(new taskmodelMager { IncludeStr = "苹果", ExcludeStr = "派" }));
+            Assert.Equal(new[] { 2, 3 }, Pass(new taskmodelMager { IncludeStr = "香蕉|派", IsRegex = true }));
+            Assert.Equal(new[] { 2, 3 }, Pass(new taskmodelMager { _QueryString = "x=2" }));
+            Assert.Equal(new[] { 1, 3 }, Pass(new taskmodelMager { UrlRegexFilter = "^http://h/list/" }, true));
         }
     }
 }
