@@ -97,12 +97,12 @@ namespace LRCJQ
                         for (int n = 0; ; n++)
                         {
                             await SaveRows(table, page);
-                            if (page.PaginationMode == 0 || n >= page.PaginationMaxNum || !isRun || !await WebClass.ElementExist(MainFrame, page.PaginationXPath)) break;
+                            if (page.PaginationMode == 0 || n >= page.PaginationMaxNum || !isRun || await Script("function(x){return document.evaluate(x,document,null,9,null).singleNodeValue!=null}", page.PaginationXPath) != "true") break;
                             await Task.Delay(taskModel.RequestInterval);
                             if (page.PaginationMode == 2)
                                 await webBrowser1.LoadAsync(await Script("function(x){return document.evaluate(x,document,null,9,null).singleNodeValue.href}", page.PaginationXPath));
                             else
-                                await Leave(() => WebClass.ClickElement(MainFrame, page.PaginationXPath));
+                                await Leave(() => Script("function(x){document.evaluate(x,document,null,9,null).singleNodeValue.click()}", page.PaginationXPath));
                         }
                     }
                 }

@@ -9,8 +9,10 @@ using Xunit;
 namespace LRCJQ.Tests
 {
     /// <summary>
-    /// WebWindow runs a task in Chromium on list pages served from 127.0.0.1.
+    /// WebWindow runs a task in Chromium (the browser tests' one browser) on list pages served from
+    /// 127.0.0.1.
     /// </summary>
+    [Collection("browser")]
     public class WebWindowTests : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -20,7 +22,7 @@ namespace LRCJQ.Tests
         readonly string dir = Directory.CreateTempSubdirectory("webwindow").FullName;
         Action<string> onRequest = _ => { };
 
-        public WebWindowTests()
+        public WebWindowTests(BrowserFixture browser)
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -137,12 +139,9 @@ namespace LRCJQ.Tests
         public void StartRunBeforeReadySaysSo()
         {
             var w = TaskWindow("{startUrl}" + root + "list1.html");
-            var shown = new StringWriter();
-            var old = Console.Out;
-            Console.SetOut(shown);
-            try { w.StartRun(); }
-            finally { Console.SetOut(old); }
-            Assert.Contains("程序未初始化完成", shown.ToString());
+            using var ui = CPF.UiSession.Begin();
+            w.StartRun();
+            Assert.Contains("程序未初始化完成", ui.TakeOutput());
             Assert.False(Get<bool>(w, "isRun"));
         }
 
