@@ -66,6 +66,7 @@ namespace LRCJQ.Tests
         {
             foreach (var w in windows) w.webBrowser1.Dispose();
             listener.Close();
+            Directory.Delete(dir, true);
         }
 
         static async Task Until(Func<bool> done, int seconds = 90)
