@@ -570,8 +570,6 @@ namespace LRCJQ
     {
         private string message;
         private string title;
-        private string[] buttons = new string[0];
-        private string clicked;
 
         public MessageBoxEx(string _message)
         {
@@ -591,20 +589,6 @@ namespace LRCJQ
             button.Click += OkClick;
         }
 
-        /// <summary>
-        /// Shows the box with the given button captions (Ok, btnSelect, btnClose in that order) and
-        /// gives the caption of the button clicked, or null when it closes otherwise.
-        /// </summary>
-        public async Task<string> ShowDialog(Window owner, params string[] buttons)
-        {
-            this.buttons = buttons;
-            string[] names = { "Ok", "btnSelect", "btnClose" };
-            for (int i = 0; i < buttons.Length; i++)
-                this.Find<Button>(names[i]).Content = buttons[i];
-            await base.ShowDialog(owner);
-            return clicked;
-        }
-
         protected override void InitializeComponent()
         {
             CPF.Resources.ResourceLoader.LoadFromClassKey(this);
@@ -617,9 +601,9 @@ namespace LRCJQ
 
         protected override void OnInitialized()
         {
-            // Only the buttons given to ShowDialog stay visible; with none given, only Ok.
-            if (buttons.Length < 2) this.Find("btnSelect").Visibility = Visibility.Hidden;
-            if (buttons.Length < 3) this.Find("btnClose").Visibility = Visibility.Hidden;
+            // Only the Ok button stays visible in this box.
+            this.Find("btnSelect").Visibility = Visibility.Hidden;
+            this.Find("btnClose").Visibility = Visibility.Hidden;
         }
 
         private void AdjustLayout(CpfObject a, object b)
@@ -645,7 +629,6 @@ namespace LRCJQ
 
         private void OkClick(CpfObject a, object b)
         {
-            clicked = (a as Button).Content + "";
             // Close runs on the UI thread, and Blocked is cleared so the caller awaiting
             // ShowDialog can continue.
             CpfApp.RunForUI((o) =>

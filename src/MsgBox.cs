@@ -19,7 +19,7 @@ namespace LRCJQ
             var popup = new Popup { Child = new TextBlock { Text = _message } };
             if (c == null) popup.Show(); else popup.Show(c);
             await Task.Delay(ts);
-            CpfApp.RunForUI(o => popup.Hide(), null);
+            CPF.CpfApp.RunForUI(o => popup.Hide(), null);
         }
     }
 }

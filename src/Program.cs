@@ -6,7 +6,7 @@ using System.IO;
 
 namespace LRCJQ
 {
-    internal class Program
+    internal partial class Program
     {
         /// <summary>
         /// CEF requires the main thread to be single-threaded apartment.

@@ -24,7 +24,8 @@ namespace LRCJQ
         {
             this.mainWindow = mainWindow;
             this.taskItem = taskItem;
-            webWindow = new WebWindow(JsonDealCls.GetTaskModel(taskItem?.lrcqPath), taskItem?.lrcqPath);
+            // 采集数据存入任务组的数据库（提取数据库/任务组名.s3db），表名为任务名
+            webWindow = new WebWindow(taskItem?.lrcqPath, (taskItem?.Parent as TaskItem)?.inputValue ?? "测试");
         }
 
         /// <summary>
@@ -51,6 +52,7 @@ namespace LRCJQ
 
         public void DevTools(bool open)
         {
+            if (open) cefPage.ShowDevTools(); else cefPage.CloseDevTools();
         }
 
         /// <summary>
@@ -58,7 +60,7 @@ namespace LRCJQ
         /// </summary>
         public string cprobDriverDispose()
         {
-            if (cefPage.webBrowser == null)
+            if (cefPage.GetFrameCount() == 0)
                 return "";
             webWindow.StopRun();
             cefPage.Dispose();

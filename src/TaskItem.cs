@@ -43,7 +43,7 @@ namespace LRCJQ
         [XmlIgnore]
         public List<MenuItem> Menus
         {
-            get { return (ContextMenu?.Items)?.OfType<MenuItem>().ToList(); }
+            get { return ContextMenu?.Items.OfType<MenuItem>().ToList(); }
             set { ContextMenu = new ContextMenu(); foreach (var m in value) ContextMenu.Items.Add(m); }
         }
 

@@ -1,0 +1,182 @@
+using System.Diagnostics;
+using CPF;
+using CPF.Controls;
+using Xunit;
+
+namespace LRCJQ.Tests
+{
+    /// <summary>The main window driven through the UI stand-in's loop commands (issue 5's jobs).</summary>
+    [Collection("main window")]
+    public class MainWindowTests
+    {
+        static readonly string TreeFile = Path.Combine(Sys.AppPath, "Data", "treeviewTask.xml");
+
+        public MainWindowTests()
+        {
+            if (File.Exists(TreeFile)) File.Delete(TreeFile);
+        }
+
+        static void SaveTree(string group, string task, string taskPath)
+        {
+            var tv = new TreeView { Items = { new TreeViewItem { Items = {
+                new TaskItem { inputValue = group, name = group, IconOnGroup = "Folder", Items = {
+                    new TaskItem { inputValue = task, name = task, taskPath = taskPath } } } } } } };
+            new XmlUtil().InputXmlLRC(tv);
+        }
+
+        static MainWindow Start(UiSession ui)
+        {
+            var main = new MainWindow();
+            main.Show();
+            ui.TakeOutput();
+            return main;
+        }
+
+        static void CreateTask(UiSession ui, string name)
+        {
+            ui.Execute("click 创建任务");
+            ui.Execute("type inputText " + name);
+            ui.Execute("click inputButton");
+        }
+
+        static TaskForm OpenTab(UiSession ui, MainWindow main, string task)
+        {
+            ui.Execute("click " + task);
+            var form = (TaskForm)((TabItem)main.tabMain.SelectedItem).Content;
+            for (int i = 0; i < 300 && form.cefPage.GetFrameCount() == 0; i++) Thread.Sleep(100);
+            return form;
+        }
+
+        [Fact]
+        public void The_start_command_shows_the_main_window_with_the_saved_task_tree()
+        {
+            SaveTree("电商", "淘宝", "");
+            var dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
+            var start = new ProcessStartInfo(dotnet, "LRCJQ.dll")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using var program = Process.Start(start);
+            program.StandardInput.WriteLine("show");
+            program.StandardInput.Close();
+            var output = program.StandardOutput.ReadToEnd();
+            Assert.True(program.WaitForExit(60000));
+
+            Assert.Contains("Window MainWindow", output);
+            Assert.Contains("TabItem \"主界面\" (selected)", output);
+            Assert.Contains("      TaskItem \"电商\"\n            TaskItem \"淘宝\"", output.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Creating_a_task_refuses_an_empty_name_and_adds_the_name_under_新建任务()
+        {
+            using var ui = UiSession.Begin();
+            Start(ui);
+
+            Assert.Contains("TextBox #inputText \"", ui.Execute("click 创建任务"));
+            ui.Execute("type inputText \"\"");
+            Assert.Contains("Label #Message \"内容不能为空\"", ui.Execute("click inputButton"));
+            ui.Execute("click 确定");
+            ui.Execute("type inputText 淘宝");
+            ui.Execute("click inputButton");
+
+            var shown = ui.Execute("show");
+            Assert.Contains("TaskItem \"新建任务\"", shown);
+            Assert.Contains("TaskItem \"淘宝\"", shown);
+            Assert.DoesNotContain("InputBox", shown);
+        }
+
+        [Fact]
+        public void A_tasks_menu_opens_deletes_renames_and_copies_it()
+        {
+            using var ui = UiSession.Begin();
+            var main = Start(ui);
+            CreateTask(ui, "淘宝");
+            CreateTask(ui, "京东");
+
+            ui.Execute("menu 淘宝 重命名");
+            ui.Execute("type inputText 京东");
+            Assert.Contains("此名称已存在", ui.Execute("click inputButton"));
+            ui.Execute("click 确定");
+            ui.Execute("type inputText 天猫");
+            ui.Execute("click inputButton");
+            Assert.Contains("inputValue=\"天猫\"", File.ReadAllText(TreeFile));
+
+            ui.Execute("menu 天猫 复制");
+            ui.Execute("type inputText 天猫");
+            Assert.Contains("此名称已存在", ui.Execute("click inputButton"));
+            ui.Execute("click 确定");
+            ui.Execute("type inputText 天猫2");
+            ui.Execute("click inputButton");
+            Assert.Contains("TaskItem \"天猫2\"", ui.Execute("show"));
+
+            Assert.Contains("是否删除此项，删除后无法恢复", ui.Execute("menu 天猫 删除"));
+            ui.Execute("click 取消");
+            Assert.Contains("TaskItem \"天猫\"", ui.Execute("show"));
+            ui.Execute("menu 天猫 删除");
+            ui.Execute("click 确定");
+            Assert.DoesNotContain("TaskItem \"天猫\"", ui.Execute("show"));
+            Assert.DoesNotContain("inputValue=\"天猫\"", File.ReadAllText(TreeFile));
+
+            ui.Execute("menu 京东 打开此链接");
+            var tab = (TabItem)main.tabMain.SelectedItem;
+            Assert.Equal("京东", tab.Header.ToString());
+            Assert.IsType<TaskForm>(tab.Content);
+        }
+
+        [Fact]
+        public void Clicking_a_task_opens_its_tab()
+        {
+            using var ui = UiSession.Begin();
+            Start(ui);
+            CreateTask(ui, "淘宝");
+
+            var shown = ui.Execute("click 淘宝") + ui.Execute("show");
+
+            Assert.Contains("TabItem \"淘宝\" (selected)\n      TaskForm", shown.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void The_main_windows_commands_act_on_every_task_tab()
+        {
+            using var ui = UiSession.Begin();
+            var main = Start(ui);
+            CreateTask(ui, "淘宝");
+            var form = OpenTab(ui, main, "淘宝");
+
+            ui.Execute("click 取消自动关闭");
+            ui.Execute("click 取消自动下载");
+            Assert.False(form.IsAutoClose);
+            Assert.False(form.IsAutoDown);
+            Assert.Contains("DevTools: devtools://devtools/bundled/inspector.html?ws=127.0.0.1:", ui.Execute("click 打开开发者工具"));
+            Assert.Contains("DevTools closed", ui.Execute("click 关闭开发者工具"));
+            Assert.DoesNotContain("error", ui.Execute("click 刷新页面") + ui.Execute("click 全部运行") + ui.Execute("click 全部停止"));
+            ui.Execute("click 添加测试页");
+            Assert.Contains("TabItem \"测试_电商", ui.Execute("show"));
+
+            Assert.Contains("Popup MessagePopup", ui.Execute("click 通知"));
+            ui.Execute("close");
+            Assert.DoesNotContain("unreadDot", ui.Execute("show"));
+
+            Assert.Contains("Label #Message \"请确认：{淘宝}将退出采集。\"", ui.Execute("click 退出"));
+            ui.Execute("click 取消");
+            Assert.StartsWith("Window MainWindow", ui.Execute("show"));
+        }
+
+        [Fact]
+        public void RunTask_finds_the_task_by_group_and_name_and_adds_it_again_under_its_folders_group()
+        {
+            SaveTree("电商", "淘宝", Path.Combine(Sys.AppPath, "任务组", "电商", "淘宝.json"));
+            using var ui = UiSession.Begin();
+            var main = Start(ui);
+
+            main.RunTask("1", "电商", "淘宝");
+
+            var group = (TaskItem)((TreeViewItem)main.tvTask.Items[0]).Items[0];
+            Assert.Equal(2, group.Items.Count);
+            Assert.Equal("", ((TaskItem)group.Items[1]).inputValue);
+        }
+    }
+}
