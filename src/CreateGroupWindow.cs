@@ -37,6 +37,7 @@ namespace LRCJQ
                             },
                             (txtGroupName ??= new TextBox
                             {
+                                Name = "txtGroupName",
                                 Margin = new Thickness(10d,0d,10d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                                 Text = "新任务组"

@@ -41,6 +41,7 @@ namespace LRCJQ
                             },
                             (numStartNum??=new NumericUpDown
                             {
+                                Name = "numStartNum",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
@@ -56,6 +57,7 @@ namespace LRCJQ
                             },
                             (numEndNum??=new NumericUpDown
                             {
+                                Name = "numEndNum",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
@@ -71,6 +73,7 @@ namespace LRCJQ
                             },
                             (numStepLength??=new NumericUpDown
                             {
+                                Name = "numStepLength",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
@@ -117,7 +120,13 @@ namespace LRCJQ
 
         private void btnSure_Click(CpfObject a, object b)
         {
-            
+            // A step below 1 would never reach the end number.
+            if (numStepLength.Value < 1)
+            {
+                MessageBox.Show("步长不能小于1");
+                return;
+            }
+            this.Close(true);
         }
 
         private void btnCancle_Click(CpfObject a, object b)

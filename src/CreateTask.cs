@@ -28,7 +28,7 @@ namespace LRCJQ
         public ComboBox cbbGroupName;
         //是否启用Post
         CheckBox ckbIsPost;
-        TaskModel taskModel;
+        public TaskModel taskModel;
 
         /// <summary>
         /// The setter replaces all items with one entry per string; the getter reads back only the
@@ -122,6 +122,7 @@ namespace LRCJQ
                                                 },
                                                 (cbbGroupName ??= new ComboBox
                                                 {
+                                                    Name = "cbbGroupName",
                                                     Height = 30,
                                                     MenuMaxHeight = 130,
                                                 })
@@ -142,6 +143,7 @@ namespace LRCJQ
                                                 },
                                                 (title ??= new TextBox
                                                 {
+                                                    Name = "title",
                                                     Height = 30
                                                 })
                                             }
@@ -160,6 +162,7 @@ namespace LRCJQ
                                                 },
                                                 (startUrls ??= new TextBoxMultiple
                                                 {
+                                                    Name = "startUrls",
                                                     LayoutAction=new Action<Rect, Rect, bool>((oldFinalRect, finalRect, arrangeRequest) =>
                                                     {
                                                         if (oldFinalRect.Size == finalRect.Size) return;
@@ -184,6 +187,7 @@ namespace LRCJQ
                                                 },
                                                 (listXPath ??= new TextBoxMultiple
                                                 {
+                                                    Name = "listXPath",
                                                     ContextMenu=CreateContextMenu(listXPath)
                                                 })
                                             }
@@ -202,6 +206,7 @@ namespace LRCJQ
                                                 },
                                                 (nextLinkXPath??=new TextBoxMultiple
                                                 {
+                                                    Name = "nextLinkXPath",
                                                     ContextMenu=CreateContextMenu(nextLinkXPath)
                                                 })
                                             }
@@ -221,6 +226,7 @@ namespace LRCJQ
                                                 },
                                                 (ckbIsPost ??= new CheckBox
                                                 {
+                                                    Name = "ckbIsPost",
                                                     HorizontalAlignment = HorizontalAlignment.Left,
                                                     VerticalAlignment = VerticalAlignment.Center,
                                                     Width = 20,
@@ -246,9 +252,55 @@ namespace LRCJQ
             ((TabControl)Content).Events.Add(SelectionChangedEvent, taskTabControl_SelectionChanged);
         }
 
+        /// <summary>
+        /// Lists the group folders with the task's group selected, and binds the boxes to the task: the
+        /// start URLs one a line in the box, as a {startUrl} rule (joined by '|') in the task; the list and
+        /// link XPaths to its first page's row and pagination XPaths.
+        /// </summary>
         protected override void OnInitialized()
         {
             base.OnInitialized();
+            GroupList = Directory.GetDirectories(CSPath.taskPath).Select(Path.GetFileName).ToList();
+            GroupName = taskModel.GroupName;
+            cbbGroupName.SelectionChanged += (s, e) => taskModel.GroupName = GroupName;
+            TaskModel.Page page = taskModel.Pages[0];
+            title.Bind(TextBox.TextProperty, taskModel, nameof(TaskModel.TaskName), BindingMode.TwoWay);
+            startUrls.Bind(TextBox.TextProperty, taskModel, nameof(TaskModel.StartUrls), BindingMode.TwoWay,
+                (string rule) => rule?.Replace("{startUrl}", "").Replace('|', '\n'), (string text) => "{startUrl}" + text.Replace("\r", "").Replace('\n', '|'));
+            listXPath.Bind(TextBox.TextProperty, page, nameof(page.RowXPath), BindingMode.TwoWay);
+            nextLinkXPath.Bind(TextBox.TextProperty, page, nameof(page.PaginationXPath), BindingMode.TwoWay);
+            ckbIsPost.Bind(new UIProperty(nameof(CheckBox.IsChecked)), taskModel, nameof(TaskModel.IsPost), BindingMode.TwoWay);
+            startUrls.ContextMenu.Items.Add(MenuEntry("构造批量网址规则", OpenStartUrlsKey));
+            listXPath.ContextMenu.Items.Add(MenuEntry("行标签XPath", () => OpenRowXPath(page)));
+            nextLinkXPath.ContextMenu.Items.Add(MenuEntry("分页地址识别", OpenPagingXPath));
+        }
+
+        MenuItem MenuEntry(string header, Action action)
+        {
+            MenuItem item = new MenuItem { Header = header };
+            item.Click += (s, e) => action();
+            return item;
+        }
+
+        /// <summary>Adds the rule CreateStartUrlsKey builds ([step-start-end]) at the end of the start URLs.</summary>
+        async void OpenStartUrlsKey()
+        {
+            CreateStartUrlsKey keyWindow = new CreateStartUrlsKey();
+            if (await keyWindow.ShowDialog(FindParent<Window>()) is true)
+                startUrls.Text += $"[{keyWindow.numStepLength.Value}-{keyWindow.numStartNum.Value}-{keyWindow.numEndNum.Value}]";
+        }
+
+        async void OpenRowXPath(TaskModel.Page page)
+        {
+            await new RowXPathWindow(page).ShowDialog(FindParent<Window>());
+            listXPath.Text = page.RowXPath;
+        }
+
+        async void OpenPagingXPath()
+        {
+            PagingXPathWindow pagingWindow = new PagingXPathWindow { PagingXPath = nextLinkXPath.Text };
+            await pagingWindow.ShowDialog(FindParent<Window>());
+            if (pagingWindow.PagingXPath != null) nextLinkXPath.Text = pagingWindow.PagingXPath;
         }
 
         private ContextMenu CreateContextMenu(TextBoxMultiple textBoxMultiple)

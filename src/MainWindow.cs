@@ -19,7 +19,7 @@ using Task = System.Threading.Tasks.Task;
 
 namespace LRCJQ
 {
-    public class MainWindow : Window
+    public partial class MainWindow : Window
     {
         private string lastVersion;
         /// <summary>

@@ -42,6 +42,7 @@ namespace LRCJQ
             };
             TextBox txtPagingXPath = new TextBox
             {
+                Name = "txtPagingXPath",
                 Bounds = new Rectangle(0, 40, 460, 30),
                 Padding = new Thickness { Vertical = 5, Horizontal = 10 },
                 Border = new Pen() { Brush = Colors.GhostWhite, Thickness = 1 },

@@ -43,6 +43,7 @@ namespace LRCJQ
             };
             TextBox txtRowXPath = new TextBox
             {
+                Name = "txtRowXPath",
                 Bounds = new Rectangle(0, 40, 460, 30),
                 Padding = new Thickness { Vertical = 5, Horizontal = 10 },
                 Text = _page.RowXPath,

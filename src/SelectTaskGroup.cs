@@ -45,7 +45,7 @@ namespace LRCJQ
 
             stackpanel1.Children.Add(new Label() { Content = "选择分组", FontSize = 20 });
             stackpanel1.Children.Add(new Label() { Content = "任务将被归到一个已有的分组或新建分组下", FontSize = 12, Margin = new Thickness().SetTop(20) });
-            ComboBox comboBox = new ComboBox() { Height = 25 };
+            ComboBox comboBox = new ComboBox() { Height = 25, Name = "comboBox", IsEditable = true };
             ControlTemplate vg = new levelTwoVideoGroup();
             comboBox.ControlTemplate = vg;
 

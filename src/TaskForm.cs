@@ -28,6 +28,14 @@ namespace LRCJQ
         }
 
         /// <summary>
+        /// 任务的设置表单（CreateTask），分组为任务在任务树中的上级
+        /// </summary>
+        protected override void InitializeComponent()
+        {
+            Children.Add(new CreateTask((taskItem?.Parent as TaskItem)?.inputValue));
+        }
+
+        /// <summary>
         /// 从任务文件打开任务（无文件时为新任务），并在主界面新开其标签页
         /// </summary>
         public static void OpenTaskPath(MainWindow mainWindow, TaskItem taskItem, string lrcqPath, CJItem parent)

@@ -6,7 +6,7 @@ namespace LRCJQ;
 /// <summary>
 /// 采集任务对象
 /// </summary>
-public class TaskModel : CpfObject
+public partial class TaskModel : CpfObject
 {
     /// <summary>
     /// 任务名称
@@ -122,7 +122,7 @@ public class TaskModel : CpfObject
     /// <summary>
     /// 页面模型，对应分页节点
     /// </summary>
-    public class Page : CpfObject
+    public partial class Page : CpfObject
     {
         /// <summary>
         /// 页面的序号
