@@ -13,13 +13,17 @@ namespace LRCJQ
             return Directory.Exists(groupPath) ? Directory.GetDirectories(groupPath).Length : 0;
         }
 
-        /// <summary>Copies a folder with its files and subfolders; files already there are overwritten.</summary>
+        /// <summary>
+        /// Copies a folder with its files and subfolders; files already there are overwritten. The source is
+        /// listed before the target is made, so a target inside the source is not copied into itself.
+        /// </summary>
         public static void CopyDirectory(string sourceDir, string targetDir)
         {
+            string[] files = Directory.GetFiles(sourceDir), dirs = Directory.GetDirectories(sourceDir);
             Directory.CreateDirectory(targetDir);
-            foreach (string file in Directory.GetFiles(sourceDir))
+            foreach (string file in files)
                 File.Copy(file, Path.Combine(targetDir, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(sourceDir))
+            foreach (string dir in dirs)
                 CopyDirectory(dir, Path.Combine(targetDir, Path.GetFileName(dir)));
         }
     }
