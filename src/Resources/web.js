@@ -1,4 +1,4 @@
-// The page script of a task's run panel (RunTaskControl): its browser runs it over each page it loads.
+// The page script of a task's run panel (RunTaskControl): its browser runs it on the loaded page before each script.
 (function () {
     if (window.appCollection) return;
     var stopKey = 'appCollection.stop', message = null;
