@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using CPF;
 using CPF.Controls;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace LRCJQ.Tests
@@ -43,7 +44,7 @@ namespace LRCJQ.Tests
         {
             ui.Execute("click " + task);
             var form = (TaskForm)((TabItem)main.tabMain.SelectedItem).Content;
-            for (int i = 0; i < 300 && form.cefPage.GetFrameCount() == 0; i++) Thread.Sleep(100);
+            for (int i = 0; i < 300 && !form.webWindow.IsLoaded; i++) Thread.Sleep(100);
             return form;
         }
 
@@ -141,18 +142,32 @@ namespace LRCJQ.Tests
         [Fact]
         public void The_main_windows_commands_act_on_every_task_tab()
         {
+            string dir = Directory.CreateTempSubdirectory("mainwindow").FullName, page = Path.Combine(dir, "list.html"), taskFile = Path.Combine(dir, "淘宝.json");
+            string table = "t" + Guid.NewGuid().ToString("N");
+            File.WriteAllText(page, "<html><body><ul><li>甲</li><li>乙</li></ul></body></html>");
+            File.WriteAllText(taskFile, JsonConvert.SerializeObject(new TaskModel
+            {
+                TaskName = table, StartUrls = "{startUrl}file://" + page,
+                Pages = new List<TaskModel.Page> { new TaskModel.Page { RowXPath = "//li", Fields = new Collection<TaskModel.FieldModel> { new TaskModel.FieldModel { Name = "名称", XPath = ".", Attribute = "InnerText" } } } }
+            }));
             using var ui = UiSession.Begin();
             var main = Start(ui);
             CreateTask(ui, "淘宝");
+            ((TaskItem)((TaskItem)((TreeViewItem)main.tvTask.Items[0]).Items[0]).Items[0]).lrcqPath = taskFile;
             var form = OpenTab(ui, main, "淘宝");
 
+            Assert.Empty(ui.Execute("click 全部运行"));
+            var rows = new System.Data.DataTable();
+            for (int i = 0; i < 300 && rows.Rows.Count < 2; i++, Thread.Sleep(100))
+                try { rows = form.webWindow.sdal.GetDataTable($"select * from [{table}]"); } catch { }
+            Assert.Equal(new[] { "甲", "乙" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r["名称"] + ""));
+            Assert.Empty(ui.Execute("click 全部停止"));
             ui.Execute("click 取消自动关闭");
             ui.Execute("click 取消自动下载");
-            Assert.False(form.IsAutoClose);
-            Assert.False(form.IsAutoDown);
+            Assert.False(form.IsAutoClose || form.IsAutoDown);
             Assert.Contains("DevTools: devtools://devtools/bundled/inspector.html?ws=127.0.0.1:", ui.Execute("click 打开开发者工具"));
             Assert.Contains("DevTools closed", ui.Execute("click 关闭开发者工具"));
-            Assert.DoesNotContain("error", ui.Execute("click 刷新页面") + ui.Execute("click 全部运行") + ui.Execute("click 全部停止"));
+            Assert.Empty(ui.Execute("click 刷新页面"));
             ui.Execute("click 添加测试页");
             Assert.Contains("TabItem \"测试_电商", ui.Execute("show"));
 
