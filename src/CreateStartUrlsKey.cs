@@ -39,13 +39,14 @@ namespace LRCJQ
                                 Width=35,
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numStartNum??=new NumericUpDown
+                            (numStartNum??=new NumericUpDown
                             {
+                                Name = "numStartNum",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=0
-                            },
+                            }),
                             new TextBlock
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
@@ -54,13 +55,14 @@ namespace LRCJQ
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numEndNum??=new NumericUpDown
+                            (numEndNum??=new NumericUpDown
                             {
+                                Name = "numEndNum",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=20
-                            },
+                            }),
                             new TextBlock
                             {
                                 HorizontalAlignment = HorizontalAlignment.Right,
@@ -69,13 +71,14 @@ namespace LRCJQ
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 VerticalAlignment = VerticalAlignment.Center,
                             },
-                            numStepLength??=new NumericUpDown
+                            (numStepLength??=new NumericUpDown
                             {
+                                Name = "numStepLength",
                                 HorizontalAlignment = HorizontalAlignment.Right,
                                 Width=70,
                                 Margin=new Thickness(10d,0d,0d,0d),
                                 Value=1
-                            },
+                            }),
                         }
                     },
                     new StackPanel
@@ -117,7 +120,13 @@ namespace LRCJQ
 
         private void btnSure_Click(CpfObject a, object b)
         {
-            
+            // A step below 1 would never reach the end number.
+            if (numStepLength.Value < 1)
+            {
+                MessageBox.Show("步长不能小于1");
+                return;
+            }
+            this.Close(true);
         }
 
         private void btnCancle_Click(CpfObject a, object b)

@@ -9,10 +9,8 @@ using CPF.Input;
 using CPF.Designer;
 using RestSharp;
 using System.Threading.Tasks;
-using Medo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Sync;
 using CPF.Drawing;
 using Path = System.IO.Path;
 using static System.Net.Mime.MediaTypeNames;
@@ -21,7 +19,7 @@ using Task = System.Threading.Tasks.Task;
 
 namespace LRCJQ
 {
-    public class MainWindow : Window
+    public partial class MainWindow : Window
     {
         private string lastVersion;
         /// <summary>
@@ -41,6 +39,9 @@ namespace LRCJQ
         private Ellipse unreadDot;
         private Popup msgPopup;
         private ContextMenu leftCxtMenu;
+        public bool IsModal { get; set; }
+        bool isFormMax;
+        public bool skinSettingLoadSuccess;
 
         public TreeView tvTask
         {
@@ -56,12 +57,14 @@ namespace LRCJQ
 
         public MainWindow()
         {
+            LoginCls.Instance.LocalMainWindow = this;
             this.InitializeComponent();
         }
 
         #region InitializeComponent
         protected override void InitializeComponent()
         {
+            CPF.Resources.ResourceLoader.LoadFromClassKey(this);
             tabMain = this.Find<TabControl>("tabMain");
             tvTask = LoadTaskTree();
             for (int j = 0; j < tabMain.Items.Count; j++)
@@ -80,8 +83,6 @@ namespace LRCJQ
             this.unreadDot = this.Find<Ellipse>("unreadDot");
 
             this.msgPopup = new MessagePopup();
-
-            this.taskTree = this.Find<TreeView>("tvTask");
         }
         #endregion
 
@@ -105,6 +106,8 @@ namespace LRCJQ
                             // first match is used. Its path goes to AddToTree, which takes the
                             // group from that path and gives the new entry an empty name.
                             AddToTree("", "", taskItem.taskPath);
+                            tabMain.Items.Add(new TabItem { Header = taskName, Content = new RunTaskControl(groupName, taskName, RunId) });
+                            tabMain.SelectedIndex = tabMain.Items.Count - 1;
                             return;
                         }
                     }
@@ -115,10 +118,10 @@ namespace LRCJQ
         private TreeView LoadTaskTree()
         {
             string strPath = Sys.AppPath + "Data" + Sys.PathSeparator + "treeviewTask.xml";
-            // A missing file gives an empty TreeView. Otherwise the whole file is deserialized as
-            // a TreeView.
+            // A missing file gives a TreeView holding only its root item. Otherwise the whole file
+            // is deserialized as a TreeView.
             if (!File.Exists(strPath))
-                return new TreeView();
+                return new TreeView { Items = { new TreeViewItem() } };
             string content = File.ReadAllText(strPath);
 
             var reader = System.Xml.XmlReader.Create(new StringReader(content));
@@ -184,10 +187,10 @@ namespace LRCJQ
             }
             else
             {
-                // taskPath must contain a backslash. If it has none, LastIndexOf gives -1 and
-                // Substring throws. For "D:\Tasks\Shop\a.xml" the group path is "D:\Tasks\Shop"
-                // and the group name is "Shop".
-                var lastIndex = taskPath.LastIndexOf("\\");
+                // taskPath must contain a path separator. If it has none, LastIndexOf gives -1 and
+                // Substring throws. For "/Tasks/Shop/a.xml" the group path is "/Tasks/Shop" and the
+                // group name is "Shop".
+                var lastIndex = taskPath.LastIndexOf(Sys.PathSeparator);
                 var groupPath = taskPath.Substring(0, lastIndex);
                 string groupName = Path.GetFileName(groupPath);
                 for (int i = 0; i < ti.Items.Count; i++)
@@ -389,6 +392,9 @@ namespace LRCJQ
             mis.Add(m2);
             mis.Add(m3);
             mis.Add(m4);
+            MenuItem m5 = new MenuItem { Header = "运行任务", Tag = taskItem };
+            m5.Click += (s1, e1) => RunTask(null, (taskItem.Parent as TaskItem).inputValue, taskItem.inputValue);
+            mis.Add(m5);
 
             taskItem.Menus = mis;
             groupItem.Items.Add(taskItem);
@@ -572,24 +578,25 @@ namespace LRCJQ
 
         public MessageBoxEx(string _message)
         {
+            this.message = _message;
+            this.title = "消息";
             InitializeComponent();
             Button button = this.Find<Button>("Ok");
-            this.message = _message;
             button.Click += OkClick;
-            this.title = "消息";
         }
 
         public MessageBoxEx(string _message, string _title)
         {
+            this.message = _message;
+            this.title = _title;
             InitializeComponent();
             Button button = this.Find<Button>("Ok");
-            this.message = _message;
             button.Click += OkClick;
-            this.title = _title;
         }
 
         protected override void InitializeComponent()
         {
+            CPF.Resources.ResourceLoader.LoadFromClassKey(this);
             Label label = this.Find<Label>("Message");
             label.Text = this.message + "";
             Label titleLabel = this.Find<Label>("titleLabel");

@@ -42,6 +42,7 @@ namespace LRCJQ
             };
             TextBox txtPagingXPath = new TextBox
             {
+                Name = "txtPagingXPath",
                 Bounds = new Rectangle(0, 40, 460, 30),
                 Padding = new Thickness { Vertical = 5, Horizontal = 10 },
                 Border = new Pen() { Brush = Colors.GhostWhite, Thickness = 1 },
@@ -50,7 +51,7 @@ namespace LRCJQ
             ControlTemplate vg1 = new levelTwoVideoGroup();
             txtPagingXPath.ControlTemplate = vg1;
             mainPanel.Bind(StackPanel.DataContextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
-            txtPagingXPath.Bind(TextBox.TextProperty, mainPanel, nameof(PagingXPath), BindingMode.TwoWay);
+            txtPagingXPath.Bind(TextBox.TextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
             StackPanel panelK = new StackPanel
             {
                 Margin = new Thickness { Horizontal = 10, Vertical = 10 },

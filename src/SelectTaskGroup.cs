@@ -16,7 +16,7 @@ namespace LRCJQ
     {
         public string GroupName { get; set; }
         public string TaskName { get; set; }
-        System.Collections.IList IListItems { get; set; }
+        public System.Collections.IList IListItems { get; set; }
         protected override void InitializeComponent()
         {
             this.Icon = new Bitmap("avares://CPFManager/Resources/Curl.ico");
@@ -45,7 +45,7 @@ namespace LRCJQ
 
             stackpanel1.Children.Add(new Label() { Content = "选择分组", FontSize = 20 });
             stackpanel1.Children.Add(new Label() { Content = "任务将被归到一个已有的分组或新建分组下", FontSize = 12, Margin = new Thickness().SetTop(20) });
-            ComboBox comboBox = new ComboBox() { Height = 25 };
+            ComboBox comboBox = new ComboBox() { Height = 25, Name = "comboBox", IsEditable = true };
             ControlTemplate vg = new levelTwoVideoGroup();
             comboBox.ControlTemplate = vg;
 
@@ -131,7 +131,7 @@ namespace LRCJQ
             stackpanel4.Children.Add(btnCancel1);
             this.Children.Add(mainPanel);
 
-            DirectoryInfo directoryInfo = new DirectoryInfo("./任务组");
+            DirectoryInfo directoryInfo = new DirectoryInfo(Bll.CSPath.taskPath);
             DirectoryInfo[] directoryInfos = directoryInfo.GetDirectories();
             var items = from d in directoryInfos select d.Name;
             for (int i = 0; i < directoryInfos.Length; i++)
