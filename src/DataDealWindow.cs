@@ -183,20 +183,6 @@ namespace LRCJQ
                     listRule[i].IsVisible = (listBoxRule.SelectedIndexes.Length!=0 && i == listBoxRule.SelectedIndexes[0]);
                     if (listRule[i].IsVisible == true)
                     {
-                        //双击
-                        listRule[i].DoubleClick += (sender, e) =>
-                        {
-                            //切断和原有数据的链接
-                            Collection<(string, string)> newCollection = new Collection<(string, string)>();
-                            if (DataDealList[i].Count > 0)
-                            {
-                                foreach (var item in DataDealList[i])
-                                {
-                                    newCollection.Add(item);
-                                }
-                            }
-                            this.Close(newCollection);
-                        };
                         taskStatus.IsVisible = true;
                         break;
                     }
@@ -271,10 +257,24 @@ namespace LRCJQ
                 }
                 //创建到listRule当中
                 //创建type对应的控件
-                CPF.Controls.Control control = ChooseControl(name, item);
+                CPF.Controls.Control control = DataDealStep.Link(ChooseControl(name, item), item);
                 //创建一个区域
                 listRule.Add(control);
                 panelForm.Children.Add(listRule[i]);
+                //双击
+                control.DoubleClick += (sender, e) =>
+                {
+                    //切断和原有数据的链接
+                    Collection<(string, string)> newCollection = new Collection<(string, string)>();
+                    if (item.Count > 0)
+                    {
+                        foreach (var setting in item)
+                        {
+                            newCollection.Add(setting);
+                        }
+                    }
+                    this.Close(newCollection);
+                };
                 // Only the first step's panel starts visible; an empty DataDealList leaves the
                 // form blank.
                 if (i == 0)
@@ -294,16 +294,14 @@ namespace LRCJQ
         /// <returns></returns>
         CPF.Controls.Control ChooseControl(string type, Collection<(string, string)> itemParam = null)
         {
-            // Matching is exact and case-sensitive, and these labels differ from some list texts
-            // ("JavaScript解析" vs "javaScript解析", "CSharp代码解析" vs "CSharp解析"), so such names fall
-            // through to default.
+            // Matching is exact and case-sensitive: the labels are the list's texts, which name the steps.
             switch (type)
             {
                 case "文本检测提取":
-                    var textExtactControl = new Controls.TextExtact();
+                    var textExtactControl = new ContentExtract();
                     return textExtactControl;
                 case "文本解析替换":
-                    var textReplaceControl = new Controls.TextReplace();
+                    var textReplaceControl = new ContentReplace();
                     return textReplaceControl;
                 case "文章提取器":
                     var articleExtactControl = new ArticleExtract();
@@ -320,10 +318,10 @@ namespace LRCJQ
                 case "请求采集":
                     var httpControl = new Http();
                     return httpControl;
-                case "JavaScript解析":
+                case "javaScript解析":
                     var scriptControl = new JavaScript();
                     return scriptControl;
-                case "CSharp代码解析":
+                case "CSharp解析":
                     var csharpControl = new CSharpCode();
                     return csharpControl;
                 // An unknown or empty name still yields a placeholder control so listRule keeps
@@ -331,6 +329,20 @@ namespace LRCJQ
                 default:
                     return new CPF.Controls.Control();
             }
+        }
+        /// <summary>
+        /// 步骤名称：列表中带该标记的项的文字
+        /// </summary>
+        public string StepName(int tag)
+        {
+            foreach (var item in listBoxRule.Children)
+            {
+                if (item is ListBoxItem listItem && Equals(listItem.Tag, tag))
+                {
+                    return listItem.Content as string;
+                }
+            }
+            return null;
         }
         /// <summary>
         /// 非鼠标操作或鼠标左键

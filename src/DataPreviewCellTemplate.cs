@@ -18,7 +18,7 @@ namespace LRCJQ
         protected override void InitializeComponent()
         {
             base.InitializeComponent();
-
+            Content = tb = new TextBlock { Text = CellValue?.ToString() };
         }
         protected override void OnInitialized()
         {
@@ -30,7 +30,12 @@ namespace LRCJQ
 
         private void DataPreviewCellTemplate_Click(object sender, object e)
         {
-           
+            MessageBox.Show(tb.Text);
         }
+
+        /// <summary>
+        /// 单元格显示的数据
+        /// </summary>
+        public override string ToString() => tb?.Text;
     }
 }

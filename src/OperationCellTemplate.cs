@@ -14,7 +14,7 @@ namespace LRCJQ
         protected override void InitializeComponent()
         {
             Background = Brushes.Transparent;
-            Button2 deleteDataBtn = new Button2
+            Button deleteDataBtn = new Button
             {
                 IconFont = "\ue7e5",
                 Foreground = Colors.Red,

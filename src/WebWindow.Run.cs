@@ -188,6 +188,7 @@ return JSON.stringify(o)}", page.RowXPath, fields.Select(f => new object[] { f.X
                 {
                     var f = fields[i];
                     string value = string.IsNullOrEmpty(f.DefineValue) || f.DefineValue == "(无)" ? values[i] : f.DefineValue;
+                    value = await DataDeal.Apply(f.DataDealList, value, (js, v) => Script("function(value,js){return eval(js)}", v, js));
                     empty |= f.NoEmpty && value == "";
                     if (f.UniqueIndex) unique[f.Name] = value;
                     row[f.Name] = value;

@@ -11,7 +11,12 @@ namespace LRCJQ
     public class acJs : Control
     {
         public string Js { get; set; }
-        protected override void InitializeComponent() { }
+        protected override void InitializeComponent()
+        {
+            var box = new TextBox { Name = nameof(Js), Multiline = true, AcceptsReturn = true };
+            Children.Add(box);
+            box.Bind(TextBox.TextProperty, this, nameof(Js), BindingMode.TwoWay);
+        }
         protected override void OnInitialized() { }
     }
 }
