@@ -14,7 +14,7 @@ using static CPF.Controls.TabControl;
 namespace LRCJQ
 {
     [CPF.Design.DesignerLoadStyle("res://$safeprojectname$/Stylesheet1.css")]
-    public class CreateTask : Control
+    public partial class CreateTask : Control
     {
         //标题
         TextBox title;
@@ -182,6 +182,7 @@ namespace LRCJQ
                                                     DockAlign = Direction.Left,
                                                     Width = 80
                                                 },
+                                                new Button { Content = "数据处理", DockAlign = Direction.Right, Commands = { { nameof(Button.Click), OpenDataDeal } } },
                                                 (listXPath ??= new TextBoxMultiple
                                                 {
                                                     ContextMenu=CreateContextMenu(listXPath)

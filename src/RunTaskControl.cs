@@ -362,11 +362,11 @@ namespace LRCJQ
             dataGridTable.AddDataColumn("计划类型", "ScheduleType", 140);
             dataGridTable.AddDataColumn("运行方式", "RepeatType", 140);
             dataGridTable.AddDataColumn("采集方式", "AcquisitionType", 100);
-            dataGridTable.AddDataColumn("原始数据", "Number", 150);
-            dataGridTable.AddDataColumn("采集数据", "Number2", 150);
+            dataGridTable.AddDataColumn("原始数据", "Number", 150, typeof(DataPreviewCellTemplate));
+            dataGridTable.AddDataColumn("采集数据", "Number2", 150, typeof(DataPreviewCellTemplate));
             dataGridTable.AddDataColumn("执行时间", "TimeSpan", 150);
             dataGridTable.AddDataColumn("更新时间", "OperaDate", 150);
-            dataGridTable.AddDataColumn("操作", "Cpt", 300);
+            dataGridTable.AddDataColumn("操作", "Cpt", 300, typeof(OperationCellTemplate));
             ControlTemplate vgAdd = new levelTwoVideoGroup();
             dataGridTable.ControlTemplate = vgAdd;
             tabItem2.Children.Add(dataGridTable);
