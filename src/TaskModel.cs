@@ -122,7 +122,7 @@ public partial class TaskModel : CpfObject
     /// <summary>
     /// 页面模型，对应分页节点
     /// </summary>
-    public class Page : CpfObject
+    public partial class Page : CpfObject
     {
         /// <summary>
         /// 页面的序号
