@@ -87,23 +87,24 @@ namespace LRCJQ
         }
 
         /// <summary>
-        /// The editor with the step's settings; once it is shown and initialized, what the user changes
-        /// in it goes back into the step.
+        /// The editor with the step's settings; once it is shown and initialized, the step takes the
+        /// settings it lacks as the editor shows them, and then what the user changes in the editor.
         /// </summary>
         public static Control Link(Control editor, Collection<(string, string)> step)
         {
             Load(editor, step);
-            void Save()
+            void Save(bool all = true)
             {
                 foreach (var p in Settings(editor))
                 {
                     int i = step.ToList().FindIndex(s => s.Item1 == p.Name);
                     var setting = (p.Name, p.GetValue(editor)?.ToString() ?? "");
-                    if (i < 0) step.Add(setting); else step[i] = setting;
+                    if (i < 0) step.Add(setting); else if (all) step[i] = setting;
                 }
             }
             editor.Initialized += (s, e) =>
             {
+                Save(false);
                 foreach (var p in Settings(editor))
                 {
                     if (editor.Find(p.Name) is UIElement part) part.Commands.Add(Shown(part), (a, b) => Save());

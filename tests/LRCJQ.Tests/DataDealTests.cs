@@ -13,31 +13,28 @@ namespace LRCJQ.Tests
     public class DataDealTests
     {
         [Fact]
-        public async Task DataDealWindowGivesATagOrACopyOfAStepAndItsEditorsTakeTheirSettings()
+        public void TheFieldEditorAddsThePickedStepAndACopyOfADoubleClickedOneAndTheEncodingEditorTakesItsSetting()
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             using var ui = UiSession.Begin();
-            var encoding = new Collection<(string, string)> { ("Name", "编码转换") };
-            var steps = new List<Collection<(string, string)>> { encoding, new() { ("Name", "内容截取") } };
+            new Window { Content = new CreateTask("组") }.Show();
 
-            var window = new DataDealWindow(steps);
-            var closed = window.ShowDialog(null);
-            Assert.Contains("selected=\"转换成UTF-8\"", ui.TakeOutput());
+            ui.Execute("click 数据处理");
+            var steps = ((DataDealWindow)ui.Front).DataDealList;
+            ui.Execute("click 编码转换");
+            var step = Assert.Single(steps);
+            Assert.Equal(("Name", "编码转换"), step[0]);
+
+            Assert.Contains("selected=\"转换成UTF-8\"", ui.Execute("click 数据处理"));
             ui.Execute("click 转换成GB2312编码");
-            Assert.Contains(("Encoding", "gb2312"), encoding);
+            Assert.Contains(("Encoding", "gb2312"), step);
             ui.Execute("click 转换成BIG5编码");
-            Assert.Contains(("Encoding", "big5"), encoding);
-            var editor = window.Find<ListBox>("changeItem").FindParent<EncodingForm>();
+            Assert.Contains(("Encoding", "big5"), step);
+            var editor = ((Window)ui.Front).Find<ListBox>("changeItem").FindParent<EncodingForm>();
             editor.RaiseEvent(nameof(UIElement.DoubleClick), new RoutedEventArgs(editor));
-            var copy = Assert.IsType<Collection<(string, string)>>(await closed);
-            Assert.NotSame(encoding, copy);
-            Assert.Equal(encoding, copy);
-
-            var picker = new DataDealWindow(steps);
-            var picked = picker.ShowDialog(null);
-            ui.Execute("click 内容截取");
-            Assert.Equal(104, await picked);
-            Assert.Equal("内容截取", picker.StepName(104));
+            Assert.Equal(2, steps.Count);
+            Assert.NotSame(step, steps[1]);
+            Assert.Equal(step, steps[1]);
         }
 
         [Fact]
