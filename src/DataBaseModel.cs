@@ -7,18 +7,18 @@ namespace LRCJQ
     /// SQLite export settings. The four export models share a layout: a field mapping list, a
     /// target data type defaulting to 0, and an update flag starting true.
     /// </summary>
-    public class SQLiteModel: CpfObject
+    public class SQLiteModel: CpfObject, IExportBase
     {
         /// <summary>
         /// Pairs each source column with a target column. It is not created here, so it is null
         /// until assigned.
         /// </summary>
-        public List<MappingField> listMappingField { get; set; }
-        public string ExportName { get; set; }
+        public List<MappingField> XFields { get; set; }
+        public string name { get; set; }
 
 
         private string _FilePath;
-        public string FilePath
+        public string Path
         {
             get { return _FilePath; }
             set { this._FilePath = value; }
@@ -37,6 +37,8 @@ namespace LRCJQ
         /// Set by its initializer, so a new instance starts true.
         /// </summary>
         public bool IsUplateStaus { get; set; } = true;
+
+        public override string ToString() => name;
     }
 
     /// <summary>
@@ -68,9 +70,9 @@ namespace LRCJQ
         public bool IsUplateStaus { get; set; } = true;
     }
 
-    public class SQLServerModel : CpfObject
+    public class SQLServerModel : CpfObject, IExportBase
     {
-        public List<MappingField> listMappingField { get; set; }
+        public List<MappingField> XFields { get; set; }
         public string ExportName { get; set; }
 
 
@@ -230,5 +232,7 @@ namespace LRCJQ
         public string RemoveLine { get; set; }
         public string RemoveSpace { get; set; }
         public string RemoveStyle { get; set; }
+
+        public override string ToString() => SourceField + " -> " + TargetField;
     }
 }

@@ -99,6 +99,14 @@ namespace LRCJQ
 
         public string FilePath { get; set; }
 
+        // The HTML page's setting: its names, the folders it writes to, and its steps.
+        public string SheetName { get; set; }
+        public string ModelName { get; set; }
+        public string TemplateId { get; set; }
+        public string ExportPath { get; set; }
+        public string ImgExportPath { get; set; }
+        public List<MappingField> ListHTMLSetting { get; set; }
+
         [PropertyMetadata("UTF-8")]
         public string FileEncode { get; set; }
 

@@ -8,7 +8,7 @@ namespace LRCJQ
     /// <summary>
     /// SQLite数据库操作
     /// </summary>
-    public class SqliteDal_DB : SqliteDal
+    public partial class SqliteDal_DB : SqliteDal
     {
         /// <summary>
         /// 创建数据库

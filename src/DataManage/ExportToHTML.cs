@@ -38,7 +38,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		public HTMLModel htmlModel { get; set; }
+		public HTMLModel htmlModel { get => _htmlModel; set => _htmlModel = value; }
 
 		public ComboBox cbbSelConfig { get; set; }
 
@@ -158,7 +158,7 @@ namespace LRCJQ.DataManage
 			if (listModel == null || listModel.Count == 0)
 			{
 				AddConfig addConfig = new AddConfig();
-				addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
+				await addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
 				if (addConfig.DialogResult)
 				{
 					// The list is reloaded from the config file after the dialog, not taken from

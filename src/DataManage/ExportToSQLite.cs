@@ -93,7 +93,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// SQLite配置数据访问
         /// </summary>
-        private SqliteDal_DB sqliteDal;
+        private SqliteDal_DB sqliteDal = new SqliteDal_DB("数据库");
 
         public DataTable dtGrid;
 
@@ -114,7 +114,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// 配置数据
         /// </summary>
-        public System.Collections.IList IListData { get; set; }
+        public System.Collections.IList IListData { get => GetValue<IList>(); set => SetValue(value); }
 
         /// <summary>
         /// 表数据绑定
@@ -134,7 +134,7 @@ namespace LRCJQ.DataManage
         {
             this.InitializeComponent();
 
-            this.listSQLiteModel = _listSQLiteModel;
+            this.cbbSelConfig.ItemsSource = this.listSQLiteModel = _listSQLiteModel;
             this.cbbSelConfig.Commands.Add(nameof(CPF.Controls.ComboBox.SelectedIndex), (s, e) => this.SelConfig(s, e as CPF.CPFPropertyChangedEventArgs));
         }
 
@@ -146,7 +146,7 @@ namespace LRCJQ.DataManage
         {
             this.InitializeComponent();
 
-            this.listSQLiteModel = _listSQLiteModel;
+            this.cbbSelConfig.ItemsSource = this.listSQLiteModel = _listSQLiteModel;
             // Assigned before the handler below is added, so the text boxes are not filled by this
             // assignment.
             this.cbbSelConfig.SelectedIndex = _selIndex;
@@ -161,6 +161,7 @@ namespace LRCJQ.DataManage
         {
             base.InitializeComponent();
             CPFLoader.LoadFromXaml(this, this.GetType());
+            this.cbbSelConfig = this.FindName("cbbSelConfig") as CPF.Controls.ComboBox;
         }
 
         /// <summary>
@@ -185,9 +186,9 @@ namespace LRCJQ.DataManage
                 {
                     CPF.Controls.TextBox txtSqllitePath = this.fillInDataPanel.FindName("txtSqllitePath") as CPF.Controls.TextBox;
                     CPF.Controls.TextBox txtTargetTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;
-                    // Index -1 (nothing chosen) and 0 both fall back to the preselected setting;
-                    // only index 1 and above take the combo box's own item.
-                    if (this.selConfigComboBox.SelectedIndex == -1 || this.selConfigComboBox.SelectedIndex == 0)
+                    // Index -1 (nothing chosen) falls back to the preselected setting; any other
+                    // index takes the combo box's own item.
+                    if (this.selConfigComboBox.SelectedIndex == -1)
                     {
                         txtSqllitePath.Text = this.selectedSqliteModel?.Path;
                         txtTargetTableName.Text = this.selectedSqliteModel?.TableName;
@@ -206,9 +207,9 @@ namespace LRCJQ.DataManage
                     cbbQuickBackup.ItemsSource = this.listSQLiteModel;
                     cbbQuickBackup.ValueMemberPath = "name";
                     cbbQuickBackup.DisplayMemberPath = "name";
-                    // The quick-backup combo box doubles as the table combo box, so CreateTable
-                    // and OnPathChanged replace its items with table names from the file.
-                    this.tableComboBox = cbbQuickBackup;
+                    // The table combo box (cbbTable) takes the file's table names from
+                    // CreateTable and OnPathChanged.
+                    this.tableComboBox = this.fillInDataPanel.FindName("cbbTable") as CPF.Controls.ComboBox;
                 }
                 CPF.Controls.Button btnAddConfig = this.fillInDataPanel.FindName("btnAddConfig") as CPF.Controls.Button;
                 if (btnAddConfig != null)
@@ -255,6 +256,7 @@ namespace LRCJQ.DataManage
                     btnRefreshFields.Commands.Add(nameof(CPF.Controls.Button.Click), this.RefreshFields);
                 }
             }
+            this.AttachSelectionHandlers();
         }
 
         private void AttachSelectionHandlers()
@@ -344,12 +346,12 @@ namespace LRCJQ.DataManage
         }
 
         /// <summary>
-        /// Fills path and table text from the chosen setting; index -1 or 0 uses the preselected
+        /// Fills path and table text from the chosen setting; index -1 uses the preselected
         /// setting, which may be null and then empties both boxes.
         /// </summary>
         void SelConfig(CpfObject s, CPF.CPFPropertyChangedEventArgs eventArgs)
         {
-            if ((s as ComboBox).SelectedIndex == -1 || (s as ComboBox).SelectedIndex == 0)
+            if ((s as ComboBox).SelectedIndex == -1)
             {
                 TextBox txtSqllitePath = this.fillInDataPanel.FindName("txtSqllitePath") as CPF.Controls.TextBox;
                 TextBox txtTargetTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;
@@ -433,6 +435,7 @@ namespace LRCJQ.DataManage
                 // Marks the check and matching step as done by setting the bar to 20 of 100.
                 this.progressBar.Value = 20;
             }
+            if (selCnt > 0) this.ExportRows(export);
         }
 
         /// <summary>

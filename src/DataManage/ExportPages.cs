@@ -1,0 +1,37 @@
+using CPF.Controls;
+
+namespace LRCJQ.DataManage
+{
+    /// <summary>
+    /// A task's 数据导出 (data export) tab: the export pages over the task's collected rows (its
+    /// table in 提取数据库/&lt;task&gt;.s3db, as the run stores them) and the saved export settings.
+    /// The pages work on the task whose tab was opened or clicked last.
+    /// </summary>
+    public class ExportPages : TabControl
+    {
+        readonly Func<string> taskName;
+
+        public ExportPages(Func<string> taskName)
+        {
+            this.taskName = taskName;
+            MouseDown += (s, e) => UseTask();
+        }
+
+        void UseTask()
+        {
+            ExportGo.SourceTable = taskName();
+            ExportGo.Source = new SqliteDal_CJDB(ExportGo.SourceTable);
+        }
+
+        protected override void OnInitialized()
+        {
+            base.OnInitialized();
+            UseTask();
+            var html = new ExportToHTML(ExportSettings.Models.listHTMLModel);
+            var add = new Button { Content = "添加配置" };
+            add.Click += (s, e) => html.AddConfigCommand();
+            Items.Add(new TabItem { Header = "SQLite", Content = new ExportToSQLite(ExportSettings.Models.listSQLiteModel) { sqliteModel = new SQLiteModel() } });
+            Items.Add(new TabItem { Header = "HTML", Content = new StackPanel { Children = { add, html } } });
+        }
+    }
+}

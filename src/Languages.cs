@@ -1,0 +1,29 @@
+namespace LRCJQ
+{
+    /// <summary>The texts of the language keys the export pages show (CPFApplication.Current.Language), set when the program's code loads.</summary>
+    static class Languages
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Load()
+        {
+            var language = CPF.CPFApplication.Current.Language;
+            language["Warning"] = "警告";
+            language["Success"] = "成功";
+            language["SelPlzFile"] = "请选择文件";
+            language["SelNeedDB"] = "请选择数据库";
+            language["Help173"] = "导出记录数：";
+            language["Help174"] = "配置已存在：";
+            language["Help175"] = "配置已保存：";
+            language["Help176"] = "选择SQLite文件";
+            language["Help177"] = "请选择SQLite文件路径";
+            language["Help178"] = "请输入目标表名";
+            language["Help179"] = "表创建成功";
+            language["Help180"] = "请先选择SQLite配置";
+            language["Help181"] = "字段加载成功";
+            language["Help182"] = "没有找到字段";
+            language["Help183"] = "数据库文件不存在";
+            language["Help184"] = "表名为空";
+            language["Help185"] = "没有字段与表的列匹配";
+        }
+    }
+}
