@@ -391,6 +391,7 @@ namespace LRCJQ
             ControlTemplate vg9 = new levelTwoVideoGroup();
             contentControl3.ControlTemplate = vg9;
             tabItem3.Children.Add(contentControl3);
+            tabItem3.Children.Add(new DataManage.ExportPages(() => TaskName));
             #endregion
 
 

@@ -1,0 +1,43 @@
+using CPF;
+using CPF.Controls;
+using LRCJQ.DataManage;
+using Xunit;
+
+namespace LRCJQ.Tests
+{
+    /// <summary>The HTML export page of a task's 数据导出 tab, driven with the loop's commands.</summary>
+    [Collection("export settings")]
+    public class ExportHtmlTests
+    {
+        [Fact]
+        public void AnAddedSettingWritesTheTasksRowsAsHtml()
+        {
+            string dir = Directory.CreateTempSubdirectory("export").FullName, configDir = Config.ConfigDir;
+            string task = "html_" + Guid.NewGuid().ToString("N");
+            var rows = new SqliteDal_CJDB(task);
+            rows.CreateTable("[" + task + "]", new List<string> { "title" });
+            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "<a>&b" } });
+            using var ui = UiSession.Begin();
+            try
+            {
+                Config.ConfigDir = dir;
+                var window = new Window { Title = "数据导出" };
+                window.Children.Add(new ExportPages(() => task));
+                window.Show();
+                ui.Execute("click HTML");
+                ui.Execute("click 添加配置");
+                ui.Execute("type txtConfigName 报告");
+                ui.Execute("click 确定");
+                Assert.Contains("ComboBox \"报告\"", ui.Execute("show"));
+                ui.Execute("click 请选择导出目录...");
+                ui.Execute("type path " + Path.Combine(dir, "html"));
+                ui.Execute("click 确定");
+                ui.Execute("click 请选择图片导出目录...");
+                ui.Execute("type path " + Path.Combine(dir, "img"));
+                Assert.Contains("生成成功", ui.Execute("click 确定"));
+                Assert.Contains("<th>title</th></tr>\n<tr><td>&lt;a&gt;&amp;b</td></tr>", File.ReadAllText(Path.Combine(dir, "html", "报告.html")));
+            }
+            finally { Config.ConfigDir = configDir; }
+        }
+    }
+}
