@@ -391,7 +391,6 @@ namespace LRCJQ
             ControlTemplate vg9 = new levelTwoVideoGroup();
             contentControl3.ControlTemplate = vg9;
             tabItem3.Children.Add(contentControl3);
-            tabItem3.Children.Add(new DataManage.ExportPages(() => TaskName));
             #endregion
 
 
@@ -420,6 +419,7 @@ namespace LRCJQ
             tabControl1.Children.Add(tabItem1);
             tabControl1.Children.Add(tabItem2);
             tabControl1.Children.Add(tabItem3);
+            tabControl1.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName) });
             tabControl1.Children.Add(tabItem4);
 
             //任务组名称和任务名称为0时的初始值，避免报空错误

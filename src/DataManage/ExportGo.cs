@@ -48,10 +48,10 @@ namespace LRCJQ
         public static List<DataColumn> Fields(DataTable rows) =>
             rows.Columns.Cast<DataColumn>().Where(c => !string.Equals(c.ColumnName, "id", StringComparison.OrdinalIgnoreCase)).ToList();
 
-        /// <summary>Fills the model's mapping with every collected field.</summary>
+        /// <summary>Fills the model's mapping with every collected field, each to the target column of its name.</summary>
         public static Task LoadAllFields(ExportGo export)
         {
-            (export.Model.XFields ??= new List<MappingField>()).AddRange(Fields(SourceRows(" limit 0")).Select(c => new MappingField { SourceField = c.ColumnName }));
+            (export.Model.XFields ??= new List<MappingField>()).AddRange(Fields(SourceRows(" limit 0")).Select(c => new MappingField { SourceField = c.ColumnName, TargetField = c.ColumnName }));
             return Task.CompletedTask;
         }
 

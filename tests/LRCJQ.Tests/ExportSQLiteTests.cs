@@ -45,7 +45,7 @@ namespace LRCJQ.Tests
                 Run("click 下一步");
                 Assert.Contains("- ID", Run("show"));
                 Assert.Contains("字段加载成功", Answer("click btnRefreshFields"));
-                Assert.Contains("- url -> ", Run("show"));
+                Assert.Contains("- url -> url", Run("show"));
 
                 Run("click 上一步");
                 Assert.Contains("没有字段与表的列匹配", Answer("type cbbSelConfig out"));
