@@ -6,7 +6,6 @@ using Xunit;
 namespace LRCJQ.Tests
 {
     /// <summary>The HTML export page of a task's 数据导出 tab, driven with the loop's commands.</summary>
-    [Collection("export settings")]
     public class ExportHtmlTests
     {
         [Fact]

@@ -4,10 +4,13 @@ using CPF.Controls;
 using LRCJQ.DataManage;
 using Xunit;
 
+// The program keeps its folders and settings in statics (Config.ConfigDir, DBclassHelper.database_folder,
+// ExportGo.Source), which tests set: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LRCJQ.Tests
 {
     /// <summary>The SQLite export page of a task's 数据导出 tab, driven with the loop's commands.</summary>
-    [Collection("export settings")]
     public class ExportSQLiteTests
     {
         [Fact]
