@@ -189,8 +189,8 @@ namespace LRCJQ.DataManage
 
 		private void SelectExportPath(CpfObject a, object b)
 		{
-			// This writes to _htmlModel, which stays null when the constructor received an empty
-			// list.
+			// This writes to _htmlModel, which stays null while the list is empty and no setting
+			// has been added.
 			_htmlModel.ExportPath = b.ToString();
 		}
 

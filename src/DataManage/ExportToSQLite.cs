@@ -369,7 +369,7 @@ namespace LRCJQ.DataManage
 
         /// <summary>
         /// Checks the chosen target before export: a path, an existing file and a table name, then
-        /// matches record fields to the table's columns.
+        /// matches record fields to the table's columns and, when any match, exports the records.
         /// </summary>
         private void PrepareExport(CpfObject a, Object b)
         {
