@@ -19,7 +19,7 @@ namespace LRCJQ.DataManage
         {
             export.Model = model;
             if (model.XFields == null || model.XFields.Count == 0)
-                ExportGo.LoadAllFields(export);
+                ExportGo.LoadAllFields(export).Wait();
             var columns = tableColumns.Cast<string>().ToList();
             foreach (var field in model.XFields)
                 field.TargetField = columns.FirstOrDefault(c => string.Equals(c, field.SourceField, StringComparison.OrdinalIgnoreCase));

@@ -66,7 +66,7 @@ namespace LRCJQ.DataManage
 
         public ExportPage SetContent(string title, string note)
         {
-            Children.Insert(0, new TextBlock { Text = title + "\r\n" + note });
+            Children.Insert(0, new TextBlock { Text = title + "\n" + note });
             return this;
         }
 
