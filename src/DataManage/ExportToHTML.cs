@@ -38,7 +38,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		public HTMLModel htmlModel { get; set; }
+		public HTMLModel htmlModel { get => _htmlModel; set => _htmlModel = value; }
 
 		public ComboBox cbbSelConfig { get; set; }
 
@@ -158,7 +158,7 @@ namespace LRCJQ.DataManage
 			if (listModel == null || listModel.Count == 0)
 			{
 				AddConfig addConfig = new AddConfig();
-				addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
+				await addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
 				if (addConfig.DialogResult)
 				{
 					// The list is reloaded from the config file after the dialog, not taken from
@@ -189,8 +189,8 @@ namespace LRCJQ.DataManage
 
 		private void SelectExportPath(CpfObject a, object b)
 		{
-			// This writes to _htmlModel, which stays null when the constructor received an empty
-			// list.
+			// This writes to _htmlModel, which stays null while the list is empty and no setting
+			// has been added.
 			_htmlModel.ExportPath = b.ToString();
 		}
 
