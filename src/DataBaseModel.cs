@@ -68,7 +68,7 @@ namespace LRCJQ
         public bool IsUplateStaus { get; set; } = true;
     }
 
-    public class SQLServerModel : CpfObject
+    public class SQLServerModel : CpfObject, IExportBase
     {
         public List<MappingField> listMappingField { get; set; }
         public string ExportName { get; set; }
@@ -124,7 +124,24 @@ namespace LRCJQ
                 if (!string.IsNullOrEmpty(TableName)) builder["TableName"] = TableName;
                 return builder.ConnectionString;
             }
+            // A typed connection string gives the parts (a part it lacks is left as it was).
+            set
+            {
+                string Part(string key, string was) => query(value, key) is { Length: > 0 } v ? v : was;
+                Server = Part("Server", Part("Data Source", Server));
+                UserName = Part("User ID", UserName);
+                PassWord = Part("Password", PassWord);
+                DbName = Part("Database", Part("Initial Catalog", DbName));
+                TableName = Part("TableName", TableName);
+                DbAuthType = string.Equals(query(value, "Integrated Security"), "True", StringComparison.OrdinalIgnoreCase) ? 0 : 1;
+            }
         }
+
+        /// <summary>The text the settings' combo box shows.</summary>
+        public string name => string.IsNullOrEmpty(ExportName) ? $"{Server}/{DbName}/{TableName}" : ExportName;
+
+        /// <summary>The field mapping (listMappingField) under the name the export pages use.</summary>
+        public List<MappingField> XFields { get => listMappingField; set => listMappingField = value; }
 
         /// <summary>The value of one part (e.g. "TableName") of a connection string; "" when it has none.</summary>
         public static string query(string connectionString, string key)
@@ -144,7 +161,7 @@ namespace LRCJQ
         public bool IsUplateStaus { get; set; } = true;
     }
 
-    public class MySQLModel : CpfObject
+    public class MySQLModel : CpfObject, IExportBase
     {
         public List<MappingField> ListMappingField { get; set; }
         public string ExportName { get; set; }
@@ -153,6 +170,9 @@ namespace LRCJQ
         public string TemplateId { get; set; }
         public string ExportPath { get; set; }
         public string ImgExportPath { get; set; }
+        public List<MappingField> XFields { get => ListMappingField; set => ListMappingField = value; }
+        /// <summary>The setting's server and database as a MySqlConnector connection string.</summary>
+        public string ConnString => new MySqlConnector.MySqlConnectionStringBuilder { Server = Server, Port = (uint)Port, UserID = UserName, Password = PassWord, Database = DbName }.ConnectionString;
 
 
         private string _Server;

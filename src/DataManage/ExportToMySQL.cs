@@ -57,7 +57,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		public MySQLModel mySQLModel { get; set; }
+		public MySQLModel mySQLModel { get => _mySQLModel; set => _mySQLModel = value; }
 
 		public ComboBox cbbSelConfig { get; set; }
 
@@ -276,7 +276,7 @@ namespace LRCJQ.DataManage
 			if (listModel == null || listModel.Count == 0)
 			{
 				AddConfig addConfig = new AddConfig();
-				addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
+				await addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
 				if (addConfig.DialogResult)
 				{
 					_listMySQLModel = ListConfig;

@@ -91,7 +91,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// SQLServer数据库操作
         /// </summary>
-        private DbHelperSQL sqlHelper;
+        private DbHelperSQL sqlHelper = new DbHelperSQL();
 
         /// <summary>
         /// 选择的表
@@ -153,6 +153,7 @@ namespace LRCJQ.DataManage
         {
             base.InitializeComponent();
             CPFLoader.LoadFromXaml(this, this.GetType());
+            this.selConfigComboBox = this.FindName("cbbQuickBackup") as CPF.Controls.ComboBox;
         }
 
         protected override void OnInitialized()
@@ -184,14 +185,13 @@ namespace LRCJQ.DataManage
                         txtTargetTableName.Text = (this.selConfigComboBox.SelectedItem as SQLServerModel)?.TableName;
                     }
                 }
-                CPF.Controls.ComboBox cbbDatabases = this.fillInDataPanel.FindName("cbbDatabases") as CPF.Controls.ComboBox;
+                CPF.Controls.ComboBox cbbDatabases = this.fillInDataPanel.FindName("cbbQuickBackup") as CPF.Controls.ComboBox;
                 if (cbbDatabases != null)
                 {
                     // Lists saved settings shown by "name" and keyed by "id".
                     cbbDatabases.ItemsSource = this.listSQLServerModel;
                     cbbDatabases.DisplayMemberPath = "name";
                     cbbDatabases.ValueMemberPath = "id";
-                    this.databasesComboBox = cbbDatabases;
                 }
                 // Fixed driver choices, each used both as key and as display text; the third entry
                 // differs from the first only by a leading tab.
@@ -233,11 +233,13 @@ namespace LRCJQ.DataManage
                 CPF.Controls.ComboBox cbbDatabases1 = this.fillInDataPanel.FindName("cbbDatabases") as CPF.Controls.ComboBox;
                 if (cbbDatabases1 != null)
                 {
-                    cbbDatabases1.Commands.Add(nameof(CPF.Controls.ComboBox.SelectedIndex), this.OnDatabaseSelected);
+                    this.selectDatabaseComboBox = cbbDatabases1;
+                    this.AttachDatabaseHandler();
                 }
                 CPF.Controls.ComboBox cbbTable = this.fillInDataPanel.FindName("cbbTable") as CPF.Controls.ComboBox;
                 if (cbbTable != null)
                 {
+                    this.databasesComboBox = cbbTable;
                     cbbTable.Commands.Add(nameof(CPF.Controls.ComboBox.SelectedIndex), this.OnTableSelected);
                 }
                 CPF.Controls.Button btnConnect = this.fillInDataPanel.FindName("btnConnect") as CPF.Controls.Button;
@@ -294,7 +296,7 @@ namespace LRCJQ.DataManage
             string TableName = txtTableName.Text;
             if (cbbSpecificType != null)
             {
-                string val1 = cbbSpecificType.SelectedItem as string;
+                string val1 = cbbSpecificType.SelectedValue as string;
                 if(!string.IsNullOrEmpty(val1))
                 {
                     // A chosen driver is appended, so "Server=x" becomes
@@ -342,7 +344,9 @@ namespace LRCJQ.DataManage
                     return;
                 }
             }
-            // The inputs are cleared before the database list is loaded.
+            // The checked connection and table become the chosen setting; the inputs are cleared
+            // before the database list is loaded.
+            this.listSQLServerModel.Add(this.selectedSqlServerModel = new SQLServerModel { ConncetionString = ConncetionString, TableName = TableName });
             txtConnectionString.Text = string.Empty;
             txtTableName.Text = string.Empty;
             Window w1s = CPFApplication.MainWindow;
@@ -351,7 +355,7 @@ namespace LRCJQ.DataManage
             MessageBox.Shared.Show(w1s, str2s, str1s, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             var client1 = DataPorterHelp.SqlSugarSQLServerHelper(ConncetionString);
             this.IlistCombobox1 = client1.DbMaintenance.GetDataBaseList();
-            this.databasesComboBox.ItemsSource = this.IlistCombobox1;
+            this.selectDatabaseComboBox.ItemsSource = this.IlistCombobox1;
         }
 
         /// <summary>
@@ -461,15 +465,15 @@ namespace LRCJQ.DataManage
                     // restored; otherwise the first item is selected.
                     if (string.Equals(connectedDatabase, databaseName))
                     {
-                        // Asks for the columns of the given database and table and shows their
-                        // COLUMN_NAME values in the same combo box.
+                        // Asks for the columns of the given database and table and keeps their
+                        // COLUMN_NAME values as the page's data.
                         DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
                         List<string> list2 = new List<string>();
                         foreach (DataRow row in rdatabases.Rows)
                         {
                             list2.Add(row["COLUMN_NAME"].ToString());
                         }
-                        this.databasesComboBox.ItemsSource = list2;
+                        this.IListData = list2;
                         this.databasesComboBox.SelectedIndex = selectedTableIndex;
 
                         if (this.databasesComboBox.ActualSize.Width < 95)
@@ -492,7 +496,7 @@ namespace LRCJQ.DataManage
                         {
                             list3.Add(row["COLUMN_NAME"].ToString());
                         }
-                        this.databasesComboBox.ItemsSource = list3;
+                        this.IListData = list3;
                         this.databasesComboBox.SelectedIndex = 0;
 
                         if (this.databasesComboBox.ActualSize.Width < 95)
@@ -587,11 +591,12 @@ namespace LRCJQ.DataManage
                 return;
             }
 
-            // Export commands come from the preselected setting, not from the typed connection
-            // text.
+            // The setting takes the connection and table just checked, so the commands go there.
+            this.selectedSqlServerModel.ConncetionString = cs;
+            this.selectedSqlServerModel.TableName = tbName;
             ExportGo export = ExportToSqlServer.SetExportGo(this.selectedSqlServerModel);
             //清空表数据
-            await export.BaseHelper.ExecuteNonQueryAsync(string.Format("DELETE FROM [{0}]", (this.selectedTableName ?? string.Empty).Replace("]", "]]")));
+            await export.BaseHelper.ExecuteNonQueryAsync(string.Format("DELETE FROM [{0}]", tbName.Replace("]", "]]")));
 
             int totalSecons = 0;
             if (this.progressBar != null)
@@ -682,9 +687,9 @@ namespace LRCJQ.DataManage
                     {
                         this.selectedTableIndex = (a as CPF.Controls.ComboBox).SelectedIndex;
                         this.selectedTableName = val;
-                        // Reads the connection from databasesComboBox, so that combo box must hold
-                        // a SQLServerModel item at this point.
-                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper((this.databasesComboBox.SelectedItem as SQLServerModel).ConncetionString).GetTableColumns(val);
+                        // Reads the columns through the connection of the database whose tables are
+                        // listed.
+                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper(this.ConnectionOf(this.connectedDatabase)).GetTableColumns(val);
                     }
                 }
             }
@@ -705,9 +710,9 @@ namespace LRCJQ.DataManage
                     {
                         this.exportWizard.DatabaseName = val;
 
-                        // Uses the connection of the item in databasesComboBox, whose items are
-                        // replaced by table info just after.
-                        this.IlistCombobox1 = DataPorterHelp.SqlSugarSQLServerHelper((this.databasesComboBox.SelectedItem as SQLServerModel).ConncetionString).DbMaintenance.GetTableInfoList(false);
+                        // Lists the tables of the chosen database, on the connection just checked.
+                        this.connectedDatabase = val;
+                        this.IlistCombobox1 = DataPorterHelp.SqlSugarSQLServerHelper(this.ConnectionOf(val)).DbMaintenance.GetTableInfoList(false);
                         this.databasesComboBox.ItemsSource = this.IlistCombobox1;
                         // Selects the first table, which raises that combo box's selection
                         // handler.

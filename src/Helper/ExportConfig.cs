@@ -15,6 +15,9 @@ namespace LRCJQ
         public string TabelName { get; set; }
         /// <summary>The folder the queries' output files are written to; the config folder when empty.</summary>
         public string ExportPath { get; set; }
+        public string ImgExportPath { get; set; }
+        /// <summary>The ExportTitle of the query whose output gives the points field.</summary>
+        public string PointsField { get; set; }
         public List<ExeSql> ListSqlForDataTable { get; set; } = new List<ExeSql>();
     }
 
