@@ -1,6 +1,9 @@
 using System.Net;
 using System.Net.Sockets;
+using CPF;
+using CPF.Controls;
 using LRCJQ;
+using LRCJQ.DataManage;
 using LRCJQ.Helper;
 using Xunit;
 
@@ -9,23 +12,48 @@ namespace LRCJQ.Tests
     /// <summary>The SQL Server export's parts that need no server (none runs on these machines).</summary>
     public class SqlServerTests
     {
-        [Fact]
-        public async Task A_setting_gives_its_connection_string_and_a_refused_connection_reads_as_failed()
+        static int ClosedPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var model = new SQLServerModel { Server = $"127.0.0.1,{port}", DbAuthType = 1, UserName = "sa", PassWord = "a;b", DbName = "shop", TableName = "orders" };
+            return port;
+        }
+
+        [Fact]
+        public async Task A_setting_gives_its_connection_string_and_a_refused_connection_reads_as_failed()
+        {
+            var model = new SQLServerModel { Server = $"127.0.0.1,{ClosedPort()}", DbAuthType = 1, UserName = "sa", PassWord = "a;b", DbName = "shop", TableName = "orders" };
 
             string cs = model.ConncetionString;
             Assert.Equal("a;b", SQLServerModel.query(cs, "Password"));
             Assert.Equal("orders", SQLServerModel.query(cs, "TableName"));
             Assert.Equal("True", SQLServerModel.query(new SQLServerModel().ConncetionString, "Integrated Security"));
+            var typed = new SQLServerModel { ConncetionString = "Data Source=db1;Initial Catalog=shop;User ID=u;Password=p" };
+            Assert.Equal(("db1", "shop", "u", 1), (typed.Server, typed.DbName, typed.UserName, typed.DbAuthType));
 
             // The page appends a driver part; a refused connection gives null, which the page reports as failed.
             var helper = new DbHelperSQL { ConnectionString = cs + ";Connect Timeout=3;Driver=net.sourceforge.jtds.jdbc.Driver" };
             Assert.Null(await helper.GetSchemaColumnsFirstDataBasesAsync("ConncetionString"));
+        }
+
+        [Fact]
+        public async Task The_page_reports_a_refused_connection_check()
+        {
+            using var ui = UiSession.Begin();
+            var window = new Window { Title = "导出到SQL Server" };
+            window.Children.Add(new ExportToSqlServer(new List<SQLServerModel>()));
+            window.Show();
+            ui.TakeOutput();
+            ui.Execute($"type txtSQLServerPath Server=127.0.0.1,{ClosedPort()};User ID=sa;Password=x;Connect Timeout=3");
+            ui.Execute("type txtTargetTableName orders");
+            ui.Execute("type cbbSpecificType net.sourceforge.jtds.jdbc.Driver");
+            ui.Execute("click btnAddConfig");
+
+            string shown = "";
+            for (int i = 0; i < 100 && !shown.Contains("MessageBox"); i++) { await Task.Delay(100); shown += ui.TakeOutput(); }
+            Assert.Contains(CPFApplication.Current.Language["Help168"], shown);
         }
     }
 }
