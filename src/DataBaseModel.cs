@@ -70,7 +70,7 @@ namespace LRCJQ
 
     public class SQLServerModel : CpfObject, IExportBase
     {
-        public List<MappingField> listMappingField { get; set; }
+        public List<MappingField> XFields { get; set; }
         public string ExportName { get; set; }
 
 
@@ -140,9 +140,6 @@ namespace LRCJQ
         /// <summary>The text the settings' combo box shows.</summary>
         public string name => string.IsNullOrEmpty(ExportName) ? $"{Server}/{DbName}/{TableName}" : ExportName;
 
-        /// <summary>The field mapping (listMappingField) under the name the export pages use.</summary>
-        public List<MappingField> XFields { get => listMappingField; set => listMappingField = value; }
-
         /// <summary>The value of one part (e.g. "TableName") of a connection string; "" when it has none.</summary>
         public static string query(string connectionString, string key)
         {
@@ -170,7 +167,7 @@ namespace LRCJQ
         public string TemplateId { get; set; }
         public string ExportPath { get; set; }
         public string ImgExportPath { get; set; }
-        public List<MappingField> XFields { get => ListMappingField; set => ListMappingField = value; }
+        List<MappingField> IExportBase.XFields { get => ListMappingField; set => ListMappingField = value; }
         /// <summary>The setting's server and database as a MySqlConnector connection string.</summary>
         public string ConnString => new MySqlConnector.MySqlConnectionStringBuilder { Server = Server, Port = (uint)Port, UserID = UserName, Password = PassWord, Database = DbName }.ConnectionString;
 

@@ -47,15 +47,6 @@ namespace LRCJQ.Helper
             }
         }
 
-        /// <summary>Runs one command on ConnectionString's database.</summary>
-        public async Task<int> ExecuteNonQueryAsync(string sql)
-        {
-            await using var connection = new SqlConnection(ForSqlClient(ConnectionString));
-            await connection.OpenAsync();
-            await using var command = new SqlCommand(sql, connection);
-            return await command.ExecuteNonQueryAsync();
-        }
-
         /// <summary>
         /// The parts of a connection string that SQL Server takes: the page's strings also carry a
         /// TableName part and a chosen driver.
