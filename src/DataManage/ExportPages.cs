@@ -32,6 +32,11 @@ namespace LRCJQ.DataManage
             add.Click += (s, e) => html.AddConfigCommand();
             Items.Add(new TabItem { Header = "SQLite", Content = new ExportToSQLite(ExportSettings.Models.listSQLiteModel) { sqliteModel = new SQLiteModel() } });
             Items.Add(new TabItem { Header = "HTML", Content = new StackPanel { Children = { add, html } } });
+            var mysql = new ExportToMySQL(ExportSettings.Models.listMySQLModel ??= new List<MySQLModel>());
+            var addMySql = new Button { Name = "btnAddMySql", Content = "添加数据库" };
+            addMySql.Click += (s, e) => mysql.AddConfigCommand();
+            Items.Add(new TabItem { Header = "MySQL", Content = new StackPanel { Children = { addMySql, mysql } } });
+            Items.Add(new TabItem { Header = "SQL Server", Content = new ExportToSqlServer(ExportSettings.Models.listSQLServerModel ??= new List<SQLServerModel>()) });
         }
     }
 }

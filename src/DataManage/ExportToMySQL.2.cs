@@ -1,6 +1,10 @@
 using System.Collections;
 using System.Data;
+using System.Text.RegularExpressions;
 using CPF;
+using CPF.Controls;
+using MySqlConnector;
+using RALTARO_PCMS_Client.Controls;
 
 namespace LRCJQ.DataManage
 {
@@ -19,13 +23,12 @@ namespace LRCJQ.DataManage
         MySQLModel Chosen => _listMySQLModel != null && _selIndex >= 0 && _selIndex < _listMySQLModel.Count ? _listMySQLModel[_selIndex] : null;
 
         /// <summary>The saved MySQL settings.</summary>
-        static List<MySQLModel> GetListConfigName() => JsonDealCls.GetExportModels().listMySQLModel ?? new List<MySQLModel>();
+        static List<MySQLModel> GetListConfigName() => ExportSettings.Models.listMySQLModel ??= new List<MySQLModel>();
 
         static void UpdateConfigFile(List<MySQLModel> list)
         {
-            ExportModel models = JsonDealCls.GetExportModels();
-            models.listMySQLModel = list;
-            JsonDealCls.SaveExportModels(models);
+            ExportSettings.Models.listMySQLModel = list;
+            ExportSettings.Save();
         }
 
         /// <summary>Removes the setting whose config file is sheetName, and that file.</summary>
@@ -35,19 +38,19 @@ namespace LRCJQ.DataManage
             if (File.Exists(sheetName)) File.Delete(sheetName);
         }
 
-        /// <summary>Settings still to be made (added, with no table config written yet): one must be finished before another is added.</summary>
+        /// <summary>Settings left unmade (saved, their table config missing): they must be mended before another is added.</summary>
         static Task<List<MySQLModel>> GetOldData() => Task.Run(() => GetListConfigName().Where(m => !File.Exists(m.SheetName)).ToList());
 
         /// <summary>
-        /// The BulletinID a config gives a query's output: the first value of its "BulletinID" mapping field's
-        /// default among the query's fields (cols "*" = all); "" when it has none.
+        /// The BulletinID a config gives a query's output: the default of the query's "BulletinID" mapping field
+        /// (among cols, "*" = all); "" when it has none.
         /// </summary>
         static string GetJsonToContent(string name, string[] cols, TableConfigModel config) =>
             config.ListSqlForDataTable.Where(e => e.Name == name).SelectMany(e => e.ListMappingField)
                 .Where(f => f.FieldName == "BulletinID" && (cols.Contains("*") || cols.Contains(f.FieldName)))
                 .Select(f => f.DefaultValue).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? "";
 
-        /// <summary>The database options the page reads (LoadTables knows these two), shown by SheetName; sql is the kind's connection.</summary>
+        /// <summary>The database options of the page: the kinds LoadTables reads, shown by SheetName, each with its connection (sql).</summary>
         static DataTable GetDataTableToConfig(IList grid)
         {
             var options = new DataTable();
@@ -55,6 +58,78 @@ namespace LRCJQ.DataManage
             options.Columns.Add("sql");
             foreach (string kind in new[] { "MySql", "SQL Server" }) options.Rows.Add(kind, ConnStringHelper.GetConnString(kind));
             return options;
+        }
+
+        /// <summary>
+        /// Writes the task's rows into the chosen setting's table on its server with ExportGo's commands (their
+        /// names quoted for MySQL), through its mapping: every collected field, each to the column of its own
+        /// name, when it has none. A failure is shown and stops the generation.
+        /// </summary>
+        async Task<bool> WriteTaskRows()
+        {
+            try
+            {
+                var export = new ExportGo(_mySQLModel);
+                if (_mySQLModel.ListMappingField == null || _mySQLModel.ListMappingField.Count == 0) await ExportGo.LoadAllFields(export);
+                foreach (MappingField field in _mySQLModel.ListMappingField) field.TargetField ??= field.SourceField;
+                var helper = new ExportDbHelper(() => new MySqlConnection(_mySQLModel.ConnString));
+                foreach (ExportCmd cmd in export.ListCmds)
+                    await helper.ExecuteNonQueryAsync(new ExportSql(Regex.Replace(cmd.SQL.Text, @"\[((?:[^\]]|\]\])*)\]", m => "`" + m.Groups[1].Value.Replace("]]", "]").Replace("`", "``") + "`"), cmd.SQL.Values));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                OVERMessage.Show(ex.Message, 5000);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The MySQL page's new-setting dialog (添加数据库): server, port, user, password, database and table. It is
+        /// refused when a box is empty or the same server, port, database and table is saved; else the setting is
+        /// saved with its table config (one query reading the table) and DialogResult is true.
+        /// </summary>
+        class AddConfig : Window
+        {
+            readonly MySQLModel model = new MySQLModel();
+            readonly TextBox server = new TextBox { Name = "txtServer" }, port = new TextBox { Name = "txtPort" }, user = new TextBox { Name = "txtUser" },
+                password = new PasswordBox { Name = "txtPassword" }, database = new TextBox { Name = "txtDatabase" }, table = new TextBox { Name = "txtTable" };
+
+            public AddConfig()
+            {
+                Title = "添加数据库";
+                (server.Text, port.Text, user.Text) = (model.Server, model.Port.ToString(), model.UserName);
+                foreach (var box in new[] { server, port, user, password, database, table }) Children.Add(box);
+                var save = new Button { Name = "btnSave", Content = "保存" };
+                save.Click += (s, e) => Save();
+                Children.Add(save);
+            }
+
+            void Save()
+            {
+                if (new[] { server, port, user, database, table }.Any(b => b.Text.Trim() == "") || !int.TryParse(port.Text, out int p))
+                {
+                    MessageBox.Show("请填写服务器、端口、用户名、数据库和数据表");
+                    return;
+                }
+                (model.Server, model.Port, model.UserName, model.PassWord, model.DbName, model.TableName) = (server.Text.Trim(), p, user.Text.Trim(), password.Text, database.Text.Trim(), table.Text.Trim());
+                List<MySQLModel> list = GetListConfigName();
+                if (list.Any(m => string.Equals(m.Server, model.Server, StringComparison.OrdinalIgnoreCase) && m.Port == p
+                    && string.Equals(m.DbName, model.DbName, StringComparison.OrdinalIgnoreCase) && string.Equals(m.TableName, model.TableName, StringComparison.OrdinalIgnoreCase)))
+                {
+                    MessageBox.Show("该数据库配置已存在：" + model.DbName + "." + model.TableName);
+                    return;
+                }
+                model.ModelName = model.ExportName = model.DbName + "." + model.TableName;
+                model.SheetName = Path.Combine(PathConfig.ConfigDir, "MySQL", $"{model.Server}_{p}_{model.ModelName}.json");
+                Directory.CreateDirectory(Path.GetDirectoryName(model.SheetName));
+                var query = new ExeSql { Name = "获取标题", SheetName = model.TableName, Sql = $"SELECT * FROM `{model.TableName.Replace("`", "``")}`" };
+                File.WriteAllText(model.SheetName, JsonHelper.GetJson(new TableConfigModel { TabelName = model.TableName, ListSqlForDataTable = { query } }));
+                list.Add(model);
+                UpdateConfigFile(list);
+                DialogResult = true;
+                Close();
+            }
         }
     }
 }

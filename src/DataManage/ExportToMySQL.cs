@@ -459,6 +459,10 @@ namespace LRCJQ.DataManage
 		{
 			_mySQLModel.ImgExportPath = b.ToString();
 			wizard.IsFlipOverButtonEnabled = false;
+			if (!await WriteTaskRows())
+			{
+				return;
+			}
 			TableConfigModel tableConfig = JsonHelper.GetModelToJson(cbbSelConfig.Text);
 			DataView dataView = (DataView)IListData;
 			// This return leaves page flipping disabled, as do the error returns inside the loop.

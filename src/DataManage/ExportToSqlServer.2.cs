@@ -5,12 +5,14 @@ namespace LRCJQ.DataManage
 {
     public partial class ExportToSqlServer
     {
-        /// <summary>The export of the task's rows to a SQL Server setting: its commands run on the setting's connection.</summary>
-        static ExportGo SetExportGo(SQLServerModel model)
+        /// <summary>
+        /// The export of the task's rows to a SQL Server setting, its commands run on the setting's connection;
+        /// a field not yet mapped goes to the column of its own name.
+        /// </summary>
+        public static ExportGo SetExportGo(SQLServerModel model)
         {
-            ExportGo export = ExportGo.Create(model);
-            export.BaseHelper = new DbHelperSQL { ConnectionString = model.ConncetionString };
-            return export;
+            foreach (MappingField field in model.XFields ?? new List<MappingField>()) field.TargetField ??= field.SourceField;
+            return new ExportGo(model) { BaseHelper = new ExportDbHelper(() => new SqlConnection(DbHelperSQL.ForSqlClient(model.ConncetionString))) };
         }
 
         /// <summary>The checked connection on another database of its server.</summary>
