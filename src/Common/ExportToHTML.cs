@@ -22,7 +22,13 @@ namespace LRCJQ.Common
         /// </summary>
         public void addTree(string modelName)
         {
-            HTMLModel model = ExportSettings.Models.listHTMLModel.First(m => m.ModelName == modelName);
+            HTMLModel model = ExportSettings.Models.listHTMLModel.FirstOrDefault(m => m.ModelName == modelName);
+            if (model == null)
+            {
+                // Another page's output (the MySQL page's queries): only its name goes into the tree.
+                Tree.Add(modelName);
+                return;
+            }
             DataTable rows = ExportGo.SourceRows();
             List<DataColumn> fields = ExportGo.Fields(rows);
             var html = new StringBuilder($"<!DOCTYPE html>\n<html><head><meta charset=\"{model.FileEncode}\"><title>{WebUtility.HtmlEncode(modelName)}</title></head><body>\n<table border=\"1\">\n");

@@ -39,7 +39,7 @@ namespace LRCJQ.DataManage
         }
 
         /// <summary>Settings left unmade (saved, their table config missing): they must be mended before another is added.</summary>
-        static Task<List<MySQLModel>> GetOldData() => Task.Run(() => GetListConfigName().Where(m => !File.Exists(m.SheetName)).ToList());
+        static Task<List<MySQLModel>> GetOldData() => Task.FromResult(GetListConfigName().Where(m => !File.Exists(m.SheetName)).ToList());
 
         /// <summary>
         /// The BulletinID a config gives a query's output: the default of the query's "BulletinID" mapping field
