@@ -55,7 +55,7 @@ namespace LRCJQ.Tests
                 Run("type path " + dir);
                 string shown = Run("click 确定");
                 for (int i = 0; i < 100 && !shown.Contains("生成成功"); i++) { await Task.Delay(100); shown += ui.TakeOutput(); }
-                Assert.Contains("生成成功", shown);
+                Assert.True(shown.Contains("生成成功"), shown);
 
                 var written = new List<string>();
                 await using (var reader = await new MySqlCommand($"SELECT CONCAT(title, ' ', url) FROM `{table}` ORDER BY id", db).ExecuteReaderAsync())
