@@ -108,7 +108,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// 配置数据
         /// </summary>
-        public System.Collections.IList IListData { get; set; }
+        public System.Collections.IList IListData { get => GetValue<IList>(); set => SetValue(value); }
 
         /// <summary>
         /// 表数据绑定
@@ -172,8 +172,8 @@ namespace LRCJQ.DataManage
                 {
                     CPF.Controls.TextBox txtSQLServerPath = this.fillInDataPanel.FindName("txtSQLServerPath") as CPF.Controls.TextBox;
                     CPF.Controls.TextBox txtTargetTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;
-                    // Unlike SelConfig, only -1 falls back to the preselected setting here; index
-                    // 0 uses the combo box's own item.
+                    // Only -1 falls back to the preselected setting; index 0 uses the combo box's
+                    // own item.
                     if (this.selConfigComboBox.SelectedIndex == -1)
                     {
                         txtSQLServerPath.Text = this.selectedSqlServerModel?.ConncetionString;
@@ -359,12 +359,12 @@ namespace LRCJQ.DataManage
         }
 
         /// <summary>
-        /// Fills connection and table text from the chosen setting; index -1 or 0 uses the
+        /// Fills connection and table text from the chosen setting; index -1 uses the
         /// preselected setting.
         /// </summary>
         void SelConfig(CpfObject s, CPF.CPFPropertyChangedEventArgs eventArgs)
         {
-            if ((s as ComboBox).SelectedIndex == -1 || (s as ComboBox).SelectedIndex == 0)
+            if ((s as ComboBox).SelectedIndex == -1)
             {
                 TextBox txtSQLServerPath = this.fillInDataPanel.FindName("txtSQLServerPath") as CPF.Controls.TextBox;
                 TextBox txtTargetTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;

@@ -10,6 +10,7 @@ using Xunit;
 namespace LRCJQ.Tests
 {
     /// <summary>The SQL Server export's parts that need no server (none runs on these machines).</summary>
+    [Collection("export settings")]
     public class SqlServerTests
     {
         static int ClosedPort()
@@ -39,21 +40,32 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
-        public async Task The_page_reports_a_refused_connection_check()
+        public async Task The_page_reports_a_refused_check_loads_the_fields_and_builds_the_rows_commands()
         {
+            string task = "export_" + Guid.NewGuid().ToString("N");
+            var rows = new SqliteDal_CJDB(task);
+            rows.CreateTable("[" + task + "]", new List<string> { "title", "url" });
+            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "a" }, { "url", "u1" } });
+            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "b" }, { "url", "u2" } });
+            (ExportGo.Source, ExportGo.SourceTable) = (rows, task);
+            var model = new SQLServerModel { ConncetionString = "Server=db1;Database=shop;User ID=u;Password=p", TableName = "orders" };
             using var ui = UiSession.Begin();
             var window = new Window { Title = "导出到SQL Server" };
-            window.Children.Add(new ExportToSqlServer(new List<SQLServerModel>()));
+            window.Children.Add(new ExportToSqlServer(new List<SQLServerModel> { model }) { sqlServerModel = model });
             window.Show();
-            ui.TakeOutput();
             ui.Execute($"type txtSQLServerPath Server=127.0.0.1,{ClosedPort()};User ID=sa;Password=x;Connect Timeout=3");
             ui.Execute("type txtTargetTableName orders");
             ui.Execute("type cbbSpecificType net.sourceforge.jtds.jdbc.Driver");
-            ui.Execute("click btnAddConfig");
-
-            string shown = "";
+            string shown = ui.Execute("click btnAddConfig");
             for (int i = 0; i < 100 && !shown.Contains("MessageBox"); i++) { await Task.Delay(100); shown += ui.TakeOutput(); }
-            Assert.Contains(CPFApplication.Current.Language["Help168"], shown);
+            Assert.Contains("连接失败", shown);
+            ui.Execute("click 确定");
+
+            ui.Execute("click 下一步");
+            Assert.Contains("字段加载成功", ui.Execute("click btnRefreshFields"));
+            ExportGo export = ExportToSqlServer.SetExportGo(model);
+            Assert.Equal("INSERT INTO [orders] ([title],[url]) VALUES (@p0,@p1)", export.ListCmds[0].SQL.Text);
+            Assert.Equal(new object[] { "b", "u2" }, export.ListCmds[1].SQL.Values);
         }
     }
 }
