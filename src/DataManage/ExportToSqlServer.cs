@@ -344,9 +344,10 @@ namespace LRCJQ.DataManage
                     return;
                 }
             }
-            // The checked connection and table become the chosen setting; the inputs are cleared
-            // before the database list is loaded.
+            // The checked connection and table become the chosen setting, saved; the inputs are
+            // cleared before the database list is loaded.
             this.listSQLServerModel.Add(this.selectedSqlServerModel = new SQLServerModel { ConncetionString = ConncetionString, TableName = TableName });
+            ExportSettings.Save();
             txtConnectionString.Text = string.Empty;
             txtTableName.Text = string.Empty;
             Window w1s = CPFApplication.MainWindow;
