@@ -419,6 +419,7 @@ namespace LRCJQ
             tabControl1.Children.Add(tabItem1);
             tabControl1.Children.Add(tabItem2);
             tabControl1.Children.Add(tabItem3);
+            tabControl1.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName) });
             tabControl1.Children.Add(tabItem4);
 
             //任务组名称和任务名称为0时的初始值，避免报空错误
