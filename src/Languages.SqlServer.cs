@@ -3,7 +3,9 @@ namespace LRCJQ
     /// <summary>The texts of the language keys the SQL Server export page shows, set when the program's code loads.</summary>
     static class SqlServerLanguages
     {
+#pragma warning disable CA2255 // set once for the whole program, before any page shows a text
         [System.Runtime.CompilerServices.ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Load()
         {
             var language = CPF.CPFApplication.Current.Language;

@@ -63,7 +63,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// Writes the task's rows into the chosen setting's table on its server with ExportGo's commands (their
         /// names quoted for MySQL), through its mapping: every collected field, each to the column of its own
-        /// name, when it has none. A failure is shown and stops the generation.
+        /// name, when it has none (LoadAllFields). A failure is shown and stops the generation.
         /// </summary>
         async Task<bool> WriteTaskRows()
         {
@@ -71,7 +71,6 @@ namespace LRCJQ.DataManage
             {
                 var export = new ExportGo(_mySQLModel);
                 if (_mySQLModel.ListMappingField == null || _mySQLModel.ListMappingField.Count == 0) await ExportGo.LoadAllFields(export);
-                foreach (MappingField field in _mySQLModel.ListMappingField) field.TargetField ??= field.SourceField;
                 var helper = new ExportDbHelper(() => new MySqlConnection(_mySQLModel.ConnString));
                 foreach (ExportCmd cmd in export.ListCmds)
                     await helper.ExecuteNonQueryAsync(new ExportSql(Regex.Replace(cmd.SQL.Text, @"\[((?:[^\]]|\]\])*)\]", m => "`" + m.Groups[1].Value.Replace("]]", "]").Replace("`", "``") + "`"), cmd.SQL.Values));

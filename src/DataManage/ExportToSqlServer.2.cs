@@ -5,15 +5,9 @@ namespace LRCJQ.DataManage
 {
     public partial class ExportToSqlServer
     {
-        /// <summary>
-        /// The export of the task's rows to a SQL Server setting, its commands run on the setting's connection;
-        /// a field not yet mapped goes to the column of its own name.
-        /// </summary>
-        public static ExportGo SetExportGo(SQLServerModel model)
-        {
-            foreach (MappingField field in model.XFields ?? new List<MappingField>()) field.TargetField ??= field.SourceField;
-            return new ExportGo(model) { BaseHelper = new ExportDbHelper(() => new SqlConnection(DbHelperSQL.ForSqlClient(model.ConncetionString))) };
-        }
+        /// <summary>The export of the task's rows to a SQL Server setting: its commands run on the setting's connection.</summary>
+        public static ExportGo SetExportGo(SQLServerModel model) =>
+            new ExportGo(model) { BaseHelper = new ExportDbHelper(() => new SqlConnection(DbHelperSQL.ForSqlClient(model.ConncetionString))) };
 
         /// <summary>The checked connection on another database of its server.</summary>
         string ConnectionOf(string database) =>

@@ -7,7 +7,6 @@ using Xunit;
 namespace LRCJQ.Tests
 {
     /// <summary>The MySQL export page of a task's 数据导出 tab on MariaDB (the LRCJQ_MYSQL setting, else .ci/run's test database), driven with the loop's commands.</summary>
-    [Collection("export settings")]
     public class ExportMySqlTests
     {
         [Fact]

@@ -10,7 +10,6 @@ using Xunit;
 namespace LRCJQ.Tests
 {
     /// <summary>The SQL Server export's parts that need no server (none runs on these machines).</summary>
-    [Collection("export settings")]
     public class SqlServerTests
     {
         static int ClosedPort()

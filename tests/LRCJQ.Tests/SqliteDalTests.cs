@@ -2,9 +2,7 @@ using System.Data.SQLite;
 using LRCJQ;
 using Xunit;
 
-// DBclassHelper.database_folder and Constant.App.BasePath are set only here (one class: its tests run one at a time,
-// and not beside the export pages' tests, which read the task's rows from that folder)
-[Collection("export settings")]
+// DBclassHelper.database_folder and Constant.App.BasePath are set only here (one class: its tests run one at a time)
 public class SqliteDalTests
 {
     static Dictionary<string, object> D(params object[] kv)
