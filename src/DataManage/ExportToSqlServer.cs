@@ -688,9 +688,8 @@ namespace LRCJQ.DataManage
                     {
                         this.selectedTableIndex = (a as CPF.Controls.ComboBox).SelectedIndex;
                         this.selectedTableName = val;
-                        // Reads the columns through the connection of the database whose tables are
-                        // listed.
-                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper(this.ConnectionOf(this.connectedDatabase)).GetTableColumns(val);
+                        // Reads the columns on the checked connection, now on the chosen database.
+                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper(this.sqlHelper.ConnectionString).GetTableColumns(val);
                     }
                 }
             }
@@ -711,9 +710,9 @@ namespace LRCJQ.DataManage
                     {
                         this.exportWizard.DatabaseName = val;
 
-                        // Lists the tables of the chosen database, on the connection just checked.
-                        this.connectedDatabase = val;
-                        this.IlistCombobox1 = DataPorterHelp.SqlSugarSQLServerHelper(this.ConnectionOf(val)).DbMaintenance.GetTableInfoList(false);
+                        // The checked connection goes to the chosen database, whose tables are listed.
+                        this.sqlHelper.ConnectionString = this.ConnectionOf(this.connectedDatabase = val);
+                        this.IlistCombobox1 = DataPorterHelp.SqlSugarSQLServerHelper(this.sqlHelper.ConnectionString).DbMaintenance.GetTableInfoList(false);
                         this.databasesComboBox.ItemsSource = this.IlistCombobox1;
                         // Selects the first table, which raises that combo box's selection
                         // handler.
