@@ -57,7 +57,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		public MySQLModel mySQLModel { get; set; }
+		public MySQLModel mySQLModel { get => _mySQLModel; set => _mySQLModel = value; }
 
 		public ComboBox cbbSelConfig { get; set; }
 
@@ -276,7 +276,7 @@ namespace LRCJQ.DataManage
 			if (listModel == null || listModel.Count == 0)
 			{
 				AddConfig addConfig = new AddConfig();
-				addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
+				await addConfig.ShowDialog(CPF.Controls.Window.GetWindow(this));
 				if (addConfig.DialogResult)
 				{
 					_listMySQLModel = ListConfig;
@@ -459,6 +459,10 @@ namespace LRCJQ.DataManage
 		{
 			_mySQLModel.ImgExportPath = b.ToString();
 			wizard.IsFlipOverButtonEnabled = false;
+			if (!await WriteTaskRows())
+			{
+				return;
+			}
 			TableConfigModel tableConfig = JsonHelper.GetModelToJson(cbbSelConfig.Text);
 			DataView dataView = (DataView)IListData;
 			// This return leaves page flipping disabled, as do the error returns inside the loop.

@@ -1,0 +1,16 @@
+using Microsoft.Data.SqlClient;
+using LRCJQ.Helper;
+
+namespace LRCJQ.DataManage
+{
+    public partial class ExportToSqlServer
+    {
+        /// <summary>The export of the task's rows to a SQL Server setting: its commands run on the setting's connection.</summary>
+        public static ExportGo SetExportGo(SQLServerModel model) =>
+            new ExportGo(model) { BaseHelper = new ExportDbHelper(() => new SqlConnection(DbHelperSQL.ForSqlClient(model.ConncetionString))) };
+
+        /// <summary>The checked connection on another database of its server.</summary>
+        string ConnectionOf(string database) =>
+            new SqlConnectionStringBuilder(DbHelperSQL.ForSqlClient(this.sqlHelper.ConnectionString)) { InitialCatalog = database ?? "" }.ConnectionString;
+    }
+}
