@@ -17,16 +17,16 @@ namespace LRCJQ
     {
         CheckBox rememberPassword;
         CheckBox automaticLogin;
-        AppModel model;
+        AppModel model = new AppModel();
         private string UserName
         {
-            get { return model.GetValue<string>(); }
-            set { model.SetValue(value); }
+            get { return model.userModel.UserName; }
+            set { model.userModel.UserName = value; }
         }
         private string PassWord
         {
-            get { return model.GetValue<string>(); }
-            set { model.SetValue(value); }
+            get { return model.userModel.Password; }
+            set { model.userModel.Password = value; }
         }
         protected override void InitializeComponent()
         {
@@ -55,6 +55,8 @@ namespace LRCJQ
                 UserName = setModel.Username;
                 PassWord = setModel.Password;
             }
+            FindItem<TextBox>("账号").Bind(TextBox.TextProperty, this, nameof(UserName), BindingMode.TwoWay);
+            FindItem<TextBox>("密码").Bind(TextBox.TextProperty, this, nameof(PassWord), BindingMode.TwoWay);
 
             if (automaticLogin.IsChecked == true&& rememberPassword.IsChecked == true)
             {
@@ -66,7 +68,7 @@ namespace LRCJQ
         {
             LoadingAllert.Default.SetAnimation(AnimationType.Rotate).Start();
             LoadingAllert.Default.Blur = 5;
-            var loginInfo = await LoginCls.login(UserName, PassWord);
+            var loginInfo = await LoginCls.Instance.Login(UserName, PassWord);
             if (loginInfo)
             {
                 automaticLogin.IsChecked = automaticLogin.IsChecked ?? false;
@@ -75,7 +77,7 @@ namespace LRCJQ
                     var setModel = new SetModel() { Id = Guid.NewGuid().ToString().Replace("-", ""), AutomaticLogin = true.ToString(), RememberPassword = true.ToString(), Username = UserName, Password = PassWord };
                     LoginCls.SaveLoginCache(setModel);
                 }
-                new MainWindow().Show();
+                new MainWindow() { DataContext = DataContext, CommandContext = CommandContext }.Show();
                 Close();
             }
             else
