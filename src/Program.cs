@@ -34,7 +34,7 @@ namespace LRCJQ
             CefRuntime.Initialize(mainArgs, new CefSettings() { CachePath = cachePath, PersistSessionCookies = true }, app,
                 IntPtr.Zero);
             MainModel mainViewModel = new MainModel();
-            Application.Run(new MainWindow()
+            Application.Run(new LoginWindow()
             {
                 DataContext = mainViewModel,
                 CommandContext = mainViewModel
