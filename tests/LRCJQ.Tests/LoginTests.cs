@@ -11,7 +11,7 @@ namespace LRCJQ.Tests
     [Collection("sign-in")]
     public class LoginTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
