@@ -52,18 +52,30 @@ namespace LRCJQ.Tests
         public void The_start_command_shows_the_main_window_with_the_saved_task_tree()
         {
             SaveTree("电商", "淘宝", "");
+            var settings = SignInServer.StandIn.Load(Path.Combine(AppContext.BaseDirectory, "signin.json"));
+            int port = LoginTests.FreePort();
+            using var server = new SignInServer.StandIn(settings, port);
             var dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
             var start = new ProcessStartInfo(dotnet, "LRCJQ.dll")
             {
                 WorkingDirectory = AppContext.BaseDirectory,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                Environment = { ["LRCJQ_SERVER_URL"] = $"http://127.0.0.1:{port}/", ["HOME"] = Directory.CreateTempSubdirectory().FullName },
             };
             using var program = Process.Start(start);
+            var seen = new System.Text.StringBuilder();
+            program.OutputDataReceived += (s, e) => { lock (seen) seen.AppendLine(e.Data); };
+            program.BeginOutputReadLine();
+            program.StandardInput.WriteLine($"type 账号 {settings.UserName}");
+            program.StandardInput.WriteLine($"type 密码 {settings.Password}");
+            program.StandardInput.WriteLine("click 登录");
+            for (int i = 0; i < 600 && !seen.ToString().Contains("Window MainWindow"); i++) Thread.Sleep(100);
             program.StandardInput.WriteLine("show");
             program.StandardInput.Close();
-            var output = program.StandardOutput.ReadToEnd();
             Assert.True(program.WaitForExit(60000));
+            program.WaitForExit();
+            var output = seen.ToString();
 
             Assert.Contains("Window MainWindow", output);
             Assert.Contains("TabItem \"主界面\" (selected)", output);
