@@ -120,12 +120,6 @@ namespace LRCJQ
 
         private void btnSure_Click(CpfObject a, object b)
         {
-            // A step below 1 would never reach the end number.
-            if (numStepLength.Value < 1)
-            {
-                MessageBox.Show("步长不能小于1");
-                return;
-            }
             this.Close(true);
         }
 

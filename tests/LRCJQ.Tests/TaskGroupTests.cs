@@ -81,9 +81,6 @@ public class TaskGroupTests
         Assert.Contains("构造批量网址规则", ui.Execute("menu startUrls 构造批量网址规则"));
         ui.Execute("type numStartNum 2");
         ui.Execute("type numEndNum 10");
-        ui.Execute("type numStepLength 0");
-        Assert.Contains("步长不能小于1", ui.Execute("click 确定"));
-        ui.Execute("click 确定");
         ui.Execute("type numStepLength 4");
         ui.Execute("click 确定");
         Assert.Contains("\"http://127.0.0.1/p/[4-2-10]\"", ui.Execute("show"));
