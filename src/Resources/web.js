@@ -1,23 +1,23 @@
 // The page script of a task's run panel (RunTaskControl): its browser runs it on the loaded page before each script.
 (function () {
     if (window.appCollection) return;
-    var stopKey = 'appCollection.stop', message = null;
-    function store() { try { return window.sessionStorage; } catch (e) { return null; } }
-    function take(key) { var s = store(), v = s && s.getItem(key); if (v) s.removeItem(key); return v; }
+    // Stop() marks the tab's window name, which stays while the tab goes from page to page.
+    var stopMark = 'appCollection.stop', message = null;
+    function stopped() { var v = window.name === stopMark; if (v) window.name = ''; return v; }
 
     window.appCollection = {
         // The loaded page's text, URL-encoded. While there is none (no web page, the placeholder page, an empty
         // page) it is "Error", or "Stop" once after Stop().
         GetRequiredData: function () {
             var body = document.body, text = /^https?:$/.test(location.protocol) && body && !document.getElementById('catching') ? body.innerText.trim() : '';
-            if (text) { take(stopKey); return encodeURIComponent(text); }
-            return take(stopKey) ? 'Stop' : 'Error';
+            if (text) { stopped(); return encodeURIComponent(text); }
+            return stopped() ? 'Stop' : 'Error';
         },
-        Stop: function () { var s = store(); if (s) s.setItem(stopKey, '1'); }
+        Stop: function () { window.name = stopMark; }
     };
 
     // A simulated run starts from a clean state.
-    window.py = { CopyTestTask: function () { take(stopKey); message = null; return true; } };
+    window.py = { CopyTestTask: function () { stopped(); message = null; return true; } };
 
     // Carries out the message sent to the page: "SimulationReset|<url>" puts the url's page in place of this one
     // at once (read by the next GetRequiredData).
