@@ -27,6 +27,15 @@ namespace CPF.Cef
         static Task<IBrowser> browser;
         static readonly object gate = new object();
 
+        // Chromium's processes end with the program, as CEF's helper processes do.
+        static CefRuntime()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+            {
+                try { if (browser?.IsCompletedSuccessfully == true) browser.Result.Process?.Kill(true); } catch { }
+            };
+        }
+
         public static int ExecuteProcess(CpfCefMainArgs args, CpfCefApp application, IntPtr windowsSandboxInfo) => -1;
 
         public static void Initialize(CpfCefMainArgs args, CefSettings settings, CpfCefApp application, IntPtr windowsSandboxInfo)
