@@ -10,6 +10,7 @@ namespace LRCJQ
         MainWindow mainWindow;
         TaskItem taskItem;
         public WebWindow webWindow;
+        CreateTask createTask;
         public WebBrowserEx cefPage => webWindow.webBrowser1;
         /// <summary>
         /// 采集完成后自动关闭
@@ -26,6 +27,10 @@ namespace LRCJQ
             this.taskItem = taskItem;
             // 采集数据存入任务组的数据库（提取数据库/任务组名.s3db），表名为任务名
             webWindow = new WebWindow(taskItem?.lrcqPath, (taskItem?.Parent as TaskItem)?.inputValue ?? "测试");
+            createTask = new CreateTask((taskItem?.Parent as TaskItem)?.inputValue);
+            // 任务的模型（任务项已有的；否则有任务文件时读自该文件，无则为表单按模板所建的）：设置表单所编辑的即浏览器所采集的
+            createTask.taskModel = webWindow.TaskModel = taskItem?.TaskModel ?? (string.IsNullOrEmpty(taskItem?.lrcqPath) ? createTask.taskModel : webWindow.TaskModel);
+            if (taskItem != null) taskItem.TaskModel = createTask.taskModel;
         }
 
         /// <summary>
@@ -33,16 +38,15 @@ namespace LRCJQ
         /// </summary>
         protected override void InitializeComponent()
         {
-            Children.Add(new CreateTask((taskItem?.Parent as TaskItem)?.inputValue));
+            Children.Add(createTask);
         }
 
         /// <summary>
-        /// 从任务文件打开任务（无文件时为新任务），并在主界面新开其标签页
+        /// 从任务文件打开任务（无文件时为新任务，模型由任务页定），并在主界面新开其标签页
         /// </summary>
         public static void OpenTaskPath(MainWindow mainWindow, TaskItem taskItem, string lrcqPath, CJItem parent)
         {
             taskItem.lrcqPath = lrcqPath;
-            taskItem.TaskModel = JsonDealCls.GetTaskModel(lrcqPath);
             TabItem tabItem = new TabItem { Header = taskItem.inputValue, Content = new TaskForm(mainWindow, taskItem) };
             mainWindow.tabMain.Items.Add(tabItem);
             mainWindow.tabMain.SelectedIndex = mainWindow.tabMain.Items.Count - 1;

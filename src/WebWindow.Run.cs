@@ -44,6 +44,9 @@ namespace LRCJQ
             LoadURL("about:blank");
         }
 
+        /// <summary>The task the window collects.</summary>
+        public TaskModel TaskModel { get => taskModel; set => taskModel = value; }
+
         protected override void InitializeComponent()
         {
             Content = webBrowser1 = new WebBrowserEx();

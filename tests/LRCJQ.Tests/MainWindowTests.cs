@@ -193,6 +193,43 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
+        public void Settings_typed_into_a_tasks_tab_with_a_data_step_are_what_its_run_collects()
+        {
+            string root = $"http://127.0.0.1:{LoginTests.FreePort()}/", table = "t" + Guid.NewGuid().ToString("N");
+            using var listener = new System.Net.HttpListener { Prefixes = { root } };
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    ctx.Response.ContentType = "text/html; charset=utf-8";
+                    ctx.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("<html><body><ul><li>价格:12元</li><li>价格:34元</li></ul></body></html>"));
+                    ctx.Response.Close();
+                }
+            });
+            using var ui = UiSession.Begin();
+            var main = Start(ui);
+            CreateTask(ui, "淘宝");
+            var form = OpenTab(ui, main, "淘宝");
+            ui.Execute("type title " + table);
+            ui.Execute("type startUrls " + root + "list.html");
+            ui.Execute("type listXPath //ul/li");
+            ui.Execute("click 数据处理");
+            ui.Execute("click 内容截取");
+            ui.Execute("click 数据处理");
+            ui.Execute("type StartStr 价格:");
+            ui.Execute("type EndStr 元");
+            ui.Execute("close");
+
+            ui.Execute("click 全部运行");
+            var rows = new System.Data.DataTable();
+            for (int i = 0; i < 300 && rows.Rows.Count < 2; i++, Thread.Sleep(100))
+                try { rows = form.webWindow.sdal.GetDataTable($"select * from [{table}]"); } catch { }
+            Assert.Equal(new[] { "12", "34" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r["内容"] + ""));
+        }
+
+        [Fact]
         public void RunTask_finds_the_task_by_group_and_name_and_adds_it_again_under_its_folders_group()
         {
             SaveTree("电商", "淘宝", Path.Combine(Sys.AppPath, "任务组", "电商", "淘宝.json"));
