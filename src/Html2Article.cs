@@ -102,7 +102,7 @@ namespace LRCJQ
                 }
                 string match2;
                 string match3;
-                Html2Article.GetContent(bodyText, out match2, out match3);
+                Html2Article.GetContent(bodyText.Replace("{", "").Replace("}", ""), out match2, out match3);
                 result.Body = match2;
                 result.BodyWithTag = match3;
                 int length = match2.Length;

@@ -12,6 +12,7 @@ public class Html2ArticleTests
         Assert.Equal("标题T", a.Title);
         Assert.Equal(new DateTime(2024, 3, 5, 10, 20, 0), a.CreateTime);
         Assert.Contains("用来测试正文提取", a.Body);
+        Assert.DoesNotContain("{", a.Body + a.BodyWithTag);
         Assert.Contains("<p>", a.BodyWithTag);
         Assert.Null(Html2Article.GetArticle(""));
     }
