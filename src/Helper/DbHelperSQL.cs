@@ -30,21 +30,14 @@ namespace LRCJQ.Helper
             }
         }
 
-        /// <summary>Whether the database holds the table; false when it cannot be reached.</summary>
+        /// <summary>Whether the database holds the table.</summary>
         public async Task<bool> TableExists(string connectionString, string tableName)
         {
-            try
-            {
-                await using var connection = new SqlConnection(ForSqlClient(connectionString));
-                await connection.OpenAsync();
-                await using var command = new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @name", connection);
-                command.Parameters.AddWithValue("@name", tableName);
-                return (int)await command.ExecuteScalarAsync() > 0;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            await using var connection = new SqlConnection(ForSqlClient(connectionString));
+            await connection.OpenAsync();
+            await using var command = new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @name", connection);
+            command.Parameters.AddWithValue("@name", tableName);
+            return (int)await command.ExecuteScalarAsync() > 0;
         }
 
         /// <summary>
