@@ -84,8 +84,9 @@ namespace LRCJQ.DataManage
         }
 
         /// <summary>
-        /// The MySQL page's new-setting dialog (添加数据库): server, port, user, password, database and table. The setting
-        /// is saved with its table config (one query reading the table) and DialogResult is true.
+        /// The MySQL page's new-setting dialog (添加数据库): server, port, user, password, database and table. It is
+        /// refused when a box is empty or the same server, port, database and table is saved; else the setting is
+        /// saved with its table config (one query reading the table) and DialogResult is true.
         /// </summary>
         class AddConfig : Window
         {
@@ -105,9 +106,19 @@ namespace LRCJQ.DataManage
 
             void Save()
             {
-                int.TryParse(port.Text, out int p);
+                if (new[] { server, port, user, database, table }.Any(b => b.Text.Trim() == "") || !int.TryParse(port.Text, out int p))
+                {
+                    MessageBox.Show("请填写服务器、端口、用户名、数据库和数据表");
+                    return;
+                }
                 (model.Server, model.Port, model.UserName, model.PassWord, model.DbName, model.TableName) = (server.Text.Trim(), p, user.Text.Trim(), password.Text, database.Text.Trim(), table.Text.Trim());
                 List<MySQLModel> list = GetListConfigName();
+                if (list.Any(m => string.Equals(m.Server, model.Server, StringComparison.OrdinalIgnoreCase) && m.Port == p
+                    && string.Equals(m.DbName, model.DbName, StringComparison.OrdinalIgnoreCase) && string.Equals(m.TableName, model.TableName, StringComparison.OrdinalIgnoreCase)))
+                {
+                    MessageBox.Show("该数据库配置已存在：" + model.DbName + "." + model.TableName);
+                    return;
+                }
                 model.ModelName = model.ExportName = model.DbName + "." + model.TableName;
                 model.SheetName = Path.Combine(PathConfig.ConfigDir, "MySQL", $"{model.Server}_{p}_{model.ModelName}.json");
                 Directory.CreateDirectory(Path.GetDirectoryName(model.SheetName));

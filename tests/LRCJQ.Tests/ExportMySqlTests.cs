@@ -40,8 +40,13 @@ namespace LRCJQ.Tests
                 }
 
                 Run("click MySQL");
-                Fill(table);
+                Fill("");
+                Assert.Contains("请填写服务器、端口、用户名、数据库和数据表", Answer("click btnSave"));
+                Run("type txtTable " + table);
                 Run("click btnSave");
+                Fill(table);
+                Assert.Contains("该数据库配置已存在", Answer("click btnSave"));
+                Run("close");
 
                 Run("click MySql");
                 Assert.Contains("- " + table, Run("show"));
