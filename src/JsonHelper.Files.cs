@@ -7,11 +7,10 @@ namespace LRCJQ;
 /// <summary>JSON files of a task: its .lrc file, its run history (~) and its snapshots (@).</summary>
 public static partial class JsonHelper
 {
-    /// <summary>The file's object, or null when the file is missing or not valid JSON of that type.</summary>
+    /// <summary>The file's object, or null when the file is missing.</summary>
     public static T ReadJson<T>(string path)
     {
-        try { return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : default; }
-        catch (JsonException) { return default; }
+        return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : default;
     }
 
     /// <summary>The file's JSON array, or an empty list.</summary>
