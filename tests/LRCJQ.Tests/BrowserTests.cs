@@ -26,10 +26,7 @@ public class BrowserFixture : IDisposable
 
     public BrowserFixture()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        Url = "http://127.0.0.1:" + LRCJQ.Tests.LoginTests.FreePort();
         listener.Prefixes.Add(Url + "/");
         listener.Start();
         Task.Run(async () =>

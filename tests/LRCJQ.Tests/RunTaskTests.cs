@@ -29,10 +29,7 @@ namespace LRCJQ.Tests
 
         protected RunPanelFixture()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            root = $"http://127.0.0.1:{((IPEndPoint)l.LocalEndpoint).Port}/";
-            l.Stop();
+            root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
             listener.Prefixes.Add(root);
             listener.Start();
             Task.Run(async () =>

@@ -12,19 +12,10 @@ namespace LRCJQ.Tests
     /// <summary>The SQL Server export's parts that need no server (none runs on these machines).</summary>
     public class SqlServerTests
     {
-        static int ClosedPort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public async Task A_setting_gives_its_connection_string_and_a_refused_connection_reads_as_failed()
         {
-            var model = new SQLServerModel { Server = $"127.0.0.1,{ClosedPort()}", DbAuthType = 1, UserName = "sa", PassWord = "a;b", DbName = "shop", TableName = "orders" };
+            var model = new SQLServerModel { Server = $"127.0.0.1,{LoginTests.FreePort()}", DbAuthType = 1, UserName = "sa", PassWord = "a;b", DbName = "shop", TableName = "orders" };
 
             string cs = model.ConncetionString;
             Assert.Equal("a;b", SQLServerModel.query(cs, "Password"));
@@ -52,7 +43,7 @@ namespace LRCJQ.Tests
             var window = new Window { Title = "导出到SQL Server" };
             window.Children.Add(new ExportToSqlServer(new List<SQLServerModel> { model }) { sqlServerModel = model });
             window.Show();
-            ui.Execute($"type txtSQLServerPath Server=127.0.0.1,{ClosedPort()};User ID=sa;Password=x;Connect Timeout=3");
+            ui.Execute($"type txtSQLServerPath Server=127.0.0.1,{LoginTests.FreePort()};User ID=sa;Password=x;Connect Timeout=3");
             ui.Execute("type txtTargetTableName orders");
             ui.Execute("type cbbSpecificType net.sourceforge.jtds.jdbc.Driver");
             string shown = ui.Execute("click btnAddConfig");

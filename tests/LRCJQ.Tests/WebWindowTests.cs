@@ -24,10 +24,7 @@ namespace LRCJQ.Tests
 
         public WebWindowTests(BrowserFixture browser)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            root = $"http://127.0.0.1:{((IPEndPoint)l.LocalEndpoint).Port}/";
-            l.Stop();
+            root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
             listener.Prefixes.Add(root);
             listener.Start();
             Task.Run(Serve);
