@@ -70,16 +70,16 @@ namespace LRCJQ.Tests
             program.StandardInput.WriteLine($"type 账号 {settings.UserName}");
             program.StandardInput.WriteLine($"type 密码 {settings.Password}");
             program.StandardInput.WriteLine("click 登录");
-            for (int i = 0; i < 600 && !seen.ToString().Contains("Window MainWindow"); i++) Thread.Sleep(100);
+            Func<string> output = () => { lock (seen) return seen.ToString(); };
+            for (int i = 0; i < 600 && !output().Contains("Window MainWindow"); i++) Thread.Sleep(100);
             program.StandardInput.WriteLine("show");
             program.StandardInput.Close();
             Assert.True(program.WaitForExit(60000));
             program.WaitForExit();
-            var output = seen.ToString();
 
-            Assert.Contains("Window MainWindow", output);
-            Assert.Contains("TabItem \"主界面\" (selected)", output);
-            Assert.Contains("      TaskItem \"电商\"\n            TaskItem \"淘宝\"", output.Replace("\r", ""));
+            Assert.Contains("Window MainWindow", output());
+            Assert.Contains("TabItem \"主界面\" (selected)", output());
+            Assert.Contains("      TaskItem \"电商\"\n            TaskItem \"淘宝\"", output().Replace("\r", ""));
         }
 
         [Fact]

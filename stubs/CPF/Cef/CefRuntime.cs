@@ -48,7 +48,8 @@ namespace CPF.Cef
         {
             Task<IBrowser> b;
             lock (gate) { b = browser; browser = null; }
-            b?.Result.CloseAsync().Wait();
+            if (b != null && !b.Result.CloseAsync().Wait(TimeSpan.FromSeconds(10)))
+                b.Result.Process?.Kill(true);
         }
 
         internal static Task<IBrowser> Browser

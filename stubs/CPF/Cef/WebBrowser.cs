@@ -96,8 +96,8 @@ namespace CPF.Cef
 
         public void Dispose()
         {
-            webBrowser?.page.CloseAsync().Wait();
-            context?.CloseAsync().Wait();
+            webBrowser?.page.CloseAsync().Wait(TimeSpan.FromSeconds(10));
+            context?.CloseAsync().Wait(TimeSpan.FromSeconds(10));
             webBrowser = null;
         }
     }
