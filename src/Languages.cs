@@ -26,6 +26,18 @@ namespace LRCJQ
             language["Help183"] = "数据库文件不存在";
             language["Help184"] = "表名为空";
             language["Help185"] = "没有字段与表的列匹配";
+            language["Help4"] = "连接成功";
+            language["Help14"] = "连接";
+            language["Help38"] = "修改";
+            language["Help167"] = "请输入连接字符串";
+            language["Help168"] = "连接失败";
+            language["Help169"] = "该连接和表已保存";
+            language["Help170"] = "字段加载成功";
+            language["Help171"] = "表";
+            language["Help172"] = "不存在";
+            language["SelNeedTableSqlserver"] = "请选择数据表";
+            language["SelNeedDBSQLServerPath"] = "请输入SQL Server连接字符串";
+            language["SelNeedTableName"] = "请输入表名";
         }
     }
 }
