@@ -13,16 +13,11 @@ namespace LRCJQ.Tests
         {
             string dir = Directory.CreateTempSubdirectory("export").FullName, configDir = Config.ConfigDir;
             string task = "html_" + Guid.NewGuid().ToString("N");
-            var rows = new SqliteDal_CJDB(task);
-            rows.CreateTable("[" + task + "]", new List<string> { "title" });
-            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "<a>&b" } });
+            ExportSQLiteTests.TaskRows(task, new Dictionary<string, object> { { "title", "<a>&b" } });
             using var ui = UiSession.Begin();
             try
             {
-                Config.ConfigDir = dir;
-                var window = new Window { Title = "数据导出" };
-                window.Children.Add(new ExportPages(() => task));
-                window.Show();
+                ExportSQLiteTests.ShowPages(task, dir);
                 ui.Execute("click HTML");
                 ui.Execute("click 添加配置");
                 ui.Execute("type txtConfigName 报告");

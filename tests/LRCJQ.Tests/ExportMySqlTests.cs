@@ -14,10 +14,7 @@ namespace LRCJQ.Tests
         {
             string dir = Directory.CreateTempSubdirectory("export").FullName, configDir = Config.ConfigDir;
             string task = "export_" + Guid.NewGuid().ToString("N"), table = "t_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            var rows = new SqliteDal_CJDB(task);
-            rows.CreateTable("[" + task + "]", new List<string> { "title", "url" });
-            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "a" }, { "url", "u1" } });
-            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "b" }, { "url", "u2" } });
+            ExportSQLiteTests.TaskRows(task, ExportSQLiteTests.TwoRows);
             var server = new MySqlConnectionStringBuilder(ConnStringHelper.GetConnString("MySql"));
             await using var db = new MySqlConnection(server.ConnectionString);
             await db.OpenAsync();
@@ -25,10 +22,7 @@ namespace LRCJQ.Tests
             using var ui = UiSession.Begin();
             try
             {
-                Config.ConfigDir = dir;
-                var window = new Window { Title = "数据导出" };
-                window.Children.Add(new ExportPages(() => task));
-                window.Show();
+                ExportSQLiteTests.ShowPages(task, dir);
                 string Run(string line) => ui.Execute(line);
                 string Answer(string line) { var text = Run(line); Run("click 确定"); return text; }
                 void Fill(string tableName)

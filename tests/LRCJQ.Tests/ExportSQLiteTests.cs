@@ -13,22 +13,35 @@ namespace LRCJQ.Tests
     /// <summary>The SQLite export page of a task's 数据导出 tab, driven with the loop's commands.</summary>
     public class ExportSQLiteTests
     {
+        /// <summary>The task's collected table with a row for each dictionary, as a run stores them.</summary>
+        internal static void TaskRows(string task, params Dictionary<string, object>[] rows)
+        {
+            var dal = new SqliteDal_CJDB(task);
+            dal.CreateTable("[" + task + "]", rows[0].Keys.ToList());
+            foreach (var row in rows) dal.Insert("[" + task + "]", row);
+        }
+
+        internal static readonly Dictionary<string, object>[] TwoRows =
+            { new() { { "title", "a" }, { "url", "u1" } }, new() { { "title", "b" }, { "url", "u2" } } };
+
+        /// <summary>The task's export pages in a window of their own, settings kept in dir.</summary>
+        internal static void ShowPages(string task, string dir)
+        {
+            Config.ConfigDir = dir;
+            var window = new Window { Title = "数据导出" };
+            window.Children.Add(new ExportPages(() => task));
+            window.Show();
+        }
         [Fact]
         public void SettingsTablesFieldsAndTheExportOfTheTasksRows()
         {
             string dir = Directory.CreateTempSubdirectory("export").FullName, configDir = Config.ConfigDir;
             string task = "export_" + Guid.NewGuid().ToString("N"), outDb = Path.Combine(dir, "out.db"), newsDb = Path.Combine(dir, "news.db");
-            var rows = new SqliteDal_CJDB(task);
-            rows.CreateTable("[" + task + "]", new List<string> { "title", "url" });
-            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "a" }, { "url", "u1" } });
-            rows.Insert("[" + task + "]", new Dictionary<string, object> { { "title", "b" }, { "url", "u2" } });
+            TaskRows(task, TwoRows);
             using var ui = UiSession.Begin();
             try
             {
-                Config.ConfigDir = dir;
-                var window = new Window { Title = "数据导出" };
-                window.Children.Add(new ExportPages(() => task));
-                window.Show();
+                ShowPages(task, dir);
                 string Run(string line) => ui.Execute(line);
                 string Answer(string line) { var text = Run(line); Run("click 确定"); return text; }
 
