@@ -30,7 +30,8 @@ namespace LRCJQ
             createTask = new CreateTask((taskItem?.Parent as TaskItem)?.inputValue);
             // 任务的模型（任务项已有的；否则有任务文件时读自该文件，无则为表单按模板所建的）：设置表单所编辑的即浏览器所采集的
             createTask.taskModel = webWindow.TaskModel = taskItem?.TaskModel ?? (string.IsNullOrEmpty(taskItem?.lrcqPath) ? createTask.taskModel : webWindow.TaskModel);
-            if (taskItem != null) taskItem.TaskModel = createTask.taskModel;
+            // 首次打开时任务的模型取任务树中的任务名（表名即任务名）
+            if (taskItem != null && taskItem.TaskModel == null) (taskItem.TaskModel = createTask.taskModel).TaskName = taskItem.inputValue;
         }
 
         /// <summary>
