@@ -29,7 +29,7 @@ namespace LRCJQ
         public string GetHtmlTime(string html)
         {
             Match m = Regex.Match(html, @"(\d{4}[-/年]\d{1,2}[-/月]\d{1,2})日?\s*(\d{1,2}:\d{2}(:\d{2})?)?");
-            return m.Success ? (Regex.Replace(m.Groups[1].Value, "[年月/]", "-") + " " + m.Groups[2].Value).Trim() : null;
+            return m.Success ? (Regex.Replace(m.Groups[1].Value, "[年月/]", "-") + " " + m.Groups[2].Value).Trim() : "";
         }
     }
 }

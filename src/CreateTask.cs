@@ -270,6 +270,8 @@ namespace LRCJQ
                 (string rule) => rule?.Replace("{startUrl}", "").Replace('|', '\n'), (string text) => "{startUrl}" + text.Replace("\r", "").Replace('\n', '|'));
             listXPath.Bind(TextBox.TextProperty, page, nameof(page.RowXPath), BindingMode.TwoWay);
             nextLinkXPath.Bind(TextBox.TextProperty, page, nameof(page.PaginationXPath), BindingMode.TwoWay);
+            // 填了链接XPath即单击该链接翻页，直到没有该链接；留空不翻页
+            nextLinkXPath.TextChanged += (s, e) => page.PaginationMode = nextLinkXPath.Text == "" ? 0 : 1;
             ckbIsPost.Bind(new UIProperty(nameof(CheckBox.IsChecked)), taskModel, nameof(TaskModel.IsPost), BindingMode.TwoWay);
             startUrls.ContextMenu.Items.Add(MenuEntry("构造批量网址规则", OpenStartUrlsKey));
             listXPath.ContextMenu.Items.Add(MenuEntry("行标签XPath", () => OpenRowXPath(page)));

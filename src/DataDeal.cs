@@ -1,6 +1,8 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using CPF;
+using Microsoft.CodeAnalysis.CSharp.Scripting;
+using Microsoft.CodeAnalysis.Scripting;
 
 namespace LRCJQ
 {
@@ -11,8 +13,9 @@ namespace LRCJQ
     {
         /// <summary>
         /// The value after each step, in order, as far as the settings of the step's editor say. A step
-        /// whose editor says nothing to do with the value (二级采集终止判断, 列表采集终止判断, CSharp解析)
-        /// leaves it. runScript(js, value) runs a javaScript解析 step's script on the page.
+        /// whose editor says nothing to do with the value (二级采集终止判断, 列表采集终止判断)
+        /// leaves it. runScript(js, value) runs a javaScript解析 step's script on the page; a CSharp解析
+        /// step's code sees the value as `value` and gives the new text.
         /// </summary>
         public static async Task<string> Apply(List<Collection<(string, string)>> steps, string value, Func<string, string, Task<string>> runScript)
         {
@@ -35,16 +38,19 @@ namespace LRCJQ
                         break;
                     case "文章提取器":
                         var article = DataDealStep.Load(new ArticleExtract(), step);
-                        var got = Html2Article.GetArticle(value);
+                        var got = Html2Article.GetArticle(value) ?? new Article();
                         value = string.Join("\n", new[] { article.IsGetTitle ? got.Title : null,
                             article.IsGetContent ? (article.IsContentWithTags ? got.BodyWithTag : got.Body) : null }.Where(s => s != null));
                         break;
                     case "编码转换":
                         var encoding = DataDealStep.Load(new EncodingForm(), step);
-                        if (encoding.Encoding != "") value = FormatClass.ReplaceUrlEncode(value, encoding.Encoding);
+                        value = FormatClass.ReplaceUrlEncode(value, encoding.Encoding == "" ? "UTF-8" : encoding.Encoding);
                         break;
                     case "请求采集":
                         value = await Request(DataDealStep.Load(new Http(), step), value);
+                        break;
+                    case "CSharp解析":
+                        value = await CSharpScript.EvaluateAsync<object>(DataDealStep.Load(new CSharpCode(), step).CSCode, ScriptOptions.Default, new CSharpValue { value = value }) + "";
                         break;
                     case "javaScript解析":
                         value = await runScript(DataDealStep.Load(new JavaScript(), step).Js, value);
@@ -53,6 +59,9 @@ namespace LRCJQ
             }
             return value;
         }
+
+        /// <summary>What a CSharp解析 step's code sees.</summary>
+        public class CSharpValue { public string value; }
 
         /// <summary>
         /// The answer to a request of the URL: GET, or POST with PostData; redirects followed when

@@ -443,7 +443,7 @@ namespace LRCJQ
                 {
                     char[] splitChar = new char[] { '{', '}', '~' };
                     string[] strSplit = match.Value.Split(splitChar);
-                    int nTo = random.Next(Int32.Parse(strSplit[1]), Int32.Parse(strSplit[2]));
+                    int nTo = random.Next(Int32.Parse(strSplit[1]), Int32.Parse(strSplit[2]) + 1);
                     str = str.Replace(match.Value, nTo.ToString());
                     match = Regex.Match(str, @"\{\d+~\d+\}");
                 }

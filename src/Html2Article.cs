@@ -95,9 +95,9 @@ namespace LRCJQ
                     {
                         if (m.Groups[2].Value.Length < num)
                         {
-                            return "";
+                            return m.Groups[1].Value;
                         }
-                        return "{" + m.Groups[2].Value + "}";
+                        return m.Groups[1].Value + "{" + m.Groups[2].Value + "}";
                     });
                 }
                 string match2;

@@ -111,6 +111,8 @@ namespace LRCJQ
                 RestClientProxy.Setting.Value = taskModel.BrowserSetting;
                 string table = "[" + taskModel.TaskName + "]";
                 var pages = taskModel.Pages ?? new List<TaskModel.Page>();
+                // 页面没有字段时采集一个字段“内容”：行的文本（与打开数据处理时所加的相同）
+                foreach (var p in pages) if ((p.Fields ??= new()).Count == 0) p.Fields.Add(new TaskModel.FieldModel { Name = "内容" });
                 sdal.CreateTable(table, pages.SelectMany(p => p.Fields ?? new()).Select(f => f.Name).Distinct().ToList());
                 foreach (string startUrl in FormatClass.FormartStartUrls(taskModel.StartUrls))
                 {
@@ -123,7 +125,7 @@ namespace LRCJQ
                         for (int n = 0; ; n++)
                         {
                             await SaveRows(table, page);
-                            if (page.PaginationMode == 0 || n >= page.PaginationMaxNum || !isRun || await Script("function(x){return document.evaluate(x,document,null,9,null).singleNodeValue!=null}", page.PaginationXPath) != "true") break;
+                            if (page.PaginationMode == 0 || page.PaginationMaxNum > 0 && n >= page.PaginationMaxNum || !isRun || await Script("function(x){return document.evaluate(x,document,null,9,null).singleNodeValue!=null}", page.PaginationXPath) != "true") break;
                             await Task.Delay(taskModel.RequestInterval);
                             if (page.PaginationMode == 2)
                                 await webBrowser1.LoadAsync(await Script("function(x){return document.evaluate(x,document,null,9,null).singleNodeValue.href}", page.PaginationXPath));
@@ -145,7 +147,8 @@ namespace LRCJQ
 
         /// <summary>
         /// Loads a start URL. A Post task posts its PostBody to the URL's address, each {n} of it
-        /// (regexPost) filled with the n-th value of the URL's query, counted from the end when negative.
+        /// (regexPost) filled with the n-th value of the URL's query, counted from the end when negative;
+        /// without a PostBody it posts the URL's query (the form data written after the start URL).
         /// </summary>
         async Task Open(string url)
         {
@@ -155,7 +158,7 @@ namespace LRCJQ
                 return;
             }
             var query = url.Contains('?') ? url[(url.IndexOf('?') + 1)..].Split('&').Select(s => s[(s.IndexOf('=') + 1)..]).ToArray() : new string[0];
-            string body = regexPost.Replace(taskModel.PostBody + "", m =>
+            string body = string.IsNullOrEmpty(taskModel.PostBody) ? string.Join("?", url.Split('?').Skip(1)) : regexPost.Replace(taskModel.PostBody, m =>
             {
                 int i = int.Parse(m.Value.Trim('{', '}'));
                 return Uri.UnescapeDataString(query[i < 0 ? query.Length + i : i]);
@@ -201,7 +204,7 @@ namespace LRCJQ
             var fields = (page.Fields ?? new()).ToList();
             string json = await Script(@"function(r,fs){var o=[],n=r?document.evaluate(r,document,null,7,null):null;
 for(var i=0;i<(n?n.snapshotLength:1);i++){var b=n?n.snapshotItem(i):document;
-o.push(fs.map(function(f){var e=f[0]?document.evaluate(f[0],b,null,9,null).singleNodeValue:b;
+o.push(fs.map(function(f){var e=f[0]?document.evaluate(f[0],b,null,9,null).singleNodeValue:b.documentElement||b;
 var v=!e?null:!f[1]||f[1]=='InnerText'?(e.innerText??e.textContent):e.getAttribute?e.getAttribute(f[1]):null;
 return v==null?'':f[2]?new URL(v,location.href).href:v}))}
 return JSON.stringify(o)}", page.RowXPath, fields.Select(f => new object[] { f.XPath, f.Attribute, f.Download?.Enable == true }));

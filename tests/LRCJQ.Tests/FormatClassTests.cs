@@ -20,8 +20,7 @@ public class FormatClassTests
     {
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72|YWJj|abc|%e4%b8%ad|中", FormatClass.FormatStr("{md5:abc}|{base64abc}|{base64d:YWJj}|{URLEncode(utf-8)中}|{URLDecode(utf-8)%E4%B8%AD}"));
         Assert.Equal(DateTime.Now.ToString("yyyy") + " " + DateTime.Now.ToString("d"), FormatClass.FormatStr("{Now:yyyy} {Date:d}"));
-        var n = int.Parse(FormatClass.FormatStr("{1~9}"));
-        Assert.InRange(n, 1, 9);
+        Assert.Equal(new[] { "1", "2" }, Enumerable.Range(0, 100).Select(_ => FormatClass.FormatStr("{1~2}")).Distinct().Order());
         var t = long.Parse(FormatClass.FormatStr("{time}"));
         Assert.InRange(t, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 5000, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
         var ii = FormatClass.FormatStr("{i},{i}").Split(',');

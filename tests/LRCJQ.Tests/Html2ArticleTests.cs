@@ -16,4 +16,12 @@ public class Html2ArticleTests
         Assert.Contains("<p>", a.BodyWithTag);
         Assert.Null(Html2Article.GetArticle(""));
     }
+
+    [Fact]
+    public void GetArticle_ReadsTheBodyOfAPageWithLongTagsAndNoDate()
+    {
+        var a = Html2Article.GetArticle("<html><body><div class=\"content\" id=\"article\"><p>" + string.Concat(Enumerable.Repeat("普通文章的正文。", 30)) + "</p></div></body></html>");
+        Assert.EndsWith("普通文章的正文。", a.Body);
+        Assert.Equal(DateTime.Today, a.CreateTime.Date);
+    }
 }

@@ -164,9 +164,9 @@ namespace LRCJQ.Tests
             }));
             using var ui = UiSession.Begin();
             var main = Start(ui);
-            CreateTask(ui, "淘宝");
+            CreateTask(ui, table);
             ((TaskItem)((TaskItem)((TreeViewItem)main.tvTask.Items[0]).Items[0]).Items[0]).lrcqPath = taskFile;
-            var form = OpenTab(ui, main, "淘宝");
+            var form = OpenTab(ui, main, table);
 
             Assert.Empty(ui.Execute("click 全部运行"));
             var rows = new System.Data.DataTable();
@@ -187,7 +187,7 @@ namespace LRCJQ.Tests
             ui.Execute("close");
             Assert.DoesNotContain("unreadDot", ui.Execute("show"));
 
-            Assert.Contains("Label #Message \"请确认：{淘宝}将退出采集。\"", ui.Execute("click 退出"));
+            Assert.Contains($"Label #Message \"请确认：{{{table}}}将退出采集。\"", ui.Execute("click 退出"));
             ui.Execute("click 取消");
             Assert.StartsWith("Window MainWindow", ui.Execute("show"));
         }
@@ -227,6 +227,38 @@ namespace LRCJQ.Tests
             for (int i = 0; i < 300 && rows.Rows.Count < 2; i++, Thread.Sleep(100))
                 try { rows = form.webWindow.sdal.GetDataTable($"select * from [{table}]"); } catch { }
             Assert.Equal(new[] { "12", "34" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r["内容"] + ""));
+        }
+
+        [Fact]
+        public void A_task_typed_in_its_tab_without_fields_stores_each_rows_text_in_its_groups_table_following_its_link_XPath()
+        {
+            string root = $"http://127.0.0.1:{LoginTests.FreePort()}/", task = "水果" + Guid.NewGuid().ToString("N")[..6];
+            using var listener = new System.Net.HttpListener { Prefixes = { root } };
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    int n = ctx.Request.Url.AbsolutePath[^1] - '0';
+                    ctx.Response.ContentType = "text/html; charset=utf-8";
+                    ctx.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes($"<html><body><ul><li>甲{n}</li><li>乙{n}</li></ul>" + (n < 3 ? $"<a id='next' href='p{n + 1}'>下一页</a>" : "") + "</body></html>"));
+                    ctx.Response.Close();
+                }
+            });
+            using var ui = UiSession.Begin();
+            var main = Start(ui);
+            CreateTask(ui, task);
+            OpenTab(ui, main, task);
+            ui.Execute("type startUrls " + root + "p1");
+            ui.Execute("type listXPath //li");
+            ui.Execute("type nextLinkXPath //a[@id='next']");
+
+            Assert.Empty(ui.Execute("click 全部运行"));
+            var rows = new System.Data.DataTable();
+            for (int i = 0; i < 300 && rows.Rows.Count < 6; i++, Thread.Sleep(100))
+                try { rows = new SqliteDal_CJDB("新建任务").GetDataTable($"select * from [{task}]"); } catch { }
+            Assert.Equal(new[] { "甲1", "乙1", "甲2", "乙2", "甲3", "乙3" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r["内容"] + ""));
         }
 
         [Fact]
