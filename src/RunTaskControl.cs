@@ -261,6 +261,7 @@ namespace LRCJQ
                         btnStart.Text = "启动";
                         btnStart.ToolTip = "启动";
                         webWindow1.BeginEvaluateScript("javascript:appCollection.Stop();");
+                        webWindow1.StopRun();
                         string str = $"----{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----任务暂停----";
                         this.WriteLog(str);
                         break;
@@ -618,10 +619,14 @@ namespace LRCJQ
                             }
                             else
                             {
+                                // 起始页有内容：按任务的设置采集（提取数据库/任务组名.s3db，表名为任务名），采集完可再启动
+                                if (shtml != "Stop") await webWindow1.Collect(taskModel, GroupName);
                                 if (t2 != null)
                                 {
                                     t2.State = "停止采集";
                                 }
+                                this.Update(() => { btnStart.Text = "启动"; btnStart.ToolTip = "启动"; });
+                                WriteLog($"----{DateTime.Now:yyyy-MM-dd HH:mm:ss}----任务完成----");
                                 return;
                             }
                             await Task.Delay(taskModel.TimesDelay);

@@ -31,11 +31,14 @@ class TaskItemJson
     [JsonProperty] public bool ChkSelect { get; set; }
 }
 
-/// <summary>One run of a task, kept in its ~ file and shown as a row of the run panel's grid.</summary>
+/// <summary>
+/// One run of a task, kept in its ~ file and shown as a row of the run panel's grid: its number, schedule type and
+/// start time are the grid's Number, ScheduleType and OperaDate.
+/// </summary>
 public class HisTaskModel : TaskItem
 {
     [JsonProperty] public string TaskId { get; set; }
-    [JsonProperty] public int RunNumber { get; set; }
-    [JsonProperty] public string RunScheduleType { get; set; }
-    [JsonProperty] public string StartTime { get; set; }
+    public int RunNumber { get => Number; set => Number = value; }
+    public string RunScheduleType { get => ScheduleType; set => ScheduleType = value; }
+    public string StartTime { get => OperaDate; set => OperaDate = value; }
 }

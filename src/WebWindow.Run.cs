@@ -146,6 +146,18 @@ namespace LRCJQ
         }
 
         /// <summary>
+        /// Collects the task as StartRun does (the run panel's 启动) into 提取数据库/&lt;group&gt;.s3db, table
+        /// named after the task, until the run ends; StopRun stops it before its next page.
+        /// </summary>
+        public Task Collect(TaskModel task, string group)
+        {
+            taskModel = task;
+            sdal = new SqliteDal_CJDB(group);
+            isRun = true;
+            return StartRunAsync();
+        }
+
+        /// <summary>
         /// Loads a start URL. A Post task posts its PostBody to the URL's address, each {n} of it
         /// (regexPost) filled with the n-th value of the URL's query, counted from the end when negative;
         /// without a PostBody it posts the URL's query (the form data written after the start URL).

@@ -109,10 +109,11 @@ namespace LRCJQ.Tests
     public class RunTaskTests : RunPanelFixture
     {
         [Fact]
-        public async Task StartReadsThePageRecordsTheRunAndPauses()
+        public async Task StartCollectsTheTaskRecordsTheRunAndPauses()
         {
             empty.Add("/one");
-            var panel = Open(new TaskModel { TaskName = "单线程", StartUrls = root + "one", AcquisitionType = "单线程采集", TaskState = true, IsFlash = true, TimesDelay = 100 });
+            var panel = Open(new TaskModel { TaskName = "单线程", StartUrls = "{startUrl}" + root + "one", AcquisitionType = "单线程采集", TaskState = true, IsFlash = true, TimesDelay = 100,
+                Pages = new() { new TaskModel.Page { RowXPath = "//p" } } });
             await Until(() => Hits("/one") == 1);
 
             ui.Execute("click 启动");
@@ -131,10 +132,13 @@ namespace LRCJQ.Tests
             ui.Execute("click 日志台账");
             var row = Assert.Single(panel.dataGridTable.Datas.Cast<HisTaskModel>());
             Assert.Equal(group + "/单线程", row.TaskId);
+            Assert.Contains(" | 1 | ", ui.Execute("show"));
             ui.Execute("click False");
             empty.Clear();
             ui.Execute("click 启动");
-            await Until(() => row.State == "停止采集");
+            await Until(() => panel.btnStart.Text == "启动");
+            Assert.Equal("停止采集", row.State);
+            Assert.Equal("/one", new SqliteDal_CJDB(group).GetDataTable("select * from [单线程]").Rows[0]["内容"]);
             Assert.Equal(2, JsonHelper.ReadJson<TaskModel>(TaskFile("单线程")).TaskRuns);
             Assert.Equal(new[] { 1, 2 }, Runs("单线程").Select(r => r.RunNumber));
         }

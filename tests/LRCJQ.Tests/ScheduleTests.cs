@@ -7,23 +7,23 @@ namespace LRCJQ.Tests
     public class ScheduleTests : RunPanelFixture
     {
         [Fact]
-        public async Task TimedAndPlannedCollectionScheduleTheSelectedTaskAndTaskTimerRunsIt()
+        public async Task TimedAndPlannedCollectionScheduleTheSelectedTaskAndTaskTimerRunsItAtEveryTick()
         {
             History("定时", new HisTaskModel { RunNumber = 1 });
-            Open(new TaskModel { TaskName = "定时", StartUrls = root + "t", AcquisitionType = "单线程采集", TaskState = true, IsFlash = true, TimesDelay = 100,
-                ScheduleStartTime = DateTime.Now.AddSeconds(3).ToString("HH:mm:ss") });
+            Open(new TaskModel { TaskName = "定时", StartUrls = "{startUrl}" + root + "t", AcquisitionType = "单线程采集", TaskState = true, IsFlash = true, TimesDelay = 100,
+                ScheduleStartTime = DateTime.Now.AddSeconds(3).ToString("HH:mm:ss"), ScheduleAfterminutes = "00:00:02", Pages = new() { new TaskModel.Page { RowXPath = "//p" } } });
             ui.Execute("click 日志台账");
             Assert.Contains("请先选择任务！", ui.Execute("click btnTimedTask"));
             ui.Execute("click 确定");
 
             ui.Execute("click False");
-            ui.Execute("click btnTimedTask");
-            Assert.Equal(("Timer", "定时采集"), (Saved("定时").Schedule, Saved("定时").ScheduleType));
             ui.Execute("click btnPlanTimer");
             Assert.Equal("Interval", Saved("定时").Schedule);
+            ui.Execute("click btnTimedTask");
+            Assert.Equal(("Timer", "定时采集"), (Saved("定时").Schedule, Saved("定时").ScheduleType));
             Assert.Equal(0, Saved("定时").TaskRuns);
-            await Until(() => Saved("定时")?.TaskRuns == 1);
-            await Until(() => Hits("/t") > 1);
+            await Until(() => Saved("定时")?.TaskRuns == 2);
+            await Until(() => new SqliteDal_CJDB(group).GetDataTable("select * from [定时]").Rows.Count == 2);
         }
 
         [Fact]
