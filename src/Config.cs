@@ -63,7 +63,8 @@ namespace LRCJQ
             SoftDir = GetCurrentLocalPath();
             // Per-user application data folder, so each account on the machine keeps its own
             // settings and tasks.
-            ConfigDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "懒人采集器");
+            // Created when missing: GetFolderPath gives "" for a missing folder.
+            ConfigDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "懒人采集器");
             // Must come after ConfigDir, which it is built on.
             TasksDir = System.IO.Path.Combine(ConfigDir, "Task_data");
 

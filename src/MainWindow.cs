@@ -103,8 +103,8 @@ namespace LRCJQ
                         if (taskItem.inputValue == taskName)
                         {
                             // The task is found by group name, then by task name, and only the
-                            // first match is used. Its path goes to AddToTree, which takes the
-                            // group from that path and gives the new entry an empty name.
+                            // first match is used. Its path goes to AddToTree, which adds no
+                            // entry without a name, so the tree stays as it was.
                             AddToTree("", "", taskItem.taskPath);
                             tabMain.Items.Add(new TabItem { Header = taskName, Content = new RunTaskControl(groupName, taskName, RunId) });
                             tabMain.SelectedIndex = tabMain.Items.Count - 1;
@@ -127,6 +127,9 @@ namespace LRCJQ
             var reader = System.Xml.XmlReader.Create(new StringReader(content));
             var ser = new System.Xml.Serialization.XmlSerializer(typeof(TreeView));
             var model = (TreeView)ser.Deserialize(reader);
+            // The tasks read back (under the groups of the root item) get their menu and click.
+            foreach (TaskItem task in model.Items.OfType<TreeViewItem>().SelectMany(r => r.Items.OfType<TaskItem>()).SelectMany(g => g.Items.OfType<TaskItem>()))
+                SetTaskMenus(task);
             return model;
         }
         #endregion
@@ -157,10 +160,13 @@ namespace LRCJQ
         /// <summary>
         /// Assumes tvTask has a root item at index 0 whose children are the groups. With an empty
         /// taskPath the group is found or created by strGroupName; otherwise the group name comes
-        /// from the path.
+        /// from the path. An empty task name adds nothing (null); an added task is written to the
+        /// tree file.
         /// </summary>
         public TaskItem AddToTree(string strGroupName, string strTaskName, string taskPath)
         {
+            if (string.IsNullOrEmpty(strTaskName))
+                return null;
             TreeViewItem ti = this.tvTask.Items[0] as TreeViewItem;
             TaskItem groupItem = null;
             if (string.IsNullOrEmpty(taskPath))
@@ -218,6 +224,19 @@ namespace LRCJQ
             taskItem.name = strTaskName;
             taskItem.taskPath = taskPath;
             taskItem.SourceUrl = Reflect.GetFieldValueByType(this, "SourceUrl") + "";
+            SetTaskMenus(taskItem);
+            groupItem.Items.Add(taskItem);
+            XmlUtil xmlUtil = new XmlUtil();
+            xmlUtil.InputXmlLRC(this.tvTask);
+            return taskItem;
+        }
+
+        /// <summary>
+        /// The task's menu and click: for the tasks AddToTree adds, those LoadTaskTree reads back and
+        /// the copies 复制 makes.
+        /// </summary>
+        void SetTaskMenus(TaskItem taskItem)
+        {
             // This acts on the tree's current SelectedItem, not on the item that raised the event.
             // Groups are ignored.
             taskItem.MouseUp += (s, e) =>
@@ -382,7 +401,10 @@ namespace LRCJQ
                     {
                         item.TaskModel = ti1.TaskModel;
                     }
+                    SetTaskMenus(item);
                     ti2.Items.Add(item);
+                    XmlUtil xmlUtil = new XmlUtil();
+                    xmlUtil.InputXmlLRC(this.tvTask);
                     inputBox.Close();
                 };
                 inputBox.Show(this);
@@ -397,8 +419,6 @@ namespace LRCJQ
             mis.Add(m5);
 
             taskItem.Menus = mis;
-            groupItem.Items.Add(taskItem);
-            return taskItem;
         }
         #endregion
 
@@ -465,6 +485,8 @@ namespace LRCJQ
                 TabItem tabItem = (TabItem)tabControl.Items[j];
                 TaskForm t = tabItem.Content as TaskForm;
                 if (t == null) continue;
+                // The tab's settings go to its task file first.
+                t.Save();
                 // Disposal runs for every task tab before the prompt, so choosing cancel does not
                 // undo it.
                 var result1 = t.cprobDriverDispose();

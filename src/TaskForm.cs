@@ -26,12 +26,28 @@ namespace LRCJQ
             this.mainWindow = mainWindow;
             this.taskItem = taskItem;
             // 采集数据存入任务组的数据库（提取数据库/任务组名.s3db），表名为任务名
-            webWindow = new WebWindow(taskItem?.lrcqPath, (taskItem?.Parent as TaskItem)?.inputValue ?? "测试");
+            string file = File.Exists(taskItem?.lrcqPath) ? taskItem.lrcqPath : null;
+            webWindow = new WebWindow(file, (taskItem?.Parent as TaskItem)?.inputValue ?? "测试");
             createTask = new CreateTask((taskItem?.Parent as TaskItem)?.inputValue);
+            // 运行面板先写下的任务文件没有页面设置，取表单模板的
+            webWindow.TaskModel.Pages ??= createTask.taskModel.Pages;
             // 任务的模型（任务项已有的；否则有任务文件时读自该文件，无则为表单按模板所建的）：设置表单所编辑的即浏览器所采集的
-            createTask.taskModel = webWindow.TaskModel = taskItem?.TaskModel ?? (string.IsNullOrEmpty(taskItem?.lrcqPath) ? createTask.taskModel : webWindow.TaskModel);
-            // 首次打开时任务的模型取任务树中的任务名（表名即任务名）
-            if (taskItem != null && taskItem.TaskModel == null) (taskItem.TaskModel = createTask.taskModel).TaskName = taskItem.inputValue;
+            createTask.taskModel = webWindow.TaskModel = taskItem?.TaskModel ?? (file == null ? createTask.taskModel : webWindow.TaskModel);
+            // 首次打开且无任务文件时任务的模型取任务树中的任务名（表名即任务名）
+            if (taskItem != null && taskItem.TaskModel == null && file == null) createTask.taskModel.TaskName = taskItem.inputValue;
+            if (taskItem != null) taskItem.TaskModel = createTask.taskModel;
+            // 离开或打开标签页时（主界面切换标签页）任务页的设置写入任务文件
+            mainWindow.tabMain.SelectionChanged += (s, e) => Save();
+        }
+
+        /// <summary>
+        /// 把任务页的设置写入任务文件（JsonDealCls.SaveTaskModel 并入文件已有的键）
+        /// </summary>
+        public void Save()
+        {
+            if (taskItem?.lrcqPath == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(taskItem.lrcqPath));
+            JsonDealCls.SaveTaskModel(webWindow.TaskModel, taskItem.lrcqPath);
         }
 
         /// <summary>

@@ -34,7 +34,16 @@ namespace LRCJQ
         public string SourceUrl { get; set; }
         [XmlIgnore]
         public string sourceUrl { get => SourceUrl; set => SourceUrl = value; }
-        public string lrcqPath { get; set; }
+        string _lrcqPath;
+        /// <summary>
+        /// 任务文件：未另设时为 任务组/任务组名/任务名/任务名.lrc（按任务树中当前的名称，故不存入任务树）
+        /// </summary>
+        [XmlIgnore]
+        public string lrcqPath
+        {
+            get { return _lrcqPath ?? (Parent is not TaskItem g ? null : Path.Combine(Bll.CSPath.taskPath, g.inputValue, inputValue, inputValue + ".lrc")); }
+            set { _lrcqPath = value; }
+        }
         [XmlIgnore]
         public TaskModel TaskModel { get; set; }
         /// <summary>

@@ -15,6 +15,7 @@ namespace LRCJQ.Tests
         public MainWindowTests()
         {
             if (File.Exists(TreeFile)) File.Delete(TreeFile);
+            if (Directory.Exists(Sys.AppPath + "任务组/新建任务")) Directory.Delete(Sys.AppPath + "任务组/新建任务", true);
         }
 
         static void SaveTree(string group, string task, string taskPath)
@@ -56,12 +57,13 @@ namespace LRCJQ.Tests
             int port = LoginTests.FreePort();
             using var server = new SignInServer.StandIn(settings, port);
             var dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
+            string home = Directory.CreateTempSubdirectory().FullName;
             var start = new ProcessStartInfo(dotnet, "LRCJQ.dll")
             {
                 WorkingDirectory = AppContext.BaseDirectory,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
-                Environment = { ["LRCJQ_SERVER_URL"] = $"http://127.0.0.1:{port}/", ["HOME"] = Directory.CreateTempSubdirectory().FullName },
+                Environment = { ["LRCJQ_SERVER_URL"] = $"http://127.0.0.1:{port}/", ["HOME"] = home, ["XDG_CONFIG_HOME"] = "" },
             };
             using var program = Process.Start(start);
             var seen = new System.Text.StringBuilder();
@@ -80,6 +82,7 @@ namespace LRCJQ.Tests
             Assert.Contains("Window MainWindow", output());
             Assert.Contains("TabItem \"主界面\" (selected)", output());
             Assert.Contains("      TaskItem \"电商\"\n            TaskItem \"淘宝\"", output().Replace("\r", ""));
+            Assert.True(Directory.Exists(Path.Combine(home, ".config", "懒人采集器")));
         }
 
         [Fact]
@@ -108,6 +111,7 @@ namespace LRCJQ.Tests
             var main = Start(ui);
             CreateTask(ui, "淘宝");
             CreateTask(ui, "京东");
+            Assert.Contains("inputValue=\"京东\"", File.ReadAllText(TreeFile));
 
             ui.Execute("menu 淘宝 重命名");
             ui.Execute("type inputText 京东");
@@ -124,6 +128,7 @@ namespace LRCJQ.Tests
             ui.Execute("type inputText 天猫2");
             ui.Execute("click inputButton");
             Assert.Contains("TaskItem \"天猫2\"", ui.Execute("show"));
+            Assert.Contains("inputValue=\"天猫2\"", File.ReadAllText(TreeFile));
 
             Assert.Contains("是否删除此项，删除后无法恢复", ui.Execute("menu 天猫 删除"));
             ui.Execute("click 取消");
@@ -149,6 +154,41 @@ namespace LRCJQ.Tests
             var shown = ui.Execute("click 淘宝") + ui.Execute("show");
 
             Assert.Contains("TabItem \"淘宝\" (selected)\n      TaskForm", shown.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Tasks_read_back_from_the_tree_file_and_copies_answer_their_menu_and_click()
+        {
+            SaveTree("电商", "淘宝", "");
+            using var ui = UiSession.Begin();
+            Start(ui);
+            ui.Execute("menu 淘宝 复制");
+            ui.Execute("type inputText 淘宝2");
+            ui.Execute("click inputButton");
+
+            var shown = ui.Execute("click 淘宝2") + ui.Execute("show");
+
+            Assert.Contains("TabItem \"淘宝2\" (selected)\n      TaskForm", shown.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void A_tasks_settings_are_kept_in_its_task_file_for_its_tab_and_run_panel_after_a_restart()
+        {
+            using var ui = UiSession.Begin();
+            Start(ui);
+            CreateTask(ui, "淘宝");
+            ui.Execute("menu 淘宝 运行任务");
+            ui.Execute("click 主界面");
+            ui.Execute("click 淘宝");
+            ui.Execute("type listXPath //ul/li");
+            ui.Execute("click 主界面");
+
+            var main = Start(ui);
+            ui.Execute("click 淘宝");
+            Assert.Contains("TextBoxMultiple #listXPath \"//ul/li\"", ui.Execute("show"));
+            ui.Execute("click 主界面");
+            ui.Execute("menu 淘宝 运行任务");
+            Assert.Equal("//ul/li", ((RunTaskControl)((TabItem)main.tabMain.SelectedItem).Content).taskModel.Pages[0].RowXPath);
         }
 
         [Fact]
@@ -230,17 +270,17 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
-        public void RunTask_finds_the_task_by_group_and_name_and_adds_it_again_under_its_folders_group()
+        public void Running_a_task_from_its_menu_opens_its_run_panel_and_leaves_the_tree_as_it_was()
         {
-            SaveTree("电商", "淘宝", Path.Combine(Sys.AppPath, "任务组", "电商", "淘宝.json"));
+            SaveTree("电商", "淘宝", "");
             using var ui = UiSession.Begin();
             var main = Start(ui);
 
-            main.RunTask("1", "电商", "淘宝");
+            ui.Execute("menu 淘宝 运行任务");
 
-            var group = (TaskItem)((TreeViewItem)main.tvTask.Items[0]).Items[0];
-            Assert.Equal(2, group.Items.Count);
-            Assert.Equal("", ((TaskItem)group.Items[1]).inputValue);
+            Assert.IsType<RunTaskControl>(((TabItem)main.tabMain.SelectedItem).Content);
+            var group = (TaskItem)Assert.Single(((TreeViewItem)main.tvTask.Items[0]).Items);
+            Assert.Equal("淘宝", ((TaskItem)Assert.Single(group.Items)).inputValue);
         }
     }
 }
