@@ -109,6 +109,8 @@ namespace LRCJQ
                 }
                 SelectedDataCollector s2 = new SelectedDataCollector();
                 s2.DataCollectorWebSite("单网站采集", groupName, "fromconfigfile");
+                //新建分组下的任务同样交回任务树
+                IListItems[IListItems.Count - 1] = new TaskItem { GroupName = groupName, TaskName = "单网站采集" };
                 this.Close();
                 mainWindow.IsModal = false;
             });

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>Issue 6: task groups and a task's settings, driven through the UI stand-in's commands.</summary>
+[Collection("main window")]
 public class TaskGroupTests
 {
     static string NewGroupName() => "组" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -116,14 +117,15 @@ public class TaskGroupTests
             ui.Execute("click 确认");
             Assert.True(File.Exists(Path.Combine(CSPath.taskPath, group, "单网站采集", "单网站采集.lrc")));
             Assert.False(main.IsModal);
-            var added = main.tvTask.Items.OfType<TreeViewItem>().SelectMany(r => r.Items.OfType<TaskItem>())
-                .Single(g => g.inputValue == group).Items.OfType<TaskItem>().Single();
-            Assert.Equal("单网站采集", added.inputValue);
+            TaskItem Added(string name) => main.tvTask.Items.OfType<TreeViewItem>().SelectMany(r => r.Items.OfType<TaskItem>())
+                .Single(g => g.inputValue == name).Items.OfType<TaskItem>().Single();
+            Assert.Equal("单网站采集", Added(group).inputValue);
 
             ui.Execute("click 快捷配置");
             ui.Execute("type comboBox " + fresh);
             ui.Execute("click 确认");
-            Assert.True(File.Exists(Path.Combine(CSPath.taskPath, fresh, "单网站采集", "单网站采集.lrc")));
+            Assert.Equal(Path.Combine(CSPath.taskPath, fresh, "单网站采集", "单网站采集.lrc"), Added(fresh).lrcqPath);
+            Assert.True(File.Exists(Added(fresh).lrcqPath));
         }
         finally
         {
