@@ -418,7 +418,7 @@ namespace LRCJQ
             tabControl1.Children.Add(tabItem1);
             tabControl1.Children.Add(tabItem2);
             tabControl1.Children.Add(tabItem3);
-            tabControl1.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName) });
+            tabControl1.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName, () => GroupName) });
             tabControl1.Children.Add(tabItem4);
             tabControl1.SelectionChanged += (s, e) => { if (tabItem2.IsSelected) RefreshTable(true); };
 

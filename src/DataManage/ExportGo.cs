@@ -19,7 +19,7 @@ namespace LRCJQ
     public class ExportGo
     {
         /// <summary>
-        /// Where the collected rows are: the task's data file and its table, as the run stores them
+        /// Where the collected rows are: the task's group's data file and its table, as the run stores them
         /// (WebWindow); set where the export pages open.
         /// </summary>
         public static SqliteDal Source { get; set; }

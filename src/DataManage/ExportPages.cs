@@ -4,23 +4,24 @@ namespace LRCJQ.DataManage
 {
     /// <summary>
     /// A task's 数据导出 (data export) tab: the export pages over the task's collected rows (its
-    /// table in 提取数据库/&lt;task&gt;.s3db, as the run stores them) and the saved export settings.
+    /// table in its group's 提取数据库/&lt;group&gt;.s3db, as the run stores them) and the saved export settings.
     /// The pages work on the task whose tab was opened or clicked last.
     /// </summary>
     public class ExportPages : TabControl
     {
-        readonly Func<string> taskName;
+        readonly Func<string> taskName, groupName;
 
-        public ExportPages(Func<string> taskName)
+        public ExportPages(Func<string> taskName, Func<string> groupName)
         {
             this.taskName = taskName;
+            this.groupName = groupName;
             MouseDown += (s, e) => UseTask();
         }
 
         void UseTask()
         {
             ExportGo.SourceTable = taskName();
-            ExportGo.Source = new SqliteDal_CJDB(ExportGo.SourceTable);
+            ExportGo.Source = new SqliteDal_CJDB(groupName());
         }
 
         protected override void OnInitialized()

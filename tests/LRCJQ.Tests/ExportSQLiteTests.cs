@@ -13,10 +13,13 @@ namespace LRCJQ.Tests
     /// <summary>The SQLite export page of a task's 数据导出 tab, driven with the loop's commands.</summary>
     public class ExportSQLiteTests
     {
+        /// <summary>The group of the tests' tasks: their rows are in its file, 提取数据库/&lt;group&gt;.s3db.</summary>
+        internal const string Group = "导出组";
+
         /// <summary>The task's collected table with a row for each dictionary, as a run stores them.</summary>
         internal static void TaskRows(string task, params Dictionary<string, object>[] rows)
         {
-            var dal = new SqliteDal_CJDB(task);
+            var dal = new SqliteDal_CJDB(Group);
             dal.CreateTable("[" + task + "]", rows[0].Keys.ToList());
             foreach (var row in rows) dal.Insert("[" + task + "]", row);
         }
@@ -29,7 +32,7 @@ namespace LRCJQ.Tests
         {
             Config.ConfigDir = dir;
             var window = new Window { Title = "数据导出" };
-            window.Children.Add(new ExportPages(() => task));
+            window.Children.Add(new ExportPages(() => task, () => Group));
             window.Show();
         }
         [Fact]
