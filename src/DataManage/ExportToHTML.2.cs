@@ -21,8 +21,8 @@ namespace LRCJQ.DataManage
             ExportSettings.Save();
         }
 
-        /// <summary>The settings saved so far: a new one is asked for only when there are none.</summary>
-        private Task<List<HTMLModel>> GetOldData() => Task.FromResult(GetListConfigName());
+        /// <summary>Settings left unmade, to be mended before another is added: none, as an HTML setting is whole once saved.</summary>
+        private Task<List<HTMLModel>> GetOldData() => Task.FromResult(new List<HTMLModel>());
 
         private void DelConfig(string sheetName)
         {

@@ -19,9 +19,13 @@ namespace LRCJQ.Tests
             {
                 ExportSQLiteTests.ShowPages(task, dir);
                 ui.Execute("click HTML");
-                ui.Execute("click 添加配置");
-                ui.Execute("type txtConfigName 报告");
-                ui.Execute("click 确定");
+                foreach (string name in new[] { "报告", "报告2" })
+                {
+                    ui.Execute("click 添加配置");
+                    ui.Execute("type txtConfigName " + name);
+                    ui.Execute("click 确定");
+                }
+                Assert.Equal(new[] { "报告", "报告2" }, ExportSettings.Models.listHTMLModel.Select(m => m.SheetName));
                 Assert.Contains("ComboBox \"报告\"", ui.Execute("show"));
                 ui.Execute("click 请选择导出目录...");
                 ui.Execute("type path " + Path.Combine(dir, "html"));
