@@ -464,6 +464,8 @@ namespace LRCJQ.DataManage
 				return;
 			}
 			TableConfigModel tableConfig = JsonHelper.GetModelToJson(cbbSelConfig.Text);
+			// The JSON output goes to the folder chosen on the page.
+			tableConfig.ExportPath = _mySQLModel.ExportPath;
 			DataView dataView = (DataView)IListData;
 			// This return leaves page flipping disabled, as do the error returns inside the loop.
 			if (!Enumerable.Any(tableConfig.ListSqlForDataTable))

@@ -44,6 +44,9 @@ namespace LRCJQ.Tests
 
                 Run("click MySql");
                 Assert.Contains("- " + table, Run("show"));
+                Run("click 请选择导出目录...");
+                Run("type path " + Path.Combine(dir, "json"));
+                Run("click 确定");
                 Run("click 请选择图片导出目录...");
                 Run("type path " + dir);
                 string shown = Run("click 确定");
@@ -54,7 +57,7 @@ namespace LRCJQ.Tests
                 await using (var reader = await new MySqlCommand($"SELECT CONCAT(title, ' ', url) FROM `{table}` ORDER BY id", db).ExecuteReaderAsync())
                     while (await reader.ReadAsync()) written.Add(reader.GetString(0));
                 Assert.Equal(new[] { "a u1", "b u2" }, written);
-                Assert.Contains("\"u2\"", File.ReadAllText(Path.Combine(dir, "获取标题.json")));
+                Assert.Contains("\"u2\"", File.ReadAllText(Path.Combine(dir, "json", "获取标题.json")));
             }
             finally
             {
