@@ -111,14 +111,20 @@ namespace LRCJQ
         public string TableName { get; set; }
    
 
+        /// <summary>The connection string typed, kept as given.</summary>
+        private string _Given;
+
         /// <summary>
-        /// The setting as one connection string: server, then Windows sign-in for DbAuthType 0 or
-        /// the user and password otherwise, the database, and the TableName part that query reads.
+        /// The setting as one connection string: the one typed, as given, else built of the server,
+        /// then Windows sign-in for DbAuthType 0 or the user and password otherwise, and the database;
+        /// with the TableName part that query reads.
         /// </summary>
         public string ConncetionString
         {
             get
             {
+                if (!string.IsNullOrEmpty(_Given))
+                    return string.IsNullOrEmpty(TableName) ? _Given : new System.Data.Common.DbConnectionStringBuilder { ConnectionString = _Given, ["TableName"] = TableName }.ConnectionString;
                 var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = Server };
                 if (DbAuthType == 0) builder["Integrated Security"] = "True";
                 else { builder["User ID"] = UserName; builder["Password"] = PassWord; }
@@ -129,6 +135,7 @@ namespace LRCJQ
             // A typed connection string gives the parts (a part it lacks is left as it was).
             set
             {
+                _Given = value;
                 string Part(string key, string was) => query(value, key) is { Length: > 0 } v ? v : was;
                 Server = Part("Server", Part("Data Source", Server));
                 UserName = Part("User ID", UserName);

@@ -360,8 +360,8 @@ namespace LRCJQ.DataManage
         }
 
         /// <summary>
-        /// Fills connection and table text from the chosen setting; index -1 uses the
-        /// preselected setting.
+        /// Fills connection and table text from the chosen setting, which the export then uses;
+        /// index -1 uses the preselected setting.
         /// </summary>
         void SelConfig(CpfObject s, CPF.CPFPropertyChangedEventArgs eventArgs)
         {
@@ -374,6 +374,7 @@ namespace LRCJQ.DataManage
             }
             else
             {
+                this.selectedSqlServerModel = (s as ComboBox).SelectedItem as SQLServerModel;
                 TextBox txtSQLServerPath = this.fillInDataPanel.FindName("txtSQLServerPath") as CPF.Controls.TextBox;
                 TextBox txtTargetTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;
                 txtSQLServerPath.Text = ((s as ComboBox).SelectedItem as SQLServerModel)?.ConncetionString;
@@ -403,7 +404,6 @@ namespace LRCJQ.DataManage
                 // Cleared first so the mapping holds only fields from this load.
                 this.selectedSqlServerModel.XFields = new List<MappingField>();
                 ExportGo export = SetExportGo(this.selectedSqlServerModel);
-                await ExportGo.LoadAllFields(export);
                 this.IListData = this.selectedSqlServerModel.XFields;
                 Window w1 = CPFApplication.MainWindow;
                 string str1 = CPF.CPFApplication.Current.Language["Success"];
@@ -581,8 +581,21 @@ namespace LRCJQ.DataManage
             }
 
             this.sqlHelper.ConnectionString = cs;
-            // A missing table stops the export before any row is deleted.
-            bool isExist = await this.sqlHelper.TableExists(cs, tbName);
+            // A missing table stops the export before any row is deleted; a refused connection is
+            // reported as the check (AddConfigCommand) reports it.
+            bool isExist;
+            try
+            {
+                isExist = await this.sqlHelper.TableExists(cs, tbName);
+            }
+            catch (Microsoft.Data.SqlClient.SqlException)
+            {
+                Window w1 = CPFApplication.MainWindow;
+                string str1 = CPF.CPFApplication.Current.Language["Warning"];
+                string str2 = CPF.CPFApplication.Current.Language["Help168"];
+                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
             if (!isExist)
             {
                 Window w1 = CPFApplication.MainWindow;
