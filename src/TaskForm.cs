@@ -29,8 +29,9 @@ namespace LRCJQ
             string file = File.Exists(taskItem?.lrcqPath) ? taskItem.lrcqPath : null;
             webWindow = new WebWindow(file, (taskItem?.Parent as TaskItem)?.inputValue ?? "测试");
             createTask = new CreateTask((taskItem?.Parent as TaskItem)?.inputValue);
-            // 运行面板先写下的任务文件没有页面设置，取表单模板的
+            // 运行面板先写下的任务文件没有页面设置和采集方式，取表单模板的
             webWindow.TaskModel.Pages ??= createTask.taskModel.Pages;
+            if (string.IsNullOrEmpty(webWindow.TaskModel.AcquisitionType)) (webWindow.TaskModel.TaskState, webWindow.TaskModel.AcquisitionType) = (createTask.taskModel.TaskState, createTask.taskModel.AcquisitionType);
             // 任务的模型（任务项已有的；否则有任务文件时读自该文件，无则为表单按模板所建的）：设置表单所编辑的即浏览器所采集的
             createTask.taskModel = webWindow.TaskModel = taskItem?.TaskModel ?? (file == null ? createTask.taskModel : webWindow.TaskModel);
             // 首次打开且无任务文件时任务的模型取任务树中的任务名（表名即任务名）

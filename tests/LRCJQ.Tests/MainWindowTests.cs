@@ -189,6 +189,7 @@ namespace LRCJQ.Tests
             ui.Execute("click 主界面");
             ui.Execute("menu 淘宝 运行任务");
             Assert.Equal("//ul/li", ((RunTaskControl)((TabItem)main.tabMain.SelectedItem).Content).taskModel.Pages[0].RowXPath);
+            Assert.DoesNotContain("Button \"启动\" (disabled)", ui.Execute("show"));
         }
 
         [Fact]

@@ -29,6 +29,8 @@ namespace LRCJQ.Tests
 
         protected RunPanelFixture()
         {
+            // The tree file keeps the tasks of earlier tests, whose names the menu commands would find first.
+            File.Delete(Path.Combine(Sys.AppPath, "Data", "treeviewTask.xml"));
             root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
             listener.Prefixes.Add(root);
             listener.Start();
