@@ -22,8 +22,12 @@ namespace LRCJQ.Tests
             ui.Execute("click btnTimedTask");
             Assert.Equal(("Timer", "定时采集"), (Saved("定时").Schedule, Saved("定时").ScheduleType));
             Assert.Equal(0, Saved("定时").TaskRuns);
-            await Until(() => Saved("定时")?.TaskRuns == 2);
-            await Until(() => new SqliteDal_CJDB(group).GetDataTable("select * from [定时]").Rows.Count == 2);
+            try
+            {
+                await Until(() => Saved("定时")?.TaskRuns == 2);
+                await Until(() => new SqliteDal_CJDB(group).GetDataTable("select * from [定时]").Rows.Count == 2);
+            }
+            finally { new TaskTimer().AddTaskToManager(new TaskModel { GroupName = group, TaskName = "定时" }); }
         }
 
         [Fact]
