@@ -42,13 +42,13 @@ namespace LRCJQ
         }
 
         /// <summary>
-        /// 把任务页的设置写入任务文件（JsonDealCls.SaveTaskModel 并入文件已有的键）
+        /// 把任务页的设置写入任务文件，并入文件已有的键（运行面板所存的运行次数、计划等不变）
         /// </summary>
         public void Save()
         {
             if (taskItem?.lrcqPath == null) return;
-            Directory.CreateDirectory(Path.GetDirectoryName(taskItem.lrcqPath));
-            JsonDealCls.SaveTaskModel(webWindow.TaskModel, taskItem.lrcqPath);
+            TaskModel m = webWindow.TaskModel;
+            JsonHelper.WriteJson(new { m.TaskName, m.GroupName, m.StartUrls, m.IsPost, m.Pages, m.TaskState, m.AcquisitionType }, taskItem.lrcqPath);
         }
 
         /// <summary>

@@ -180,8 +180,11 @@ namespace LRCJQ.Tests
             ui.Execute("menu 淘宝 运行任务");
             ui.Execute("click 主界面");
             ui.Execute("click 淘宝");
+            string file = Path.Combine(LRCJQ.Bll.CSPath.taskPath, "新建任务", "淘宝", "淘宝.lrc");
+            JsonHelper.WriteJson(new { TaskRuns = 5 }, file);
             ui.Execute("type listXPath //ul/li");
             ui.Execute("click 主界面");
+            Assert.Equal(5, JsonHelper.ReadJson<TaskModel>(file).TaskRuns);
 
             var main = Start(ui);
             ui.Execute("click 淘宝");
