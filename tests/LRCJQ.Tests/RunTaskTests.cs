@@ -30,7 +30,7 @@ namespace LRCJQ.Tests
         protected RunPanelFixture()
         {
             // The tree file keeps the tasks of earlier tests, whose names the menu commands would find first.
-            File.Delete(Path.Combine(Sys.AppPath, "Data", "treeviewTask.xml"));
+            if (File.Exists(Sys.AppPath + "Data/treeviewTask.xml")) File.Delete(Sys.AppPath + "Data/treeviewTask.xml");
             root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
             listener.Prefixes.Add(root);
             listener.Start();
