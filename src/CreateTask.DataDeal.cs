@@ -11,10 +11,7 @@ namespace LRCJQ
         /// </summary>
         async void OpenDataDeal(CpfObject sender, object e)
         {
-            TaskModel.Page page = taskModel.Pages[0];
-            page.Fields ??= new Collection<TaskModel.FieldModel>();
-            if (page.Fields.Count == 0) page.Fields.Add(new TaskModel.FieldModel { Name = "内容" });
-            TaskModel.FieldModel field = page.Fields[0];
+            TaskModel.FieldModel field = taskModel.Pages[0].FieldsOrContent()[0];
             field.DataDealList ??= new List<Collection<(string, string)>>();
             DataDealWindow window = new DataDealWindow(field.DataDealList);
             object chosen = await window.ShowDialog(FindParent<Window>());

@@ -10,6 +10,14 @@ namespace LRCJQ
 
         public partial class Page
         {
+            /// <summary>The page's fields; a page with none gets one, "内容", the row's text.</summary>
+            public Collection<FieldModel> FieldsOrContent()
+            {
+                Fields ??= new Collection<FieldModel>();
+                if (Fields.Count == 0) Fields.Add(new FieldModel { Name = "内容" });
+                return Fields;
+            }
+
             static readonly ConditionalWeakTable<UIElement, PageStyle> styles = new ConditionalWeakTable<UIElement, PageStyle>();
 
             /// <summary>The style CreateStyle made for the control, null before.</summary>

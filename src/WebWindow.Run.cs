@@ -112,8 +112,7 @@ namespace LRCJQ
                 string table = "[" + taskModel.TaskName + "]";
                 var pages = taskModel.Pages ?? new List<TaskModel.Page>();
                 // 页面没有字段时采集一个字段“内容”：行的文本（与打开数据处理时所加的相同）
-                foreach (var p in pages) if ((p.Fields ??= new()).Count == 0) p.Fields.Add(new TaskModel.FieldModel { Name = "内容" });
-                sdal.CreateTable(table, pages.SelectMany(p => p.Fields ?? new()).Select(f => f.Name).Distinct().ToList());
+                sdal.CreateTable(table, pages.SelectMany(p => p.FieldsOrContent()).Select(f => f.Name).Distinct().ToList());
                 foreach (string startUrl in FormatClass.FormartStartUrls(taskModel.StartUrls))
                 {
                     string url = FormatClass.FormatStr(FormatClass.FormatVar(startUrl, taskModel.Variables ?? new()));
