@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>One headless Chromium for all browser tests, pages served from 127.0.0.1.</summary>
 public class BrowserFixture : IDisposable
 {
-    readonly HttpListener listener = new HttpListener();
+    readonly HttpListener listener;
     public readonly string Url;
     public readonly WebBrowserEx Browser = new WebBrowserEx { CommandContext = new MainModel() };
     public readonly Dictionary<string, string> Pages = new Dictionary<string, string>
@@ -26,20 +26,8 @@ public class BrowserFixture : IDisposable
 
     public BrowserFixture()
     {
-        Url = "http://127.0.0.1:" + LRCJQ.Tests.LoginTests.FreePort();
-        listener.Prefixes.Add(Url + "/");
-        listener.Start();
-        Task.Run(async () =>
-        {
-            while (listener.IsListening)
-            {
-                var c = await listener.GetContextAsync();
-                var body = Encoding.UTF8.GetBytes(Pages.GetValueOrDefault(c.Request.Url.AbsolutePath, "<html><body>" + c.Request.Url.AbsolutePath + "</body></html>"));
-                c.Response.ContentType = "text/html; charset=utf-8";
-                c.Response.OutputStream.Write(body);
-                c.Response.Close();
-            }
-        });
+        listener = LRCJQ.Tests.LoginTests.Serve(c => Pages.GetValueOrDefault(c.Request.Url.AbsolutePath, "<html><body>" + c.Request.Url.AbsolutePath + "</body></html>"), out string root);
+        Url = root.TrimEnd('/');
         CefRuntime.Initialize(new CpfCefMainArgs(new string[0]), new CefSettings { CachePath = Directory.CreateTempSubdirectory().FullName }, new CpfCefApp(), IntPtr.Zero);
     }
 

@@ -14,28 +14,15 @@ namespace LRCJQ.Tests
     /// </summary>
     public class DataDealCollectTests : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        readonly HttpListener listener;
         readonly string root, dir = Directory.CreateTempSubdirectory("datadeal").FullName;
         WebWindow window;
 
         public DataDealCollectTests()
         {
-            root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var ctx = await listener.GetContextAsync();
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
-                    string page = ctx.Request.HttpMethod == "POST" ? "<html><body>收到:" + WebUtility.UrlDecode(new StreamReader(ctx.Request.InputStream).ReadToEnd()) + "</body></html>"
-                        : ctx.Request.Url.AbsolutePath == "/article.html" ? "<html><head><title>新闻</title></head><body><div class=\"content\" id=\"article\"><p>" + string.Concat(Enumerable.Repeat("这是一篇普通文章的正文。", 30)) + "</p></div></body></html>"
-                        : "<html><body><ul><li><b>价格:12元</b></li><li><b>价格:34元</b></li></ul></body></html>";
-                    ctx.Response.OutputStream.Write(Encoding.UTF8.GetBytes(page));
-                    ctx.Response.Close();
-                }
-            });
+            listener = LoginTests.Serve(ctx => ctx.Request.HttpMethod == "POST" ? "<html><body>收到:" + WebUtility.UrlDecode(new StreamReader(ctx.Request.InputStream).ReadToEnd()) + "</body></html>"
+                : ctx.Request.Url.AbsolutePath == "/article.html" ? "<html><head><title>新闻</title></head><body><div class=\"content\" id=\"article\"><p>" + string.Concat(Enumerable.Repeat("这是一篇普通文章的正文。", 30)) + "</p></div></body></html>"
+                : "<html><body><ul><li><b>价格:12元</b></li><li><b>价格:34元</b></li></ul></body></html>", out root);
         }
 
         public void Dispose()

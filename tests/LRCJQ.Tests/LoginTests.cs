@@ -20,6 +20,26 @@ namespace LRCJQ.Tests
             return port;
         }
 
+        /// <summary>Serves pages on 127.0.0.1 (root is its address): each request is answered with page(request) as UTF-8 HTML.</summary>
+        internal static HttpListener Serve(Func<HttpListenerContext, string> page, out string root)
+        {
+            root = $"http://127.0.0.1:{FreePort()}/";
+            var listener = new HttpListener { Prefixes = { root } };
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    string body = page(ctx);
+                    ctx.Response.ContentType = "text/html; charset=utf-8";
+                    ctx.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(body));
+                    ctx.Response.Close();
+                }
+            });
+            return listener;
+        }
+
         [Fact]
         public async Task Login_gives_ok_for_the_stand_ins_user_and_its_notice_for_a_wrong_password()
         {

@@ -239,19 +239,8 @@ namespace LRCJQ.Tests
         [Fact]
         public void Settings_typed_into_a_tasks_tab_with_a_data_step_are_what_its_run_collects()
         {
-            string root = $"http://127.0.0.1:{LoginTests.FreePort()}/", table = "t" + Guid.NewGuid().ToString("N");
-            using var listener = new System.Net.HttpListener { Prefixes = { root } };
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var ctx = await listener.GetContextAsync();
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
-                    ctx.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("<html><body><ul><li>价格:12元</li><li>价格:34元</li></ul></body></html>"));
-                    ctx.Response.Close();
-                }
-            });
+            string table = "t" + Guid.NewGuid().ToString("N");
+            using var listener = LoginTests.Serve(ctx => "<html><body><ul><li>价格:12元</li><li>价格:34元</li></ul></body></html>", out string root);
             using var ui = UiSession.Begin();
             var main = Start(ui);
             CreateTask(ui, "淘宝");
@@ -276,20 +265,12 @@ namespace LRCJQ.Tests
         [Fact]
         public void A_task_typed_in_its_tab_without_fields_stores_each_rows_text_in_its_groups_table_following_its_link_XPath()
         {
-            string root = $"http://127.0.0.1:{LoginTests.FreePort()}/", task = "水果" + Guid.NewGuid().ToString("N")[..6];
-            using var listener = new System.Net.HttpListener { Prefixes = { root } };
-            listener.Start();
-            Task.Run(async () =>
+            string task = "水果" + Guid.NewGuid().ToString("N")[..6];
+            using var listener = LoginTests.Serve(ctx =>
             {
-                while (listener.IsListening)
-                {
-                    var ctx = await listener.GetContextAsync();
-                    int n = ctx.Request.Url.AbsolutePath[^1] - '0';
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
-                    ctx.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes($"<html><body><ul><li>甲{n}</li><li>乙{n}</li></ul>" + (n < 3 ? $"<a id='next' href='p{n + 1}'>下一页</a>" : "") + "</body></html>"));
-                    ctx.Response.Close();
-                }
-            });
+                int n = ctx.Request.Url.AbsolutePath[^1] - '0';
+                return $"<html><body><ul><li>甲{n}</li><li>乙{n}</li></ul>" + (n < 3 ? $"<a id='next' href='p{n + 1}'>下一页</a>" : "") + "</body></html>";
+            }, out string root);
             using var ui = UiSession.Begin();
             var main = Start(ui);
             CreateTask(ui, task);

@@ -18,7 +18,7 @@ namespace LRCJQ.Tests
     /// </summary>
     public abstract class RunPanelFixture : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        readonly HttpListener listener;
         protected readonly string root;
         readonly Dictionary<string, int> hits = new Dictionary<string, int>();
         /// <summary>Paths answered with an empty page (no data: the page script reads "Error").</summary>
@@ -31,23 +31,13 @@ namespace LRCJQ.Tests
         {
             // The tree file keeps the tasks of earlier tests, whose names the menu commands would find first.
             if (File.Exists(Sys.AppPath + "Data/treeviewTask.xml")) File.Delete(Sys.AppPath + "Data/treeviewTask.xml");
-            root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Task.Run(async () =>
+            listener = LoginTests.Serve(ctx =>
             {
-                while (listener.IsListening)
-                {
-                    var ctx = await listener.GetContextAsync();
-                    string path = ctx.Request.Url.AbsolutePath;
-                    lock (hits) hits[path] = Hits(path) + 1;
-                    string body = empty.Contains(path) ? "" : $"<p>{path}</p><button id='btnAddData' onclick=\"document.title='added'\">add</button>";
-                    var bytes = Encoding.UTF8.GetBytes("<html><head><title>page</title></head><body>" + body + "</body></html>");
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
-                    ctx.Response.OutputStream.Write(bytes);
-                    ctx.Response.Close();
-                }
-            });
+                string path = ctx.Request.Url.AbsolutePath;
+                lock (hits) hits[path] = Hits(path) + 1;
+                string body = empty.Contains(path) ? "" : $"<p>{path}</p><button id='btnAddData' onclick=\"document.title='added'\">add</button>";
+                return "<html><head><title>page</title></head><body>" + body + "</body></html>";
+            }, out root);
         }
 
         public void Dispose()

@@ -15,7 +15,7 @@ namespace LRCJQ.Tests
     [Collection("browser")]
     public class WebWindowTests : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        readonly HttpListener listener;
         readonly string root;
         readonly List<string> requested = new List<string>();
         readonly List<WebWindow> windows = new List<WebWindow>();
@@ -24,39 +24,29 @@ namespace LRCJQ.Tests
 
         public WebWindowTests(BrowserFixture browser)
         {
-            root = $"http://127.0.0.1:{LoginTests.FreePort()}/";
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Task.Run(Serve);
+            listener = LoginTests.Serve(Page, out root);
         }
 
         /// <summary>
         /// /listN.html: a list of two rows, "N-1" and "N-2", each with a link; /cookie sets an HttpOnly
         /// cookie; /file.bin answers with the Cookie header it was sent.
         /// </summary>
-        async Task Serve()
+        string Page(HttpListenerContext ctx)
         {
-            while (listener.IsListening)
+            string path = ctx.Request.Url.AbsolutePath;
+            lock (requested) requested.Add(path);
+            onRequest(path);
+            string body = "<html><body>ok</body></html>";
+            if (path.StartsWith("/list"))
             {
-                var ctx = await listener.GetContextAsync();
-                string path = ctx.Request.Url.AbsolutePath;
-                lock (requested) requested.Add(path);
-                onRequest(path);
-                string body = "<html><body>ok</body></html>";
-                if (path.StartsWith("/list"))
-                {
-                    string n = path[5..^5];
-                    body = $"<html><body><ul><li><b>{n}-1</b> <a href='/d/{n}-1'>more</a></li><li><b>{n}-2</b> <a href='/d/{n}-2'>more</a></li></ul></body></html>";
-                }
-                else if (path == "/cookie")
-                    ctx.Response.Headers.Add("Set-Cookie", "sid=abc; Path=/; HttpOnly");
-                else if (path == "/file.bin")
-                    body = ctx.Request.Headers["Cookie"] + "";
-                var bytes = Encoding.UTF8.GetBytes(body);
-                ctx.Response.ContentType = "text/html; charset=utf-8";
-                ctx.Response.OutputStream.Write(bytes);
-                ctx.Response.Close();
+                string n = path[5..^5];
+                body = $"<html><body><ul><li><b>{n}-1</b> <a href='/d/{n}-1'>more</a></li><li><b>{n}-2</b> <a href='/d/{n}-2'>more</a></li></ul></body></html>";
             }
+            else if (path == "/cookie")
+                ctx.Response.Headers.Add("Set-Cookie", "sid=abc; Path=/; HttpOnly");
+            else if (path == "/file.bin")
+                body = ctx.Request.Headers["Cookie"] + "";
+            return body;
         }
 
         public void Dispose()
