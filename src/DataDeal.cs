@@ -14,7 +14,8 @@ namespace LRCJQ
         /// <summary>
         /// The value after each step, in order, as far as the settings of the step's editor say. A step
         /// whose editor says nothing to do with the value (二级采集终止判断, 列表采集终止判断)
-        /// leaves it. runScript(js, value) runs a javaScript解析 step's script on the page; a CSharp解析
+        /// leaves it. runScript(js, value) runs a javaScript解析 step's script on the page (and reads
+        /// the page's HTML for a 文章提取器 step given text); a CSharp解析
         /// step's code sees the value as `value` and gives the new text.
         /// </summary>
         public static async Task<string> Apply(List<Collection<(string, string)>> steps, string value, Func<string, string, Task<string>> runScript)
@@ -38,7 +39,7 @@ namespace LRCJQ
                         break;
                     case "文章提取器":
                         var article = DataDealStep.Load(new ArticleExtract(), step);
-                        var got = Html2Article.GetArticle(value) ?? new Article();
+                        var got = Html2Article.GetArticle(value == "" || Regex.IsMatch(value, @"<\w+[^>]*>") ? value : await runScript("document.documentElement.outerHTML", value)) ?? new Article();
                         value = string.Join("\n", new[] { article.IsGetTitle ? got.Title : null,
                             article.IsGetContent ? (article.IsContentWithTags ? got.BodyWithTag : got.Body) : null }.Where(s => s != null));
                         break;

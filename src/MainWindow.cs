@@ -397,12 +397,11 @@ namespace LRCJQ
                         new MessageBoxEx("此名称已存在").ShowDialog(this);
                         return;
                     }
-                    else
-                    {
-                        item.TaskModel = ti1.TaskModel;
-                    }
                     SetTaskMenus(item);
                     ti2.Items.Add(item);
+                    // 复制的任务有自己的任务文件：原任务此时的设置（其标签页的，否则其任务文件的），任务名为复制的名称
+                    JObject settings = ti1.TaskModel != null ? JObject.FromObject(ti1.TaskModel) : JsonHelper.ReadJson<JObject>(ti1.lrcqPath);
+                    if (settings != null) { settings["TaskName"] = text; JsonHelper.WriteJson(settings, item.lrcqPath); }
                     XmlUtil xmlUtil = new XmlUtil();
                     xmlUtil.InputXmlLRC(this.tvTask);
                     inputBox.Close();

@@ -44,6 +44,8 @@ namespace LRCJQ
         private string RunId;
         TaskItem _taskItem;
         TextBlock labelRunScheduleType;
+        /// <summary>暂停后为 true，至下次启动：暂停的运行不再采集，也不记任务完成</summary>
+        bool paused;
 
         /// <summary>
         /// taskModel and dataGather are created before InitializeComponent because it reads and
@@ -255,6 +257,7 @@ namespace LRCJQ
                     case "启动":
                         btnStart.Text = "暂停";
                         btnStart.ToolTip = "暂停";
+                        paused = false;
                         Start();
                         break;
                     case "暂停":
@@ -262,6 +265,7 @@ namespace LRCJQ
                         btnStart.ToolTip = "启动";
                         webWindow1.BeginEvaluateScript("javascript:appCollection.Stop();");
                         webWindow1.StopRun();
+                        paused = true;
                         string str = $"----{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----任务暂停----";
                         this.WriteLog(str);
                         break;
@@ -619,14 +623,14 @@ namespace LRCJQ
                             }
                             else
                             {
-                                // 起始页有内容：按任务的设置采集（提取数据库/任务组名.s3db，表名为任务名），采集完可再启动
-                                if (shtml != "Stop") await webWindow1.Collect(taskModel, GroupName);
+                                // 起始页有内容：按任务的设置采集（提取数据库/任务组名.s3db，表名为任务名），采集完可再启动；暂停的不记任务完成
+                                if (shtml != "Stop" && !paused) await webWindow1.Collect(taskModel, GroupName);
                                 if (t2 != null)
                                 {
                                     t2.State = "停止采集";
                                 }
                                 this.Update(() => { btnStart.Text = "启动"; btnStart.ToolTip = "启动"; });
-                                WriteLog($"----{DateTime.Now:yyyy-MM-dd HH:mm:ss}----任务完成----");
+                                if (!paused) WriteLog($"----{DateTime.Now:yyyy-MM-dd HH:mm:ss}----任务完成----");
                                 return;
                             }
                             await Task.Delay(taskModel.TimesDelay);

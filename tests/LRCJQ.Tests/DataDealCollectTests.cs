@@ -67,6 +67,14 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
+        public async Task TheArticleExtractorGivenThePagesTextReadsThePage()
+        {
+            var field = new TaskModel.FieldModel { Name = "文", DataDealList = new() { new() { ("Name", "文章提取器") } } };
+            var row = Assert.Single(await Run("article.html", "", false, field));
+            Assert.Matches("^新闻\n.*这是一篇普通文章的正文。$", row["文"] + "");
+        }
+
+        [Fact]
         public async Task ACSharpCodeErrorStopsTheRunWithItsMessage()
         {
             using var ui = UiSession.Begin();

@@ -172,6 +172,35 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
+        public void A_copy_starts_with_the_settings_of_its_tab_or_task_file_as_its_own()
+        {
+            using var ui = UiSession.Begin();
+            TaskModel Saved(string task) => JsonHelper.ReadJson<TaskModel>(Path.Combine(LRCJQ.Bll.CSPath.taskPath, "新建任务", task, task + ".lrc"));
+            void Copy(string task, string copy)
+            {
+                ui.Execute($"menu {task} 复制");
+                ui.Execute("type inputText " + copy);
+                ui.Execute("click inputButton");
+            }
+            Start(ui);
+            CreateTask(ui, "苹果");
+            ui.Execute("click 苹果");
+            ui.Execute("type listXPath //ul/li");
+            ui.Execute("click 主界面");
+            Copy("苹果", "苹果1");
+            ui.Execute("click 苹果1");
+            Assert.Contains("TextBoxMultiple #listXPath \"//ul/li\"", ui.Execute("show"));
+            ui.Execute("type listXPath //p");
+            ui.Execute("click 主界面");
+            Assert.Equal(("苹果", "//ul/li"), (Saved("苹果").TaskName, Saved("苹果").Pages[0].RowXPath));
+            Assert.Equal(("苹果1", "//p"), (Saved("苹果1").TaskName, Saved("苹果1").Pages[0].RowXPath));
+
+            Start(ui);
+            Copy("苹果1", "苹果2");
+            Assert.Equal(("苹果2", "//p"), (Saved("苹果2").TaskName, Saved("苹果2").Pages[0].RowXPath));
+        }
+
+        [Fact]
         public void A_tasks_settings_are_kept_in_its_task_file_for_its_tab_and_run_panel_after_a_restart()
         {
             using var ui = UiSession.Begin();

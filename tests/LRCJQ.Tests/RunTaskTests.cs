@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using CPF;
 using CPF.Controls;
@@ -119,6 +120,7 @@ namespace LRCJQ.Tests
             string log = ui.Execute("show");
             Assert.Contains("开始采集", log);
             Assert.Contains("任务暂停", log);
+            Assert.DoesNotContain("任务完成", log);
             Assert.Equal(1, JsonHelper.ReadJson<TaskModel>(TaskFile("单线程")).TaskRuns);
 
             ui.Execute("click 日志台账");
@@ -133,6 +135,19 @@ namespace LRCJQ.Tests
             Assert.Equal("/one", new SqliteDal_CJDB(group).GetDataTable("select * from [单线程]").Rows[0]["内容"]);
             Assert.Equal(2, JsonHelper.ReadJson<TaskModel>(TaskFile("单线程")).TaskRuns);
             Assert.Equal(new[] { 1, 2 }, Runs("单线程").Select(r => r.RunNumber));
+
+            ui.Execute("click 运行日志");
+            Assert.Contains("任务完成", ui.Execute("show"));
+
+            // 暂停 while the collection waits before its page: the run ends after that page without 任务完成
+            int hits = Hits("/one");
+            panel.taskModel.RequestInterval = 2000;
+            ui.Execute("click 启动");
+            await Until(() => (bool)typeof(WebWindow).GetProperty("isRun", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel.webWindow1));
+            ui.Execute("click 暂停");
+            await Until(() => Hits("/one") == hits + 2);
+            await Task.Delay(1000);
+            Assert.DoesNotContain("任务完成", ui.Execute("show"));
         }
     
         [Fact]
