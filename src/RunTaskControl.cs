@@ -607,9 +607,9 @@ namespace LRCJQ
                                 webWindow1.GoBack();
                             });
 
-                            // On "Error" the start URL is reloaded and the loop tries again after
-                            // the delay, with no retry limit.
-                            if (shtml == "Error")
+                            // On "Error" (or a "Stop" left by an earlier 暂停) the start URL is reloaded and the loop
+                            // tries again after the delay, with no retry limit.
+                            if (shtml == "Error" || shtml == "Stop" && !paused)
                             {
                                 if (t2 != null)
                                 {
@@ -624,7 +624,7 @@ namespace LRCJQ
                             else
                             {
                                 // 起始页有内容：按任务的设置采集（提取数据库/任务组名.s3db，表名为任务名），采集完可再启动；暂停的不记任务完成
-                                if (shtml != "Stop" && !paused) await webWindow1.Collect(taskModel, GroupName);
+                                if (!paused) await webWindow1.Collect(taskModel, GroupName);
                                 if (t2 != null)
                                 {
                                     t2.State = "停止采集";

@@ -148,6 +148,13 @@ namespace LRCJQ.Tests
             await Until(() => Hits("/one") == hits + 2);
             await Task.Delay(1000);
             Assert.DoesNotContain("任务完成", ui.Execute("show"));
+
+            // the next start, from the placeholder page, is not ended by that 暂停
+            (panel.taskModel.RequestInterval, panel.taskModel.IsFlash) = (0, false);
+            ui.Execute("click 启动");
+            await Until(() => panel.btnStart.Text == "启动");
+            Assert.Contains("任务完成", ui.Execute("show"));
+            Assert.Equal(3, new SqliteDal_CJDB(group).GetDataTable("select * from [单线程]").Rows.Count);
         }
     
         [Fact]
