@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using CPF;
 using LRCJQ;
@@ -96,11 +95,9 @@ namespace LRCJQ.Tests
             string path = Path.Combine(dir, "task.json");
             File.WriteAllText(path, JsonConvert.SerializeObject(task));
             window = new WebWindow(path, "datadeal_" + Guid.NewGuid().ToString("N"));
-            bool Flag(string name) => (bool)(typeof(WebWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(window)
-                ?? typeof(WebWindow).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window));
-            for (var end = DateTime.Now.AddSeconds(90); !Flag("isInit"); await Task.Delay(100)) Assert.True(DateTime.Now < end);
+            for (var end = DateTime.Now.AddSeconds(90); !WebWindowTests.Get<bool>(window, "isInit"); await Task.Delay(100)) Assert.True(DateTime.Now < end);
             window.StartRun();
-            for (var end = DateTime.Now.AddSeconds(90); Flag("isRun"); await Task.Delay(100)) Assert.True(DateTime.Now < end);
+            for (var end = DateTime.Now.AddSeconds(90); WebWindowTests.Get<bool>(window, "isRun"); await Task.Delay(100)) Assert.True(DateTime.Now < end);
             try { return window.sdal.GetDataTable("select * from [价格] order by id").Rows.Cast<System.Data.DataRow>().ToList(); }
             catch { return new(); }
         }

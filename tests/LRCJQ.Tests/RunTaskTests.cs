@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using CPF;
 using CPF.Controls;
@@ -143,7 +142,7 @@ namespace LRCJQ.Tests
             int hits = Hits("/one");
             panel.taskModel.RequestInterval = 2000;
             ui.Execute("click 启动");
-            await Until(() => (bool)typeof(WebWindow).GetProperty("isRun", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel.webWindow1));
+            await Until(() => WebWindowTests.Get<bool>(panel.webWindow1, "isRun"));
             ui.Execute("click 暂停");
             await Until(() => Hits("/one") == hits + 2);
             await Task.Delay(1000);

@@ -62,7 +62,8 @@ namespace LRCJQ.Tests
                 Assert.True(DateTime.Now < end, "timed out");
         }
 
-        static T Get<T>(WebWindow w, string name)
+        /// <summary>A private field or property of the window (its isInit and isRun flags).</summary>
+        internal static T Get<T>(WebWindow w, string name)
         {
             var f = typeof(WebWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
             return (T)(f != null ? f.GetValue(w) : typeof(WebWindow).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w));
