@@ -221,12 +221,12 @@ namespace LRCJQ
                             }
                             else if (Regex.IsMatch(sepPage, @"\[[A-Z]+\-[0-9]+\]"))
                             {
-                                int BeginPage = Convert.ToInt32(sepPage.Substring(1, var.LastIndexOf("-") - 1));
+                                int BeginPage = Convert.ToInt32(sepPage.Substring(1, sepPage.LastIndexOf("-") - 1));
                                 int EndPage = Convert.ToInt32(sepPage.Substring(sepPage.LastIndexOf("-") + 1, sepPage.Length - sepPage.LastIndexOf("-") - 2));
 
                                 var lastIndex = tmpVar.LastIndexOf('/') + 1;
 
-                                var temp = sepPage.Substring(1, var.LastIndexOf("-") - 1);
+                                var temp = sepPage.Substring(1, sepPage.LastIndexOf("-") - 1);
 
                                 for (int i = lastIndex + temp.Length; i >= lastIndex; i--)
                                 {
@@ -257,7 +257,7 @@ namespace LRCJQ
                                             List<string> codeList = new List<string>();
                                             for (int k = (lastIndex + temp.Length - (i - lastIndex)); k < lastIndex + temp.Length; k++)
                                             {
-                                                if (url[k] >= '2' && url[k] <= '9')
+                                                if (url[k] >= '2' && url[k] <= '8')
                                                 {
                                                     codeList.Add(((char)((int)url[k] + 1)).ToString());
                                                 }
@@ -280,12 +280,12 @@ namespace LRCJQ
                             }
                             else if (Regex.IsMatch(sepPage, @"\[[a-z]+\-[0-9]+\]"))
                             {
-                                int BeginPage = Convert.ToInt32(sepPage.Substring(1, var.LastIndexOf("-") - 1));
+                                int BeginPage = Convert.ToInt32(sepPage.Substring(1, sepPage.LastIndexOf("-") - 1));
                                 int EndPage = Convert.ToInt32(sepPage.Substring(sepPage.LastIndexOf("-") + 1, sepPage.Length - sepPage.LastIndexOf("-") - 2));
 
                                 var lastIndex = tmpVar.LastIndexOf('/') + 1;
 
-                                var temp = sepPage.Substring(1, var.LastIndexOf("-") - 1);
+                                var temp = sepPage.Substring(1, sepPage.LastIndexOf("-") - 1);
 
                                 for (int i = lastIndex + temp.Length; i >= lastIndex; i--)
                                 {
@@ -316,7 +316,7 @@ namespace LRCJQ
                                             List<string> codeList = new List<string>();
                                             for (int k = (lastIndex + temp.Length - (i - lastIndex)); k < lastIndex + temp.Length; k++)
                                             {
-                                                if (url[k] >= '2' && url[k] <= '9')
+                                                if (url[k] >= '2' && url[k] <= '8')
                                                 {
                                                     codeList.Add(((char)((int)url[k] + 1)).ToString());
                                                 }

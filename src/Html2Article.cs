@@ -131,7 +131,7 @@ namespace LRCJQ
                 string[] array2 = array[i].Trim().Split(new char[]
                 {
                     ':'
-                });
+                }, 2);
                 if (array2.Length == 2)
                 {
                     dictionary[array2[0].ToLower()] = array2[1];

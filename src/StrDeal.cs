@@ -51,7 +51,7 @@ namespace LRCJQ
                 "<thead class=\"text-xs text-gray-700 uppercase bg-gray-50 dark:bg-gray-700 dark:text-gray-400\"><tr>");
             for (var i = 0; i < tbl.Columns.Count; i++)
             {
-                result.Append($"<th scope=\"col\" class=\"px-6 py-3 border\">{tbl.Columns[i].ColumnName}</th>");
+                result.Append($"<th scope=\"col\" class=\"px-6 py-3 border\">{System.Web.HttpUtility.HtmlEncode(tbl.Columns[i].ColumnName)}</th>");
             }
 
             result.Append("</tr></thead>");
@@ -61,8 +61,8 @@ namespace LRCJQ
                 result.Append("<tr class=\"border-t\">");
                 for (var j = 0; j < tbl.Columns.Count; j++)
                 {
-                    result.Append($"<td class=\"px-6 py-3 {tbl.Columns[j].ColumnName} border h-[47px]\">");
-                    result.Append(tbl.Rows[i][tbl.Columns[j]].ToString());
+                    result.Append($"<td class=\"px-6 py-3 {System.Web.HttpUtility.HtmlEncode(tbl.Columns[j].ColumnName)} border h-[47px]\">");
+                    result.Append(System.Web.HttpUtility.HtmlEncode(tbl.Rows[i][tbl.Columns[j]].ToString()));
                     result.Append("</td>");
                 }
                 result.Append("</tr>");
@@ -145,11 +145,11 @@ namespace LRCJQ
         public static string EncaseXpathString(string input)
         {
             //包含反斜杠
-            if (input.Contains("\\"))
+            if (input.Contains("\\") && !input.Contains("\""))
             {
                 //返回双引号包括的字符串
                 string[] arraySplit = input.Split(new[] { "\\" }, StringSplitOptions.None);
-                var concatinput = string.Join("\\\\", arraySplit);
+                var concatinput = string.Join("\\", arraySplit);
                 return "\"" + concatinput + "\"";
             }
             else
@@ -264,7 +264,7 @@ namespace LRCJQ
                 for (int i = 0; i < a.Length; i++)
                 {
                     string pattern = a[i];
-                    text = Regex.Replace(text, pattern, "**");
+                    text = Regex.Replace(text, Regex.Escape(pattern), "**");
                 }
             return text;
         }
@@ -320,7 +320,7 @@ namespace LRCJQ
             int nHtmlFlagLen = 0;
             string strOut = strSource.Trim();
 
-            int nSourceLen = strOut.Length;
+            int nSourceLen = bIsDisableHtmlIn ? regEx.Replace(strOut, "").Length : strOut.Length;
             nIndex = Convert.ToInt32(nSourceLen * (nIndex * 0.01));
 
             if (nIndex <= 1)
@@ -338,7 +338,7 @@ namespace LRCJQ
             {
                 while (match.Success)
                 {
-                    if (match.Index <= nIndex)
+                    if (match.Index <= nIndex + nHtmlFlagLen)
                     {
                         nHtmlFlagLen += match.Value.Length;
                     }

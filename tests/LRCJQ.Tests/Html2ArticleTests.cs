@@ -15,6 +15,7 @@ public class Html2ArticleTests
         Assert.DoesNotContain("{", a.Body + a.BodyWithTag);
         Assert.Contains("<p>", a.BodyWithTag);
         Assert.Null(Html2Article.GetArticle(""));
+        Assert.Equal("", Html2Article.GetArticle("<div>没有body的页面</div>").Body);
     }
 
     [Fact]

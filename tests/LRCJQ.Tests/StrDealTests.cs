@@ -21,12 +21,15 @@ public class StrDealTests
         Assert.Equal("中a", StrDeal.FromUnicodeString("\\x4E\\x2Da"));
         Assert.Equal("foo ** bar", StrDeal.ReplaceWordLib("foo bad bar", new[] { "bad" }, 0));
         Assert.Equal("abcdeXfghij", StrDeal.InsertStr("  abcdefghij", "X", 50, true));
+        Assert.Equal("<p>abc</p><p>Xdef</p>", StrDeal.InsertStr("<p>abc</p><p>def</p>", "X", 50, true));
         var t = new DataTable();
         t.Columns.Add("name");
         t.Rows.Add("v1");
+        t.Rows.Add("<b>v2</b>");
         var html = StrDeal.ConvertPreviewHtml(t);
         Assert.Contains(">name</th>", html);
         Assert.Contains(">v1</td>", html);
+        Assert.Contains(">&lt;b&gt;v2&lt;/b&gt;</td>", html);
     }
 
     [Fact]
