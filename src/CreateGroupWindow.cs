@@ -82,14 +82,20 @@ namespace LRCJQ
         }
 
         /// <summary>
-        /// The group name must differ from every folder name under taskPath. The new folder gets a
-        /// task.json built from the TaskModel template, plus a copy of the template data.db that
-        /// overwrites any file already there.
+        /// The group name must be given and name no folder under taskPath (as the file system
+        /// compares names, so a name differing only in letter case is refused where case is
+        /// ignored). The new folder gets a task.json built from the TaskModel template, plus a copy
+        /// of the template data.db.
         /// </summary>
         private void btnSure_Click(CpfObject a, object b)
         {
             string groupName = txtGroupName.Text;
-            if (Directory.GetDirectories(CSPath.taskPath).Any(t=>new DirectoryInfo(t).Name== groupName))
+            if (string.IsNullOrWhiteSpace(groupName))
+            {
+                Global.ShowMsgBoxAsync("请先设置任务组名称");
+                return;
+            }
+            if (Directory.Exists(CSPath.taskPath + groupName))
             {
                 Global.ShowMsgBoxAsync("任务组名已存在");
                 return;

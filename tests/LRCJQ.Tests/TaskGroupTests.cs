@@ -22,7 +22,7 @@ public class TaskGroupTests
     }
 
     [Fact]
-    public void CreateGroup_MakesFolderFromTemplates_RefusesExistingName()
+    public void CreateGroup_MakesFolderFromTemplates_RefusesExistingOrEmptyName()
     {
         using var ui = UiSession.Begin();
         string group = NewGroupName(), dir = CSPath.taskPath + group;
@@ -40,6 +40,9 @@ public class TaskGroupTests
             ui.Execute("click 创建任务组");
             ui.Execute("type txtGroupName " + group);
             Assert.Contains("任务组名已存在", ui.Execute("click 确定"));
+            ui.Execute("click 确定");
+            ui.Execute("type txtGroupName \"\"");
+            Assert.Contains("请先设置任务组名称", ui.Execute("click 确定"));
         }
         finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
     }
