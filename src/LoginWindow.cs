@@ -72,11 +72,9 @@ namespace LRCJQ
             if (loginInfo)
             {
                 automaticLogin.IsChecked = automaticLogin.IsChecked ?? false;
-                if (automaticLogin.IsChecked == true)
-                {
-                    var setModel = new SetModel() { Id = Guid.NewGuid().ToString().Replace("-", ""), AutomaticLogin = true.ToString(), RememberPassword = true.ToString(), Username = UserName, Password = PassWord };
-                    LoginCls.SaveLoginCache(setModel);
-                }
+                //记下本次两个勾选框的状态（取消勾选后下次不再自动登录），密码只在记住密码时记下
+                var setModel = new SetModel() { Id = Guid.NewGuid().ToString().Replace("-", ""), AutomaticLogin = automaticLogin.IsChecked.ToString(), RememberPassword = (rememberPassword.IsChecked == true).ToString(), Username = UserName, Password = rememberPassword.IsChecked == true ? PassWord : "" };
+                LoginCls.SaveLoginCache(setModel);
                 new MainWindow() { DataContext = DataContext, CommandContext = CommandContext }.Show();
                 Close();
             }

@@ -81,10 +81,10 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
-        public async Task Automatic_login_is_remembered_and_the_next_start_logs_in_by_itself()
+        public async Task Automatic_login_is_remembered_and_the_next_start_logs_in_by_itself_until_it_is_unchecked()
         {
             using var ui = UiSession.Begin();
-            using var server = Serve();
+            var server = Serve();
             try
             {
                 var login = Start();
@@ -104,8 +104,19 @@ namespace LRCJQ.Tests
                 Assert.Contains("TextBox #账号 \"demo\"", ui.TakeOutput());
                 Assert.True(await Until(() => again.IsClosed ? "closed" : null) != null);
                 Assert.Equal(2, ui.Windows.OfType<MainWindow>().Count());
+
+                // with no server the automatic login fails; unchecked, the next login is remembered as not automatic
+                server.Dispose();
+                var failed = Start();
+                Assert.NotNull(await Until(() => ui.Windows.OfType<MessageBox>().FirstOrDefault()));
+                ui.Execute("close");
+                ui.Execute("click 自动登录");
+                server = Serve();
+                ui.Execute("click 登录");
+                Assert.True(await Until(() => failed.IsClosed ? "closed" : null) != null);
+                Assert.False(Start().FindItem<CheckBox>("自动登录").IsChecked);
             }
-            finally { File.Delete(Path.Combine(Config.ConfigDir, "LoginCache.json")); }
+            finally { server.Dispose(); File.Delete(Path.Combine(Config.ConfigDir, "LoginCache.json")); }
         }
     }
 }
