@@ -478,6 +478,7 @@ namespace LRCJQ
         {
             TabControl tabControl = this.Find<TabControl>("tabMain");
             List<string> t1 = new List<string>();
+            List<TaskForm> forms = new List<TaskForm>();
             for (int j = 0; j < tabControl.Items.Count; j++)
             {
                 if (tabControl.Items[j] == null) continue;
@@ -486,16 +487,18 @@ namespace LRCJQ
                 if (t == null) continue;
                 // The tab's settings go to its task file first.
                 t.Save();
-                // Disposal runs for every task tab before the prompt, so choosing cancel does not
-                // undo it.
-                var result1 = t.cprobDriverDispose();
+                // The prompt names the tasks whose browsers are open; they are closed only once 退出
+                // is chosen, so choosing cancel leaves every tab working.
+                var result1 = t.cprobDriverDispose(false);
                 if (!string.IsNullOrEmpty(result1)) t1.Add(result1);
+                forms.Add(t);
             }
             // Non-empty results are joined with a full-width comma inside braces. "A" and "B" give
             // "{A，B}".
             var result = await new MessageBoxEx($"请确认：{{{string.Join("，", t1)}}}将退出采集。").ShowDialog(this, "退出", "取消");
             if (result == null) return;
             if (result != "退出") return;
+            forms.ForEach(t => t.cprobDriverDispose());
             // This ends the process at once, with no further window closing.
             Environment.Exit(0);
 

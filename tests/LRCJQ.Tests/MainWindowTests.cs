@@ -263,6 +263,7 @@ namespace LRCJQ.Tests
             Assert.Contains($"Label #Message \"请确认：{{{table}}}将退出采集。\"", ui.Execute("click 退出"));
             ui.Execute("click 取消");
             Assert.StartsWith("Window MainWindow", ui.Execute("show"));
+            Assert.NotEqual(0, form.cefPage.GetFrameCount());
         }
 
         [Fact]
