@@ -98,6 +98,7 @@ namespace LRCJQ
                    (_rModel?.status == -1) ||
                    (_rModel?.status == -17))
                 {
+                    lastResult = _rModel.notify ?? _rModel.status.ToString();
                 }
                 else if (_rModel?.status == -2)
                 {

@@ -54,6 +54,15 @@ namespace LRCJQ.Tests
         }
 
         [Fact]
+        public async Task A_refusal_with_status_minus_9_gives_no_ok()
+        {
+            using var server = Serve(ctx => "{\"status\":-9}", out string root);
+            HttpManager.Instance.apiOptions.BaseUrl = new Uri(root);
+
+            Assert.Equal("-9", await LoginCls.Instance.Login("demo", "demo123", "pc"));
+        }
+
+        [Fact]
         public async Task An_unreachable_server_gives_the_network_message_and_no_login()
         {
             HttpManager.Instance.apiOptions.BaseUrl = new Uri($"http://127.0.0.1:{FreePort()}/");
