@@ -483,8 +483,8 @@ namespace LRCJQ
             {
                 FindPresenterByName<RadioButton>("rbtnTimer").IsChecked = false;
                 FindPresenterByName<RadioButton>("rbtnInterval").IsChecked = true;
-                //隐藏定时启动
-                panelTop.Visibility = Visibility.Collapsed;
+                //定时运行与计划采集的选项仍显示，可切回定时运行
+                panelTop.Visibility = Visibility.Visible;
 
                 // Interval mode hides every repeat panel, since no repeat settings apply.
                 panelEveryDay.Visibility = Visibility.Collapsed;

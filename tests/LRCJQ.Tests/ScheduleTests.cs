@@ -59,6 +59,13 @@ namespace LRCJQ.Tests
             ui.Execute("type cbbWeeks 周一");
             ui.Execute("click 取消");
             Assert.Equal("5", Saved("计划").ScheduleWeek);
+
+            // a planned task's MoreSet still offers 定时运行
+            ui.Execute("click btnPlanTimer");
+            ui.Execute("click btnTaskMoreSet");
+            ui.Execute("click 定时运行");
+            ui.Execute("click 确定");
+            Assert.Equal("Timer", Saved("计划").Schedule);
         }
 
         [Theory]
