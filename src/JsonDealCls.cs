@@ -124,7 +124,7 @@ namespace LRCJQ
             var groupPath = Path.Combine(AddTask_path, strGroupName);
             Directory.CreateDirectory(groupPath);
 
-            var taskPath = Path.Combine(groupPath, isAutoTaskName ? Guid.NewGuid().ToString() : $"{strTaskName}.json");
+            var taskPath = Path.Combine(groupPath, isAutoTaskName ? $"{Guid.NewGuid()}.json" : $"{strTaskName}.json");
             return new(groupPath, taskPath);
         }
 
