@@ -461,15 +461,16 @@ namespace LRCJQ.DataManage
 			wizard.IsFlipOverButtonEnabled = false;
 			if (!await WriteTaskRows())
 			{
+				wizard.IsFlipOverButtonEnabled = true;
 				return;
 			}
 			TableConfigModel tableConfig = JsonHelper.GetModelToJson(cbbSelConfig.Text);
 			// The JSON output goes to the folder chosen on the page.
 			tableConfig.ExportPath = _mySQLModel.ExportPath;
 			DataView dataView = (DataView)IListData;
-			// This return leaves page flipping disabled, as do the error returns inside the loop.
 			if (!Enumerable.Any(tableConfig.ListSqlForDataTable))
 			{
+				wizard.IsFlipOverButtonEnabled = true;
 				return;
 			}
 			List<ExeSql> listSql = Enumerable.ToList(tableConfig.ListSqlForDataTable);
@@ -483,7 +484,15 @@ namespace LRCJQ.DataManage
 				}
 				catch (Exception ex)
 				{
+					wizard.IsFlipOverButtonEnabled = true;
 					OVERMessage.Show(ex.Message, 5000);
+					return;
+				}
+				// The BulletinID marks and the mapping below read the first row.
+				if (newData.Rows.Count == 0)
+				{
+					wizard.IsFlipOverButtonEnabled = true;
+					OVERMessage.Show("查询没有返回数据：" + item.Name, 5000);
 					return;
 				}
 				dt_content = new DataTable();
@@ -503,7 +512,6 @@ namespace LRCJQ.DataManage
 					if (!Enumerable.Any(Enumerable.Cast<DataColumn>(newData.Columns), (DataColumn x) => x.ColumnName == "BulletinID"))
 					{
 						newData.Columns.Add("BulletinID");
-						// This assumes newData has at least one row; an empty result throws here.
 						// The suffix "_01" marks the first row.
 						newData.Rows[0]["BulletinID"] = bid + "_01";
 					}
@@ -556,6 +564,7 @@ namespace LRCJQ.DataManage
 						// is treated as a config error and the run stops.
 						if (Enumerable.Any(tableConfig.ListSqlForDataTable, (ExeSql er) => er.Name == "获取标题"))
 						{
+							wizard.IsFlipOverButtonEnabled = true;
 							MessageBox.Show("填写的数据表有误，请检查\r\n如sql配置需要BulletinID,请先运行【获取标题】sql获取BulletinID");
 							return;
 						}
