@@ -498,7 +498,18 @@ namespace LRCJQ.DataManage
                     // The name goes inside [ ] with each "]" doubled, so "a]b" becomes [a]]b] and
                     // cannot end the identifier early.
                     command.CommandText = string.Format("CREATE TABLE [{0}] (ID INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL)", tableName.Replace("]", "]]"));
-                    command.ExecuteNonQuery();
+                    try
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                    catch (SQLiteException ex)
+                    {
+                        // A refused CREATE (a table of that name already in the file) is a warning.
+                        Window w1 = CPFApplication.MainWindow;
+                        string str1 = CPF.CPFApplication.Current.Language["Warning"];
+                        MessageBox.Shared.Show(w1, ex.Message, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
+                    }
                 }
             }
             Window w2 = CPFApplication.MainWindow;
@@ -530,6 +541,8 @@ namespace LRCJQ.DataManage
                     // list.
                     txtSqllitePath.Text = val.Path;
                     this.connectionString = string.Format("Data Source={0}", val.Path);
+                    // Stops before opening a missing file so the SQLite provider does not create it.
+                    if (!File.Exists(val.Path)) return;
                     this.IlistComboboxTable = DataPorterHelp.GetTablesFromSqliteDB(this.connectionString);
                     this.tableComboBox.ItemsSource = this.IlistComboboxTable;
 

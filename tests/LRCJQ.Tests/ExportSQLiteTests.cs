@@ -60,6 +60,7 @@ namespace LRCJQ.Tests
                 Run("click 确定");
                 Run("type txtTargetTableName empty1");
                 Assert.Contains("表创建成功", Answer("click btnCreateTable"));
+                Assert.Matches("MessageBox \"警告\"[\\s\\S]*already exists", Answer("click btnCreateTable"));
                 Run("type cbbTable empty1");
                 Run("click 下一步");
                 Assert.Contains("- ID", Run("show"));
