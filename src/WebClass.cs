@@ -46,12 +46,9 @@ namespace LRCJQ
                 MessageShow.Show("当前页没有‘下一页’按钮");
                 return false;
             }
-            // If nothing matches, singleNodeValue is null and the script throws inside the page.
-            // The try below only wraps the message, so "点击完成" is shown whatever happened in the
-            // page.
-            var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.click();");
             try
             {
+                var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.click();");
                 MessageShow.Show("点击完成");
                 return true;
             }
@@ -131,8 +128,8 @@ namespace LRCJQ
         }
 
         /// <summary>
-        /// Clicks twice: once through DOM click() and then again with a real left mouse click at
-        /// the element's centre.
+        /// Scrolls the element into view and clicks it once with a real left mouse click at its
+        /// centre.
         /// </summary>
         public static async Task<bool> MouseClickElement(CefFrame frame, string xpath)
         {
@@ -142,15 +139,15 @@ namespace LRCJQ
                 return false;
             }
 
-            var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.click();");
-
             try
             {
-                // A null result from GetElementByXPath throws on rl.x. That lands in the catch and
-                // reports failure even though the DOM click already ran.
+                // Mouse events take view coordinates: the element's page coordinates less the scroll.
+                var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.scrollIntoView(); JSON.stringify({'x' : document.documentElement.scrollLeft, 'y' : document.documentElement.scrollTop});");
+                Element_GetElementByXPath scroll = JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
                 Element_GetElementByXPath? rl = await WebClass.GetElementByXPath(frame, xpath);
                 //执行鼠标点击元素中间位置操作
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x + (rl.width / 2)), (int)(rl.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
                 MessageShow.Show("点击完成");
                 return true;
             }
@@ -255,9 +252,8 @@ namespace LRCJQ
             {
                 str2 = str.Substring(str.LastIndexOf('@') + 1);
             }
-            // Throws ArgumentOutOfRangeException when the last path step has no '[' index.
-            string str3 = str.Substring(str.LastIndexOf('['));
-            string str4 = str.Substring(0, str.LastIndexOf('['));
+            string str3 = str.Contains("[") ? str.Substring(str.LastIndexOf('[')) : "";
+            string str4 = str.Contains("[") ? str.Substring(0, str.LastIndexOf('[')) : str;
             int num = 0;
             CefFrame frame = null;
             if (xpath == rowxpath)
@@ -282,9 +278,8 @@ namespace LRCJQ
                         var result = XMLDoc.PathIsExist(frame2, "" + rowxpath + "/" + xpath + "");
                         try
                         {
-                            // The timeout task that WaitAsync returns is discarded, so it does not
-                            // bound the wait. Result below still blocks until the page answers.
-                            result.WaitAsync(new System.TimeSpan(0, 0, 0, 1));
+                            // A frame that does not answer within a second is passed over.
+                            result = result.WaitAsync(new System.TimeSpan(0, 0, 0, 1));
                         }
                         catch
                         {
@@ -298,7 +293,7 @@ namespace LRCJQ
                         {
                             
 
-                            if (result.Result.ToString() == "false")
+                            if ((await result).ToString() == "false")
                             {
                                 continue;
                             }
@@ -397,8 +392,7 @@ namespace LRCJQ
             }
 
             frame.SetFocus(true);
-            // query_resultx and window.echoData must already exist in the page. jsResult.Status
-            // returns the task's state rather than the script's output.
+            // query_resultx and window.echoData must already exist in the page.
             string js = "const rect = document.evaluate(\"" + rowxpath + "" + xpath + "\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue; x = rect.left + document.documentElement.scrollLeft;  y = rect.top + document.documentElement.scrollTop;"
                 + "query_resultx.push({'x' : rect.left + document.documentElement.scrollLeft,"
                         + "'y' : rect.top + document.documentElement.scrollTop }); window.echoData({'status' : query_resultx});";
@@ -406,9 +400,9 @@ namespace LRCJQ
 
             try
             {
-                if (!string.IsNullOrEmpty(jsResult.Result.ToString()))
+                if (!string.IsNullOrEmpty((await jsResult).ToString()))
                 {
-                    return jsResult.Status.ToString();
+                    return (await jsResult).ToString();
                 }
                 else
                 {
@@ -444,9 +438,8 @@ namespace LRCJQ
 
         public static async Task<string> GetElementByXPath(CefFrame frame, string list_xpath, string relative_xpath)
         {
-            // snapshotItem(1) is the second match, not the first. relative_xpath must be a CSS
-            // selector, because it goes to querySelector.
-            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(1).querySelector(\"" + relative_xpath + "\")");
+            // relative_xpath must be a CSS selector, because it goes to querySelector.
+            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\")");
 
             return result2.ToString();
         }
@@ -458,16 +451,19 @@ namespace LRCJQ
                 MessageShow.Show("当前页没有‘下一页’按钮");
                 return false;
             }
-            var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.click();");
-
-            debug.PrintLine(result);
             try
             {
+                // As in MouseClickElement: into view, then one mouse click in view coordinates.
+                var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.scrollIntoView(); JSON.stringify({'x' : document.documentElement.scrollLeft, 'y' : document.documentElement.scrollTop});");
+
+                debug.PrintLine(result);
+                Element_GetElementByXPath scroll = JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
                 Element_GetElementByXPath? rl = await WebClass.GetElementByXPath(frame, xpath);
 
                 //执行鼠标点击元素中间位置操作
-                frame.Browser.GetHost().SendMouseMoveEvent((int)(rl.x + rl.width / 2), (int)(rl.y + rl.height / 2), false, CefEventFlags.None);
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x + (rl.width / 2)), (int)(rl.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseMoveEvent((int)(rl.x - scroll.x + rl.width / 2), (int)(rl.y - scroll.y + rl.height / 2), false, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
                 MessageShow.Show("点击完成");
                 return true;
             }
@@ -594,11 +590,11 @@ var colors = [""red"", ""blue"", ""green"", ""yellow"", ""purple"", ""orange""];
 
 // 清除旧的样式类
 function removeOldHighlights() {
-    var oldElements = document.getElementsByClassName(styleName);
-    while (oldElements.length) {
-        oldElements[0].classList.remove(styleName);
-        if (oldElements[0].style.borderColor) {
-            oldElements[0].style.border = '';
+    var oldElements = document.querySelectorAll('[class*=' + styleName + ']');
+    for (var i = 0; i < oldElements.length; i++) {
+        oldElements[i].classList.remove(styleName, ...colors.map(color => styleName + '-' + color));
+        if (oldElements[i].style.borderColor) {
+            oldElements[i].style.border = '';
         }
     }
 }
@@ -680,17 +676,17 @@ for (var i = 0; i < elements.snapshotLength; i++) {
         }
 
         /// <summary>
-        /// Outlines only the second list item's descendant; see the single-snapshot lookup above.
+        /// Outlines only the first list item's descendant; see the single-snapshot lookup above.
         /// </summary>
         public static void SetHighlightBorder(CefFrame frame, string list_xpath, string relative_xpath)
         {
             frame.ExecuteJavaScriptAsync("" +
-            "document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(1).querySelector(\"" + relative_xpath + "\").style.border = \"3px solid red\";");
+            "document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\").style.border = \"3px solid red\";");
         }
 
         public static async Task<string> GetElementList(CefFrame frame, string list_xpath, string relative_xpath)
         {
-            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(1).querySelector(\"" + relative_xpath + "\").innerHTML");
+            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\").innerHTML");
 
             return result2.ToString();
         }

@@ -20,6 +20,7 @@ public class BrowserFixture : IDisposable
             + "<button onclick='this.dataset.n=(+this.dataset.n||0)+1' style='width:100px;height:30px'>next</button>"
             + "<iframe name='fr' src='/inner'></iframe>"
             + "<script>window.downs=[];document.addEventListener('mousedown',e=>downs.push(e.isTrusted+e.target.tagName))</script></body></html>",
+        ["/long"] = "<!DOCTYPE html><html><body><div style='height:2000px'></div><button onclick='clicks.push(event.isTrusted)'>next</button><div style='height:2000px'></div><script>window.clicks=[]</script></body></html>",
         ["/inner"] = "<html><body><ol><li><b>x</b></li><li><b>y</b></li></ol></body></html>",
         ["/save"] = "<html><body><script>SaveWebData('saved text')</script></body></html>",
     };

@@ -35,8 +35,15 @@ public class WebClassTests
         Assert.True(await WebClass.MouseClickElement(frame, "/html/body/button"));
         Assert.True(await WebClass.ClickByXPath(frame, "/html/body/button"));
         Assert.False(await WebClass.MouseClickElement(frame, ""));
-        // three DOM clicks, and a native press at the button's centre from each mouse click
+        Assert.False(await WebClass.ClickElement(frame, "/html/body/p"));
+        // one DOM click and two mouse clicks, each a native press at the button's centre
         Assert.Equal("3|[\"trueBUTTON\",\"trueBUTTON\"]", await frame.ExecuteJavaScriptAsync("document.querySelector('button').dataset.n + '|' + JSON.stringify(downs)"));
+
+        // a button below the fold gets one real click from each mouse click
+        frame = await fx.Load("/long");
+        Assert.True(await WebClass.MouseClickElement(frame, "/html/body/button"));
+        Assert.True(await WebClass.ClickByXPath(frame, "/html/body/button"));
+        Assert.Equal("[true,true]", await frame.ExecuteJavaScriptAsync("JSON.stringify(clicks)"));
     }
 
     [Fact]
@@ -44,6 +51,7 @@ public class WebClassTests
     {
         await fx.Load("/page");
         Assert.Equal("/html/body/ol/li[2]/b[1]", await WebClass.GetXPathByXPath(fx.Browser, "/html/body/ol/li[2]", "b[1]"));
+        Assert.Equal("/html/body/ol/li[2]/b", await WebClass.GetXPathByXPath(fx.Browser, "/html/body/ol/li[2]", "b"));
         Assert.Equal("fr", (await WebClass.GetFrameElement(fx.Browser, "/html/body/ol/li")).Name);
         Assert.Equal("", (await WebClass.GetFrameElement(fx.Browser, "/html/body/ul/li")).Name);
     }
@@ -55,14 +63,17 @@ public class WebClassTests
         var items = await WebClass.GetElementList(frame, "/html/body/ul/li");
         Assert.Equal(new[] { "<li><a href=\"#1\">one</a></li>", "<li><a href=\"#2\">two</a></li>", "<li><a href=\"#3\">three</a></li>" }, items.Select(i => i.text));
         Assert.True(items[1].y > items[0].y);
-        Assert.Equal("two", await WebClass.GetElementList(frame, "/html/body/ul/li", "a"));
+        Assert.Equal("one", await WebClass.GetElementList(frame, "/html/body/ul/li", "a"));
         Assert.Equal("", await WebClass.AutoCreateField(frame, "/html/body/ul/li"));
 
         Assert.Equal(1, await WebClass.SetHighlightNextpageBorder(frame, "/html/body/select/option"));
         WebClass.SetHighlightBorder(frame, "/html/body/ul/li");
         WebClass.SetHighlightBorder(frame, "/html/body/ul/li", "a");
-        const string state = "[...document.querySelectorAll('li,option')].map(e => e.className).join() + '|' + document.querySelectorAll('a')[1].style.border";
+        const string state = "[...document.querySelectorAll('li,option')].map(e => e.className).join() + '|' + document.querySelectorAll('a')[0].style.border";
         Assert.Equal("highlight-style,highlight-style,highlight-style,highlight-style-red,highlight-style-blue|3px solid red", await frame.ExecuteJavaScriptAsync(state));
+        // a numbered highlight first clears both kinds
+        Assert.Equal(1, await WebClass.SetHighlightNextpageBorder(frame, "/html/body/ul/li"));
+        Assert.Equal("highlight-style-red,highlight-style-blue,highlight-style-green,,|3px solid red", await frame.ExecuteJavaScriptAsync(state));
         await WebClass.DelAllHighlightBorder(frame);
         Assert.Equal(",,,,|", await frame.ExecuteJavaScriptAsync(state));
     }
