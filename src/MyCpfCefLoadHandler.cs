@@ -8,6 +8,7 @@ namespace LRCJQ
     public class MyCpfCefLoadHandler : CpfCefLoadHandler
     {
         public bool isComplete = false;
+        bool loading = false;
 
         /// <summary>
         /// Async void: callers observe completion only by polling isComplete, never by awaiting
@@ -15,18 +16,20 @@ namespace LRCJQ
         /// </summary>
         protected override async void OnLoadingStateChange(CefBrowser browser, bool isLoading, bool canGoBack, bool canGoForward)
         {
+            loading = isLoading;
             if (isLoading)
             {
                 isComplete = false;
                 return;
             }
-            // Roughly 100 ms grace after loading stops before isComplete is set.
+            // Roughly 100 ms grace after loading stops before isComplete is set, unless another load
+            // has started meanwhile.
             await Task.Run(async () =>
             {
                 await Task.Delay(100);
             });
             
-            isComplete = true;
+            isComplete = !loading;
         }
     }
 }

@@ -104,7 +104,7 @@ namespace LRCJQ
         {
             if (!string.IsNullOrEmpty(xpath))
             {
-                Match match = Regex.Match(xpath, @"(//.+?)(\]/.+?)?/text()");
+                Match match = Regex.Match(xpath, @"(//.+?)(\]/.+?)?/text\(\)");
                 if (match.Success)
                 {
                     string value = match.Groups[1].Value;
@@ -114,14 +114,13 @@ namespace LRCJQ
                     string str3 = "";
                     if (!string.IsNullOrEmpty(value))
                     {
-                        value = value.Trim(new char[] { ']' });
                         str3 = "/@*";
                     }
                     if (string.IsNullOrEmpty(str2))
                     {
                         return (value + str3);
                     }
-                    return (value + "]" + str2 + str3);
+                    return (value + str2 + str3);
                 }
             }
             return "";
@@ -637,10 +636,9 @@ for (var i = 0; i < elements.snapshotLength; i++) {
         }
         public static async Task DelAllHighlightBorder(CefFrame frame)
         {
-            // The script is not awaited, so this method finishes before the page is cleared.
-            // Deleting a rule while k moves forward skips the rule that follows it. Reading
-            // cssRules from a cross-origin stylesheet throws and stops the loop.
-            frame.ExecuteJavaScriptAsync(@"
+            // Deleting a rule while k moves forward skips the rule that follows it. A cross-origin
+            // stylesheet, whose cssRules cannot be read, is passed over.
+            await frame.ExecuteJavaScriptAsync(@"
 // 遍历页面上所有元素以清除样式
 (function() {
     var elements = document.getElementsByTagName('*');
@@ -663,7 +661,7 @@ for (var i = 0; i < elements.snapshotLength; i++) {
     // 清除动态样式表中的样式规则
     var styleSheets = document.styleSheets;
     for (var j = 0; j < styleSheets.length; j++) {
-        var rules = styleSheets[j].cssRules || styleSheets[j].rules;
+        try { var rules = styleSheets[j].cssRules || styleSheets[j].rules; } catch (e) { continue; }
         for (var k = 0; k < rules.length; k++) {
             var selector = rules[k].selectorText;
             if (selector && selector.startsWith('.highlight-style-')) {

@@ -21,7 +21,9 @@ namespace LRCJQ
                 {
                     var cookies = new CookieContainer();
                     cookies.Add(webBrowser1.GetAllCookie());
-                    var response = await new RestClient(new RestClientOptions { CookieContainer = cookies }).SetRestClientProxy().GetAsync(new RestRequest(strUrl));
+                    using var client = new RestClient(new RestClientOptions { CookieContainer = cookies });
+                    using var proxyClient = client.SetRestClientProxy();
+                    var response = await proxyClient.GetAsync(new RestRequest(strUrl));
                     // The file name is used as given, with no extension added, unlike data URIs
                     // below.
                     await System.IO.File.WriteAllBytesAsync(System.IO.Path.Combine(strPath + "", strFilename + ""), response.RawBytes);
