@@ -148,9 +148,7 @@ namespace LRCJQ
             if (input.Contains("\\") && !input.Contains("\""))
             {
                 //返回双引号包括的字符串
-                string[] arraySplit = input.Split(new[] { "\\" }, StringSplitOptions.None);
-                var concatinput = string.Join("\\", arraySplit);
-                return "\"" + concatinput + "\"";
+                return "\"" + input + "\"";
             }
             else
             {
