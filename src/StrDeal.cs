@@ -81,20 +81,20 @@ namespace LRCJQ
             {
                 return false;
             }
-            var bigLetter = content[0] - 'a';
-            if (bigLetter is 1 or 2 or 3 or 4 or 5 or 6 or 7 or 8 or 9 or 10 or 11 or 12 or 13 or 14 or 15 or 16 or 17 or 18 or 19 or 20 or 21 or 22 or 23 or 24 or 25)
-            {
-                return false;
-            }
-            var smallLetter = content[0] - 'A';
+            var smallLetter = content[0] - 'a';
             if (smallLetter is 1 or 2 or 3 or 4 or 5 or 6 or 7 or 8 or 9 or 10 or 11 or 12 or 13 or 14 or 15 or 16 or 17 or 18 or 19 or 20 or 21 or 22 or 23 or 24 or 25)
             {
                 return false;
             }
-            var specialSymbol = 0;
-            foreach (var index in content)
+            var bigLetter = content[0] - 'A';
+            if (bigLetter is 1 or 2 or 3 or 4 or 5 or 6 or 7 or 8 or 9 or 10 or 11 or 12 or 13 or 14 or 15 or 16 or 17 or 18 or 19 or 20 or 21 or 22 or 23 or 24 or 25)
             {
-                if ((index >= '\u4e00' && index <= '\u9fa5') || index is >= 'A' and <= 'Z' or >= 'a' and <= 'z' || (index >= '0' && index <= '9') || index == '_')
+                return false;
+            }
+            var specialSymbol = 0;
+            foreach (var ch in content)
+            {
+                if ((ch >= '\u4e00' && ch <= '\u9fa5') || ch is >= 'A' and <= 'Z' or >= 'a' and <= 'z' || (ch >= '0' && ch <= '9') || ch == '_')
                 {
                     ++specialSymbol;
                     break;
@@ -131,8 +131,7 @@ namespace LRCJQ
             int length = oldStr.Length;
             if (length > maxLength)
             {
-                var newStr = oldStr.Substring(0, maxLength) + endWith;
-                return newStr;
+                return oldStr.Substring(0, maxLength) + endWith;
             }
             return oldStr;
         }
@@ -258,10 +257,9 @@ namespace LRCJQ
         }
         public static string ReplaceWordLib(string text, string[] arrRows, int iMaxNum)
         {
-                string[] a = arrRows;
-                for (int i = 0; i < a.Length; i++)
+                for (int i = 0; i < arrRows.Length; i++)
                 {
-                    string pattern = a[i];
+                    string pattern = arrRows[i];
                     text = Regex.Replace(text, Regex.Escape(pattern), "**");
                 }
             return text;
