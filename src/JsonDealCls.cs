@@ -199,8 +199,7 @@ namespace LRCJQ
             if (place == -1)
                 return Source;
 
-            string result = Source.Remove(place, Find.Length).Insert(place, Replace);
-            return result;
+            return Source.Remove(place, Find.Length).Insert(place, Replace);
         }
     }
 }
