@@ -157,14 +157,14 @@ namespace LRCJQ
                             if (Regex.IsMatch(sepPage, @"\[a-[0-9]+-[A-Za-z]+\]"))
                             {
                                 List<char> charList = new List<char>();
-                                for (char i = Convert.ToChar(sepPage[sepPage.IndexOf("a-") + 2]); i <= Convert.ToChar(sepPage[sepPage.LastIndexOf("A") + 1]); i++)
+                                for (char i = sepPage[sepPage.IndexOf("a-") + 2]; i <= sepPage[sepPage.LastIndexOf("A") + 1]; i++)
                                 {
                                     charList.Add(i);
                                 }
-                                var endNum = Convert.ToInt32(sepPage[7] - '0') + 1;
+                                var endNum = sepPage[7] - '0' + 1;
                                 foreach (var i in charList)
                                 {
-                                    for (int j = Convert.ToInt32(sepPage[sepPage.LastIndexOf('0') - 1] - '0'); j < endNum; j++)
+                                    for (int j = sepPage[sepPage.LastIndexOf('0') - 1] - '0'; j < endNum; j++)
                                     {
                                         if (j < 10)
                                         {
@@ -181,14 +181,14 @@ namespace LRCJQ
                             else if (Regex.IsMatch(sepPage, @"\[A-[0-9]+-[A-Za-z]+\]"))
                             {
                                 List<char> charList = new List<char>();
-                                for (char i = Convert.ToChar(sepPage[sepPage.IndexOf("A-") + 2]); i <= Convert.ToChar(sepPage[sepPage.LastIndexOf("A") + 4]); i++)
+                                for (char i = sepPage[sepPage.IndexOf("A-") + 2]; i <= sepPage[sepPage.LastIndexOf("A") + 4]; i++)
                                 {
                                     charList.Add(i);
                                 }
-                                var endNum = Convert.ToInt32(sepPage[7] - '0') + 1;
+                                var endNum = sepPage[7] - '0' + 1;
                                 foreach (var i in charList)
                                 {
-                                    for (int j = Convert.ToInt32(sepPage[sepPage.LastIndexOf('0') - 1] - '0'); j < endNum; j++)
+                                    for (int j = sepPage[sepPage.LastIndexOf('0') - 1] - '0'; j < endNum; j++)
                                     {
                                         if (j < 10)
                                         {
@@ -259,7 +259,7 @@ namespace LRCJQ
                                             {
                                                 if (url[k] >= '2' && url[k] <= '8')
                                                 {
-                                                    codeList.Add(((char)((int)url[k] + 1)).ToString());
+                                                    codeList.Add(((char)(url[k] + 1)).ToString());
                                                 }
                                                 else if (url[k] == '9')
                                                 {
@@ -318,7 +318,7 @@ namespace LRCJQ
                                             {
                                                 if (url[k] >= '2' && url[k] <= '8')
                                                 {
-                                                    codeList.Add(((char)((int)url[k] + 1)).ToString());
+                                                    codeList.Add(((char)(url[k] + 1)).ToString());
                                                 }
                                                 else if (url[k] == '9')
                                                 {
@@ -456,8 +456,7 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{i\}");
                 while (match.Success)
                 {
-                    long item = t;
-                    if (ConvertDateTimeToInt(DateTime.Now) > item + 1)
+                    if (ConvertDateTimeToInt(DateTime.Now) > t + 1)
                     {
                         t = ConvertDateTimeToInt(DateTime.Now);
                     }
@@ -611,16 +610,15 @@ namespace LRCJQ
         {
 
             DateTime startTime = TimeZoneInfo.ConvertTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc), TimeZoneInfo.Local);
-            long t = (time.Ticks - startTime.Ticks) / 10000;   //除10000调整为13位      
-            return t;
+            return (time.Ticks - startTime.Ticks) / 10000;   //除10000调整为13位      
         }
 
         static Regex re1 = new Regex(@"[^0-9a-zA-Z\u4e00-\u9fa5]+");
 
-        private static string ToBase64(string a)
+        private static string ToBase64(string text)
         {
             UTF8Encoding encoding = new UTF8Encoding(false);
-            var bytes = encoding.GetBytes(a);
+            var bytes = encoding.GetBytes(text);
             return Convert.ToBase64String(bytes);
         }
     }
