@@ -74,7 +74,7 @@ namespace LRCJQ
                 string bodyText = _regRemove.Replace(text, "");
                 for (int i = 1; i < _depth; i++)
                 {
-                    int num = i * _min;
+                    int threshold = i * _min;
                     bodyText = _regCSS.Replace(_regTag.Replace(bodyText, delegate (Match m)
                     {
                         string value = m.Value;
@@ -82,7 +82,7 @@ namespace LRCJQ
                         {
                             return value;
                         }
-                        if (m.Value.Length <= num)
+                        if (m.Value.Length <= threshold)
                         {
                             value += "{";
                         }
@@ -93,19 +93,19 @@ namespace LRCJQ
                         return value;
                     }), delegate (Match m)
                     {
-                        if (m.Groups[2].Value.Length < num)
+                        if (m.Groups[2].Value.Length < threshold)
                         {
                             return m.Groups[1].Value;
                         }
                         return m.Groups[1].Value + "{" + m.Groups[2].Value + "}";
                     });
                 }
-                string match2;
-                string match3;
-                Html2Article.GetContent(bodyText.Replace("{", "").Replace("}", ""), out match2, out match3);
-                result.Body = match2;
-                result.BodyWithTag = match3;
-                int length = match2.Length;
+                string body;
+                string bodyWithTag;
+                Html2Article.GetContent(bodyText.Replace("{", "").Replace("}", ""), out body, out bodyWithTag);
+                result.Body = body;
+                result.BodyWithTag = bodyWithTag;
+                int length = body.Length;
                 if (length > Html2Article._min && length > _limit)
                 {
                     return result;
@@ -119,33 +119,33 @@ namespace LRCJQ
             return result;
         }
 
-        private static string FixDisplayStyle(Match a)
+        private static string FixDisplayStyle(Match rule)
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            string[] array = a.Groups[2].Value.Split(new char[]
+            string[] declarations = rule.Groups[2].Value.Split(new char[]
             {
                 ';'
             }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < declarations.Length; i++)
             {
-                string[] array2 = array[i].Trim().Split(new char[]
+                string[] declaration = declarations[i].Trim().Split(new char[]
                 {
                     ':'
                 }, 2);
-                if (array2.Length == 2)
+                if (declaration.Length == 2)
                 {
-                    dictionary[array2[0].ToLower()] = array2[1];
+                    dictionary[declaration[0].ToLower()] = declaration[1];
                 }
             }
             if (!dictionary.ContainsKey("display"))
             {
-                return a.Value;
+                return rule.Value;
             }
             if (dictionary["display"].ToLower() == "none")
             {
                 dictionary["display"] = "block";
             }
-            return a.Groups[1].Value + "{" + string.Join(";", dictionary.Select(
+            return rule.Groups[1].Value + "{" + string.Join(";", dictionary.Select(
                 delegate (KeyValuePair<string, string> m)
                 {
                     return m.Key + ":" + m.Value;
@@ -168,16 +168,16 @@ namespace LRCJQ
             }
             return result;
         }
-        private static DateTime ParseDate(string a)
+        private static DateTime ParseDate(string text)
         {
 
             DateTime date;
-            if (!DateTime.TryParse(a, out date))
+            if (!DateTime.TryParse(text, out date))
             {
-                string lastResult = a.Replace("\"", "");
+                string lastResult = text.Replace("\"", "");
                 if (!DateTime.TryParse(lastResult, out date))
                 {
-                    lastResult = a.Replace("年", "-").Replace("月", "-").Replace("日", "-");
+                    lastResult = text.Replace("年", "-").Replace("月", "-").Replace("日", "-");
                     if (!DateTime.TryParse(lastResult, out date))
                     {
                          date = DateTime.Now;
@@ -205,7 +205,7 @@ namespace LRCJQ
                 };
                 Queue<HtmlAgilityPack.HtmlNodeCollection> queue = new Queue<HtmlAgilityPack.HtmlNodeCollection>();
                 queue.Enqueue(body == null ? null : body.ChildNodes);
-                int num = 0;
+                int htmlLength = 0;
                 StringBuilder warpWithTag = new StringBuilder();
                 StringBuilder stringBuilder = new StringBuilder();
                 while (queue.Count > 0)
@@ -217,7 +217,7 @@ namespace LRCJQ
                         {
                             if (!(htmlNode is HtmlAgilityPack.HtmlCommentNode))
                             {
-                                num += htmlNode.OuterHtml.Length;
+                                htmlLength += htmlNode.OuterHtml.Length;
                                 if (queue.Count < _depth + _prev)
                                 {
                                     queue.Enqueue(htmlNode.ChildNodes);
@@ -226,11 +226,11 @@ namespace LRCJQ
                                 text = text.Trim(trimChar);
                                 if (text.Length > 0)
                                 {
-                                    bool flag = htmlNode.Name == "br" || htmlNode.Name == "p";
-                                    if (text.Length > _min || flag)
+                                    bool isParagraph = htmlNode.Name == "br" || htmlNode.Name == "p";
+                                    if (text.Length > _min || isParagraph)
                                     {
                                         stringBuilder.Append(text);
-                                        if (_appendMode || flag)
+                                        if (_appendMode || isParagraph)
                                         {
                                             while (stringBuilder.Length > _prev * _min)
                                             {
@@ -238,9 +238,9 @@ namespace LRCJQ
                                             }
                                         }
                                         warpWithTag.Append(htmlNode.OuterHtml);
-                                        while (warpWithTag.Length > (_prev + 1) * num)
+                                        while (warpWithTag.Length > (_prev + 1) * htmlLength)
                                         {
-                                            warpWithTag.Remove(0, warpWithTag.Length - (_prev + 1) * num);
+                                            warpWithTag.Remove(0, warpWithTag.Length - (_prev + 1) * htmlLength);
                                         }
                                     }
                                 }
@@ -248,12 +248,12 @@ namespace LRCJQ
                         }
                     }
                 }
-                if (num > warpWithTag.Length)
+                if (htmlLength > warpWithTag.Length)
                 {
-                    num = warpWithTag.Length;
+                    htmlLength = warpWithTag.Length;
                 }
                 content = stringBuilder.ToString();
-                contentWithTags = warpWithTag.ToString().Substring(0, num);
+                contentWithTags = warpWithTag.ToString().Substring(0, htmlLength);
 
             }
             catch (Exception ex)
