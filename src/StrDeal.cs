@@ -231,9 +231,9 @@ namespace LRCJQ
         }
         public static string ToUnicodeString(string str)
         {
-            return Regex.Replace(str, "[^\x00-\x80]", delegate (Match a)
+            return Regex.Replace(str, "[^\x00-\x80]", delegate (Match match)
             {
-                byte[] bytes = Encoding.Unicode.GetBytes(a.Value);
+                byte[] bytes = Encoding.Unicode.GetBytes(match.Value);
                 return "\\x" + BitConverter.ToString(new byte[]
                 {
                     bytes[1],
@@ -243,14 +243,14 @@ namespace LRCJQ
         }
         public static string FromUnicodeString(string str)
         {
-            return Regex.Replace(str, @"\\x(?<1>[0-9A-Fa-f]{2})\\x(?<2>[0-9A-Fa-f]{2})", delegate (Match a)
+            return Regex.Replace(str, @"\\x(?<1>[0-9A-Fa-f]{2})\\x(?<2>[0-9A-Fa-f]{2})", delegate (Match match)
             {
-                int value = int.Parse(a.Groups[1].Value, NumberStyles.HexNumber);
-                int value2 = int.Parse(a.Groups[2].Value, NumberStyles.HexNumber);
+                int high = int.Parse(match.Groups[1].Value, NumberStyles.HexNumber);
+                int low = int.Parse(match.Groups[2].Value, NumberStyles.HexNumber);
                 byte[] bytes = new byte[]
                 {
-                (byte)value2,
-                (byte)value
+                (byte)low,
+                (byte)high
                 };
                 return Encoding.Unicode.GetString(bytes);
             });
