@@ -471,34 +471,34 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{md5(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(5);
+                    string rest = match.Value.Substring(5);
 
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string argument = rest.Substring(0, rest.Length - 1);
 
-                    string lastResult = GetMd5Hash(strmd5, 32);
+                    string lastResult = GetMd5Hash(argument, 32);
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{md5(.+?)\}");
                 }
                 match = Regex.Match(str, @"\{base64(?!d:)(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(7);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(7);
+                    string argument = rest.Substring(0, rest.Length - 1);
 
-                    string lastResult = Convert.ToBase64String(Encoding.Default.GetBytes(strmd5));
+                    string lastResult = Convert.ToBase64String(Encoding.Default.GetBytes(argument));
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{base64(?!d:)(.+?)\}");
                 }
                 match = Regex.Match(str, @"\{AESEncrypt(\{.+?\}.*?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(11);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
-                    Match matchkey = Regex.Match(strmd5, @"(?<={).+?(?=})");
+                    string rest = match.Value.Substring(11);
+                    string argument = rest.Substring(0, rest.Length - 1);
+                    Match matchkey = Regex.Match(argument, @"(?<={).+?(?=})");
                     if (matchkey.Success)
                     {
                         using SKCEncryptClass encre = new SKCEncryptClass();
-                        string lastResult = encre.Encrypt(strmd5.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
+                        string lastResult = encre.Encrypt(argument.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
                         str = str.Replace(match.Value, lastResult);
                     }
                     match = Regex.Match(str, @"\{AESEncrypt(\{.+?\}.*?)\}");
@@ -506,13 +506,13 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{AESDecrypt(\{.+?\}.*?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(11);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
-                    Match matchkey = Regex.Match(strmd5, @"(?<={).+?(?=})");
+                    string rest = match.Value.Substring(11);
+                    string argument = rest.Substring(0, rest.Length - 1);
+                    Match matchkey = Regex.Match(argument, @"(?<={).+?(?=})");
                     if (matchkey.Success)
                     {
                         using SKCEncryptClass encre = new SKCEncryptClass();
-                        string lastResult = encre.Decrypt(strmd5.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
+                        string lastResult = encre.Decrypt(argument.Substring(matchkey.Value.Length + 2), RSACodeClass.ConvertHex(matchkey.Value));
                         str = str.Replace(match.Value, lastResult);
                     }
                     match = Regex.Match(str, @"\{AESDecrypt(\{.+?\}.*?)\}");
@@ -520,10 +520,10 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{base64d(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(9);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(9);
+                    string argument = rest.Substring(0, rest.Length - 1);
 
-                    byte[] buffer = Convert.FromBase64String(strmd5);
+                    byte[] buffer = Convert.FromBase64String(argument);
                     string lastResult = Encoding.Default.GetString(buffer);
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{base64d(.+?)\}");
@@ -531,16 +531,16 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{URLDecode(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(10);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(10);
+                    string argument = rest.Substring(0, rest.Length - 1);
                     string enco = @"gb2312";
-                    Match matchenco = Regex.Match(strmd5, @"(?<=\()(.+?)(?=\))");
+                    Match matchenco = Regex.Match(argument, @"(?<=\()(.+?)(?=\))");
                     if (matchenco.Success)
                     {
-                        strmd5 = strmd5.Replace("(" + matchenco.Value + ")", "");
+                        argument = argument.Replace("(" + matchenco.Value + ")", "");
                         enco = matchenco.Value;
                     }
-                    string lastResult = System.Web.HttpUtility.UrlDecode(strmd5, Encoding.GetEncoding(enco));
+                    string lastResult = System.Web.HttpUtility.UrlDecode(argument, Encoding.GetEncoding(enco));
 
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{URLDecode(.+?)\}");
@@ -548,17 +548,17 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{URLEncode(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(10);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(10);
+                    string argument = rest.Substring(0, rest.Length - 1);
                     string enco = @"gb2312";
-                    Match matchenco = Regex.Match(strmd5, @"(?<=\()(.+?)(?=\))");
+                    Match matchenco = Regex.Match(argument, @"(?<=\()(.+?)(?=\))");
                     if (matchenco.Success)
                     {
-                        strmd5 = strmd5.Replace("(" + matchenco.Value + ")", "");
+                        argument = argument.Replace("(" + matchenco.Value + ")", "");
                         enco = matchenco.Value;
                     }
 
-                    string lastResult = System.Web.HttpUtility.UrlEncode(strmd5, Encoding.GetEncoding(enco));
+                    string lastResult = System.Web.HttpUtility.UrlEncode(argument, Encoding.GetEncoding(enco));
 
                     str = str.Replace(match.Value, lastResult);
                     match = Regex.Match(str, @"\{URLEncode(.+?)\}");
@@ -566,10 +566,10 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{M5(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(4);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(4);
+                    string argument = rest.Substring(0, rest.Length - 1);
                     using System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                    byte[] data = md5.ComputeHash(Encoding.Default.GetBytes(strmd5));
+                    byte[] data = md5.ComputeHash(Encoding.Default.GetBytes(argument));
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < data.Length; i++)
                     {
@@ -582,10 +582,10 @@ namespace LRCJQ
                 match = Regex.Match(str, @"\{Now(.+?)\}");
                 while (match.Success)
                 {
-                    string mdString = match.Value.Substring(5);
-                    string strmd5 = mdString.Substring(0, mdString.Length - 1);
+                    string rest = match.Value.Substring(5);
+                    string argument = rest.Substring(0, rest.Length - 1);
                     DateTime now = DateTime.Now;
-                    str = str.Replace(match.Value, now.ToString(strmd5));
+                    str = str.Replace(match.Value, now.ToString(argument));
                     match = Regex.Match(str, @"\{Now(.+?)\}");
                 }
                 match = Regex.Match(str, @"\{Date(.+?)\}");
