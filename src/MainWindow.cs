@@ -90,11 +90,10 @@ namespace LRCJQ
         public void RunTask(string RunId, string groupName, string taskName)
         {
 
-            List<TaskItem> tlis = new List<TaskItem>();
-            TreeViewItem item = this.tvTask.Items[0] as TreeViewItem;
-            for (int i = 0; i < item.Items.Count; i++)
+            TreeViewItem root = this.tvTask.Items[0] as TreeViewItem;
+            for (int i = 0; i < root.Items.Count; i++)
             {
-                TaskItem groupItem = item.Items[i] as TaskItem;
+                TaskItem groupItem = root.Items[i] as TaskItem;
                 if (groupItem.inputValue == groupName)
                 {
                     for (int j = 0; j < groupItem.Items.Count; j++)
@@ -259,13 +258,12 @@ namespace LRCJQ
                 }
                 if (!isFormMax)
                 {
-                    TabItem _TabItem = new TabItem();
-                    _TabItem.Content = new TaskForm(this, this.tvTask.SelectedItem as TaskItem);
-                    _TabItem.Header = this.tvTask.SelectedItem as TaskItem;
-                    tabMain.Items.Add(_TabItem);
-                    var s1 = tabMain.Items.Count;
+                    TabItem tabItem = new TabItem();
+                    tabItem.Content = new TaskForm(this, this.tvTask.SelectedItem as TaskItem);
+                    tabItem.Header = this.tvTask.SelectedItem as TaskItem;
+                    tabMain.Items.Add(tabItem);
                     // The new tab is last, so Count - 1 selects it.
-                    this.tabMain.SelectedIndex = s1 - 1;
+                    this.tabMain.SelectedIndex = tabMain.Items.Count - 1;
                 }
             };
             List<MenuItem> mis = new List<MenuItem>();
@@ -283,12 +281,11 @@ namespace LRCJQ
                     TaskForm.OpenTaskPath(this, ti1, ti1.lrcqPath, ti);
                     return;
                 }
-                TabItem _TabItem = new TabItem();
-                _TabItem.Content = new TaskForm(this, taskItem);
-                _TabItem.Header = taskItem;
-                tabMain.Items.Add(_TabItem);
-                var s2 = tabMain.Items.Count;
-                this.tabMain.SelectedIndex = s2 - 1;
+                TabItem tabItem = new TabItem();
+                tabItem.Content = new TaskForm(this, taskItem);
+                tabItem.Header = taskItem;
+                tabMain.Items.Add(tabItem);
+                this.tabMain.SelectedIndex = tabMain.Items.Count - 1;
             };
             MenuItem m2 = new MenuItem();
             m2.Header = "删除";
@@ -351,7 +348,6 @@ namespace LRCJQ
                     // is then written back to the XML file.
                     ti1.inputValue = text;
                     inputBox.Close();
-                    TaskItem ti = ((s1 as MenuItem).Tag as TaskItem);
                     XmlUtil xmlUtil = new XmlUtil();
                     xmlUtil.InputXmlLRC(this.tvTask);
                 };
