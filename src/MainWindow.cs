@@ -166,18 +166,18 @@ namespace LRCJQ
         {
             if (string.IsNullOrEmpty(strTaskName))
                 return null;
-            TreeViewItem ti = this.tvTask.Items[0] as TreeViewItem;
+            TreeViewItem root = this.tvTask.Items[0] as TreeViewItem;
             TaskItem groupItem = null;
             if (string.IsNullOrEmpty(taskPath))
             {
-                for (int i = 0; i < ti.Items.Count; i++)
+                for (int i = 0; i < root.Items.Count; i++)
                 {
-                    TaskItem ti1 = ti.Items[i] as TaskItem;
+                    TaskItem item = root.Items[i] as TaskItem;
                     // Only the first group with a matching inputValue is used, and a missing group
                     // is created with the Folder icon.
-                    if (ti1.inputValue == strGroupName)
+                    if (item.inputValue == strGroupName)
                     {
-                        groupItem = ti1;
+                        groupItem = item;
                         break;
                     }
                 }
@@ -187,7 +187,7 @@ namespace LRCJQ
                     groupItem.inputValue = strGroupName;
                     groupItem.name = strGroupName;
                     groupItem.IconOnGroup = "Folder";
-                    ti.Items.Add(groupItem);
+                    root.Items.Add(groupItem);
                 }
             }
             else
@@ -198,12 +198,12 @@ namespace LRCJQ
                 var lastIndex = taskPath.LastIndexOf(Sys.PathSeparator);
                 var groupPath = taskPath.Substring(0, lastIndex);
                 string groupName = Path.GetFileName(groupPath);
-                for (int i = 0; i < ti.Items.Count; i++)
+                for (int i = 0; i < root.Items.Count; i++)
                 {
-                    TaskItem ti1 = ti.Items[i] as TaskItem;
-                    if (ti1.inputValue == groupName)
+                    TaskItem item = root.Items[i] as TaskItem;
+                    if (item.inputValue == groupName)
                     {
-                        groupItem = ti1;
+                        groupItem = item;
                         break;
                     }
                 }
@@ -213,7 +213,7 @@ namespace LRCJQ
                     groupItem.inputValue = groupName;
                     groupItem.name = groupName;
                     groupItem.IconOnGroup = "Folder";
-                    ti.Items.Add(groupItem);
+                    root.Items.Add(groupItem);
                 }
             }
 
@@ -251,8 +251,8 @@ namespace LRCJQ
                 }
                 // isFormMax is read by reflection as text. If it doesn't parse as a bool, no tab
                 // opens, and a tab opens only when it is false.
-                string obj = Reflect.GetFieldValueByType(this, "isFormMax") + "";
-                if (!bool.TryParse(obj, out bool isFormMax))
+                string isFormMaxText = Reflect.GetFieldValueByType(this, "isFormMax") + "";
+                if (!bool.TryParse(isFormMaxText, out bool isFormMax))
                 {
                     return;
                 }
@@ -272,13 +272,13 @@ namespace LRCJQ
             m1.Tag = taskItem;
             m1.Click += (s1, e1) =>
             {
-                TaskItem ti1 = ((s1 as MenuItem).Tag as TaskItem);
+                TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 // A task without a TaskModel opens from lrcqPath under its parent instead of
                 // getting a new tab.
-                if (ti1.TaskModel == null)
+                if (task.TaskModel == null)
                 {
-                    CJItem ti = ti1.Parent as CJItem;
-                    TaskForm.OpenTaskPath(this, ti1, ti1.lrcqPath, ti);
+                    CJItem group = task.Parent as CJItem;
+                    TaskForm.OpenTaskPath(this, task, task.lrcqPath, group);
                     return;
                 }
                 TabItem tabItem = new TabItem();
@@ -292,7 +292,7 @@ namespace LRCJQ
             m2.Tag = taskItem;
             m2.Click += async (s1, e1) =>
             {
-                TaskItem ti = ((s1 as MenuItem).Tag as TaskItem);
+                TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 var result = await new MessageBoxEx("是否删除此项，删除后无法恢复", "询问").ShowDialog(this, "确定", "取消");
                 // A null result means the dialog closed without a button. Only "确定" goes on to
                 // delete.
@@ -302,7 +302,7 @@ namespace LRCJQ
                 {
                     return;
                 }
-                (ti.Parent as CJItem).Items.Remove(ti);
+                (task.Parent as CJItem).Items.Remove(task);
                 XmlUtil xmlUtil = new XmlUtil();
                 xmlUtil.InputXmlLRC(this.tvTask);
             };
@@ -311,9 +311,9 @@ namespace LRCJQ
             m3.Tag = taskItem;
             m3.Click += (s1, e1) =>
             {
-                TaskItem ti1 = ((s1 as MenuItem).Tag as TaskItem);
+                TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 InputBox inputBox = new InputBox("重命名", "");
-                inputBox.defaultInput = ti1.inputValue;
+                inputBox.defaultInput = task.inputValue;
                 inputBox.inputButton.Click += (s2, e2) =>
                 {
                     string text = inputBox.defaultInput.Trim();
@@ -322,18 +322,18 @@ namespace LRCJQ
                         new MessageBoxEx("内容不能为空").ShowDialog(this);
                         return;
                     }
-                    TaskItem ti2 = ti1.Parent as TaskItem;
+                    TaskItem group = task.Parent as TaskItem;
                     bool bExistResult = false;
                     // The item being renamed is skipped, so keeping its current name is accepted.
                     // Any other sibling with the same text blocks the rename.
-                    for (int j = 0; j < ti2.Items.Count; j++)
+                    for (int j = 0; j < group.Items.Count; j++)
                     {
-                        TaskItem ti5 = ti2.Items[j] as TaskItem;
-                        if (ti5 == ti1)
+                        TaskItem sibling = group.Items[j] as TaskItem;
+                        if (sibling == task)
                         {
                             continue;
                         }
-                        if (ti5.inputValue == text)
+                        if (sibling.inputValue == text)
                         {
                             bExistResult = true;
                             break;
@@ -346,7 +346,7 @@ namespace LRCJQ
                     }
                     // Only inputValue changes here, and name keeps its old value. The whole tree
                     // is then written back to the XML file.
-                    ti1.inputValue = text;
+                    task.inputValue = text;
                     inputBox.Close();
                     XmlUtil xmlUtil = new XmlUtil();
                     xmlUtil.InputXmlLRC(this.tvTask);
@@ -359,11 +359,11 @@ namespace LRCJQ
             m4.Tag = taskItem;
             m4.Click += (s1, e1) =>
             {
-                TaskItem ti1 = ((s1 as MenuItem).Tag as TaskItem);
+                TaskItem source = ((s1 as MenuItem).Tag as TaskItem);
                 InputBox inputBox = new InputBox("复制任务", "请填入复制的名称");
                 // The duplicate check below also compares against the source task, so its own name
                 // is rejected. "Task" becomes "Task1" by default.
-                inputBox.defaultInput = ti1.inputValue + "1";
+                inputBox.defaultInput = source.inputValue + "1";
                 inputBox.inputButton.Click += (s2, e2) =>
                 {
                     string text = inputBox.defaultInput.Trim();
@@ -375,14 +375,14 @@ namespace LRCJQ
                     TaskItem item = new TaskItem();
                     item.inputValue = text;
                     item.name = text;
-                    item.sourceUrl = ti1.sourceUrl;
-                    item.taskPath = ti1.taskPath;
-                    TaskItem ti2 = ti1.Parent as TaskItem;
+                    item.sourceUrl = source.sourceUrl;
+                    item.taskPath = source.taskPath;
+                    TaskItem group = source.Parent as TaskItem;
                     bool bExistResult = false;
-                    for (int j = 0; j < ti2.Items.Count; j++)
+                    for (int j = 0; j < group.Items.Count; j++)
                     {
-                        TaskItem ti5 = ti2.Items[j] as TaskItem;
-                        if (ti5.inputValue == text)
+                        TaskItem sibling = group.Items[j] as TaskItem;
+                        if (sibling.inputValue == text)
                         {
                             bExistResult = true;
                             break;
@@ -394,9 +394,9 @@ namespace LRCJQ
                         return;
                     }
                     SetTaskMenus(item);
-                    ti2.Items.Add(item);
+                    group.Items.Add(item);
                     // 复制的任务有自己的任务文件：原任务此时的设置（其标签页的，否则其任务文件的），任务名为复制的名称
-                    JObject settings = ti1.TaskModel != null ? JObject.FromObject(ti1.TaskModel) : JsonHelper.ReadJson<JObject>(ti1.lrcqPath);
+                    JObject settings = source.TaskModel != null ? JObject.FromObject(source.TaskModel) : JsonHelper.ReadJson<JObject>(source.lrcqPath);
                     if (settings != null) { settings["TaskName"] = text; JsonHelper.WriteJson(settings, item.lrcqPath); }
                     XmlUtil xmlUtil = new XmlUtil();
                     xmlUtil.InputXmlLRC(this.tvTask);
@@ -473,7 +473,7 @@ namespace LRCJQ
         private async void ExitApplication(CpfObject a, object b)
         {
             TabControl tabControl = this.Find<TabControl>("tabMain");
-            List<string> t1 = new List<string>();
+            List<string> openTasks = new List<string>();
             List<TaskForm> forms = new List<TaskForm>();
             for (int j = 0; j < tabControl.Items.Count; j++)
             {
@@ -485,13 +485,13 @@ namespace LRCJQ
                 t.Save();
                 // The prompt names the tasks whose browsers are open; they are closed only once 退出
                 // is chosen, so choosing cancel leaves every tab working.
-                var result1 = t.cprobDriverDispose(false);
-                if (!string.IsNullOrEmpty(result1)) t1.Add(result1);
+                var openTask = t.cprobDriverDispose(false);
+                if (!string.IsNullOrEmpty(openTask)) openTasks.Add(openTask);
                 forms.Add(t);
             }
             // Non-empty results are joined with a full-width comma inside braces. "A" and "B" give
             // "{A，B}".
-            var result = await new MessageBoxEx($"请确认：{{{string.Join("，", t1)}}}将退出采集。").ShowDialog(this, "退出", "取消");
+            var result = await new MessageBoxEx($"请确认：{{{string.Join("，", openTasks)}}}将退出采集。").ShowDialog(this, "退出", "取消");
             if (result == null) return;
             if (result != "退出") return;
             forms.ForEach(t => t.cprobDriverDispose());
