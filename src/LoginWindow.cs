@@ -40,10 +40,10 @@ namespace LRCJQ
             button.Commands.Add(nameof(Button.Click), LoginButton_Click);
             automaticLogin = FindItem<CheckBox>("自动登录");
             rememberPassword = FindItem<CheckBox>("记住密码");
-            var listJson = LoginCls.GetLoginCache().Result;
+            var loginCache = LoginCls.GetLoginCache().Result;
 
-            automaticLogin.IsChecked = bool.Parse(listJson.FirstOrDefault()?.AutomaticLogin ?? "false");
-            rememberPassword.IsChecked = bool.Parse(listJson.FirstOrDefault()?.RememberPassword ?? "false");
+            automaticLogin.IsChecked = bool.Parse(loginCache.FirstOrDefault()?.AutomaticLogin ?? "false");
+            rememberPassword.IsChecked = bool.Parse(loginCache.FirstOrDefault()?.RememberPassword ?? "false");
 
             Commands.Add(nameof(KeyUp), nameof(WinKeyDown), this, CommandParameter.EventSender, CommandParameter.EventArgs);
             FindItem("弹出按钮").Commands.Add(nameof(Button.Click), PopupButton_Click);
@@ -97,11 +97,11 @@ namespace LRCJQ
         }
         void AutomaticLogin_Click(CpfObject s, object e)
         {
-            var rpb = s as CheckBox;
+            var checkBox = s as CheckBox;
 
-            if (rpb != null)
+            if (checkBox != null)
             {
-                if (rpb.IsChecked == true)
+                if (checkBox.IsChecked == true)
                 {
                     rememberPassword.IsChecked = true;
                 }
@@ -109,10 +109,10 @@ namespace LRCJQ
         }
         void RememberPassword_Click(CpfObject s, object e)
         {
-            var rpb = s as CheckBox;
-            if (rpb != null)
+            var checkBox = s as CheckBox;
+            if (checkBox != null)
             {
-                if (rpb.IsChecked == false)
+                if (checkBox.IsChecked == false)
                 {
                     automaticLogin.IsChecked = false;
                 }
