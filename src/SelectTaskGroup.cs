@@ -36,26 +36,25 @@ namespace LRCJQ
                 Background = new SolidColorBrush(new Color(248, 249, 250)),
                 Margin = new Thickness { Horizontal = 5, Vertical = 10 },
             };
-            StackPanel stackpanel1 = new StackPanel
+            StackPanel groupPanel = new StackPanel
             {
                 Orientation = Orientation.Vertical,
                 Margin = new Thickness { Horizontal = 15, Vertical = 10 },
             };
-            mainPanel.Children.Add(stackpanel1);
+            mainPanel.Children.Add(groupPanel);
 
-            stackpanel1.Children.Add(new Label() { Content = "选择分组", FontSize = 20 });
-            stackpanel1.Children.Add(new Label() { Content = "任务将被归到一个已有的分组或新建分组下", FontSize = 12, Margin = new Thickness().SetTop(20) });
+            groupPanel.Children.Add(new Label() { Content = "选择分组", FontSize = 20 });
+            groupPanel.Children.Add(new Label() { Content = "任务将被归到一个已有的分组或新建分组下", FontSize = 12, Margin = new Thickness().SetTop(20) });
             ComboBox comboBox = new ComboBox() { Height = 25, Name = "comboBox", IsEditable = true };
-            ControlTemplate vg = new levelTwoVideoGroup();
-            comboBox.ControlTemplate = vg;
+            comboBox.ControlTemplate = new levelTwoVideoGroup();
 
-            stackpanel1.Children.Add(comboBox);
+            groupPanel.Children.Add(comboBox);
 
-            StackPanel stackpanel4 = new StackPanel
+            StackPanel buttonPanel = new StackPanel
             {
                 Orientation = Orientation.Horizontal,
             };
-            mainPanel.Children.Add(stackpanel4);
+            mainPanel.Children.Add(buttonPanel);
             Button btnDicideTask = new Button
             {
                 Width = 100,
@@ -67,15 +66,14 @@ namespace LRCJQ
             };
             btnDicideTask.Click.Subscribe((s, e) =>
             {
-                string groupName = comboBox.SelectedText?.Trim().ToString();
+                string groupName = comboBox.SelectedText?.Trim();
                 if (string.IsNullOrEmpty(groupName) == true)
                 {
                     MessageBox.Show("请先设置任务组名称");
                     return;
                 }
                 var mainWindow = FindParent<MainWindow>();
-                var modal = mainWindow.IsModal;
-                if (modal == true)
+                if (mainWindow.IsModal == true)
                 {
                     MessageBox.Show("已经添加了一个任务,请先关闭弹出任务窗口!");
                     return;
@@ -85,37 +83,36 @@ namespace LRCJQ
                 string batDir = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + groupName + "/";
                 if (Directory.Exists(batDir))
                 {
-                    TaskItem t4 = IListItems[IListItems.Count - 1] as TaskItem;
-                    t4.ChkSelect = false;
-                    t4.State = "采集完成";
-                    int num = new Taskmgrs().TaskCount(groupName);
-                    t4.TaskNum = num.ToString();
-                    t4.GroupName = groupName;
-                    t4.TaskName = "单网站采集";
-                    t4.IsConfigTask = "已配置";
-                    TaskGroups tg = new TaskGroups();
-                    tg.GroupName = groupName;
-                    tg.TaskName = "单网站采集";
+                    TaskItem row = IListItems[IListItems.Count - 1] as TaskItem;
+                    row.ChkSelect = false;
+                    row.State = "采集完成";
+                    row.TaskNum = new Taskmgrs().TaskCount(groupName).ToString();
+                    row.GroupName = groupName;
+                    row.TaskName = "单网站采集";
+                    row.IsConfigTask = "已配置";
+                    TaskGroups taskGroup = new TaskGroups();
+                    taskGroup.GroupName = groupName;
+                    taskGroup.TaskName = "单网站采集";
 
                     string strFrom = AppDomain.CurrentDomain.BaseDirectory + "任务组/配置快捷配置";
                     string strTo = batDir + "单网站采集";
                     //复制目录及文件
                     Taskmgrs.CopyDirectory(strFrom, strTo);
                     IListItems.RemoveAt(IListItems.Count - 1);
-                    IListItems.Add(t4);
+                    IListItems.Add(row);
                     this.Close();
                     mainWindow.IsModal = false;
                     return;
                 }
-                SelectedDataCollector s2 = new SelectedDataCollector();
-                s2.DataCollectorWebSite("单网站采集", groupName, "fromconfigfile");
+                SelectedDataCollector collector = new SelectedDataCollector();
+                collector.DataCollectorWebSite("单网站采集", groupName, "fromconfigfile");
                 //新建分组下的任务同样交回任务树
                 IListItems[IListItems.Count - 1] = new TaskItem { GroupName = groupName, TaskName = "单网站采集" };
                 this.Close();
                 mainWindow.IsModal = false;
             });
 
-            Button btnCancel1 = new Button
+            Button btnCancel = new Button
             {
                 Width = 100,
                 Height = 30,
@@ -125,17 +122,16 @@ namespace LRCJQ
                 ParentType = "SelectTaskGroup",
                 Content = "取消"
             };
-            btnCancel1.Click.Subscribe((s, e) =>
+            btnCancel.Click.Subscribe((s, e) =>
             {
                 this.Close();
             });
-            stackpanel4.Children.Add(btnDicideTask);
-            stackpanel4.Children.Add(btnCancel1);
+            buttonPanel.Children.Add(btnDicideTask);
+            buttonPanel.Children.Add(btnCancel);
             this.Children.Add(mainPanel);
 
             DirectoryInfo directoryInfo = new DirectoryInfo(Bll.CSPath.taskPath);
             DirectoryInfo[] directoryInfos = directoryInfo.GetDirectories();
-            var items = from d in directoryInfos select d.Name;
             for (int i = 0; i < directoryInfos.Length; i++)
             {
                 comboBox.Items.Add(new ListItem
