@@ -633,12 +633,12 @@ namespace LRCJQ
 
         private void AdjustLayout(CpfObject a, object b)
         {
-            TextBlock textBlock1 = ((Label)this.Find("Message")).Find<TextBlock>("_TextLabel");
-            textBlock1.SizeHeightAuto = true;
-            textBlock1.SizeWidthAuto = true;
+            TextBlock messageText = ((Label)this.Find("Message")).Find<TextBlock>("_TextLabel");
+            messageText.SizeHeightAuto = true;
+            messageText.SizeWidthAuto = true;
             // The message area is fixed at 264 by 60.
-            textBlock1.Width = 264;
-            textBlock1.Height = 60;
+            messageText.Width = 264;
+            messageText.Height = 60;
             // The minimize and maximize panel is hidden only when no skin has loaded and the
             // window cannot be resized.
             if (LoginCls.Instance.LocalMainWindow == null || !LoginCls.Instance.LocalMainWindow.skinSettingLoadSuccess)
