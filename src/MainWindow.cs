@@ -266,11 +266,11 @@ namespace LRCJQ
                     this.tabMain.SelectedIndex = tabMain.Items.Count - 1;
                 }
             };
-            List<MenuItem> mis = new List<MenuItem>();
-            MenuItem m1 = new MenuItem();
-            m1.Header = "打开此链接";
-            m1.Tag = taskItem;
-            m1.Click += (s1, e1) =>
+            List<MenuItem> menus = new List<MenuItem>();
+            MenuItem openItem = new MenuItem();
+            openItem.Header = "打开此链接";
+            openItem.Tag = taskItem;
+            openItem.Click += (s1, e1) =>
             {
                 TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 // A task without a TaskModel opens from lrcqPath under its parent instead of
@@ -287,10 +287,10 @@ namespace LRCJQ
                 tabMain.Items.Add(tabItem);
                 this.tabMain.SelectedIndex = tabMain.Items.Count - 1;
             };
-            MenuItem m2 = new MenuItem();
-            m2.Header = "删除";
-            m2.Tag = taskItem;
-            m2.Click += async (s1, e1) =>
+            MenuItem deleteItem = new MenuItem();
+            deleteItem.Header = "删除";
+            deleteItem.Tag = taskItem;
+            deleteItem.Click += async (s1, e1) =>
             {
                 TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 var result = await new MessageBoxEx("是否删除此项，删除后无法恢复", "询问").ShowDialog(this, "确定", "取消");
@@ -306,10 +306,10 @@ namespace LRCJQ
                 XmlUtil xmlUtil = new XmlUtil();
                 xmlUtil.InputXmlLRC(this.tvTask);
             };
-            MenuItem m3 = new MenuItem();
-            m3.Header = "重命名";
-            m3.Tag = taskItem;
-            m3.Click += (s1, e1) =>
+            MenuItem renameItem = new MenuItem();
+            renameItem.Header = "重命名";
+            renameItem.Tag = taskItem;
+            renameItem.Click += (s1, e1) =>
             {
                 TaskItem task = ((s1 as MenuItem).Tag as TaskItem);
                 InputBox inputBox = new InputBox("重命名", "");
@@ -354,10 +354,10 @@ namespace LRCJQ
                 inputBox.Show(this);
 
             };
-            MenuItem m4 = new MenuItem();
-            m4.Header = "复制";
-            m4.Tag = taskItem;
-            m4.Click += (s1, e1) =>
+            MenuItem copyItem = new MenuItem();
+            copyItem.Header = "复制";
+            copyItem.Tag = taskItem;
+            copyItem.Click += (s1, e1) =>
             {
                 TaskItem source = ((s1 as MenuItem).Tag as TaskItem);
                 InputBox inputBox = new InputBox("复制任务", "请填入复制的名称");
@@ -405,15 +405,15 @@ namespace LRCJQ
                 inputBox.Show(this);
             };
             // This order sets the order of the context menu entries: open, delete, rename, copy.
-            mis.Add(m1);
-            mis.Add(m2);
-            mis.Add(m3);
-            mis.Add(m4);
-            MenuItem m5 = new MenuItem { Header = "运行任务", Tag = taskItem };
-            m5.Click += (s1, e1) => RunTask(null, (taskItem.Parent as TaskItem).inputValue, taskItem.inputValue);
-            mis.Add(m5);
+            menus.Add(openItem);
+            menus.Add(deleteItem);
+            menus.Add(renameItem);
+            menus.Add(copyItem);
+            MenuItem runItem = new MenuItem { Header = "运行任务", Tag = taskItem };
+            runItem.Click += (s1, e1) => RunTask(null, (taskItem.Parent as TaskItem).inputValue, taskItem.inputValue);
+            menus.Add(runItem);
 
-            taskItem.Menus = mis;
+            taskItem.Menus = menus;
         }
         #endregion
 
