@@ -42,25 +42,25 @@ namespace LRCJQ
             {
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    string fildfill = strFilename + (i != 0 ? "_" + i : "");
+                    string fileName = strFilename + (i != 0 ? "_" + i : "");
                     if (arr[i].StartsWith("image/"))
                     {
-                        fildfill += ".jpg";
+                        fileName += ".jpg";
                     }
                     else if (arr[i].StartsWith("video/"))
                     {
-                        fildfill += ".mp4";
+                        fileName += ".mp4";
                     }
                     else
                     {
-                        fildfill += ".txt";
+                        fileName += ".txt";
                     }
 
                     // If ";base64," is absent, IndexOf gives -1 and the cut starts at index 7, so
                     // decoding fails and the method returns false.
                     arr[i] = arr[i].Substring(arr[i].IndexOf(";base64,") + 8);
                     var dt = Convert.FromBase64String(arr[i]);
-                    System.IO.File.WriteAllBytes(System.IO.Path.Combine(strPath + "", fildfill + ""), dt);
+                    System.IO.File.WriteAllBytes(System.IO.Path.Combine(strPath + "", fileName + ""), dt);
                 }
 
                 return true;
@@ -72,11 +72,11 @@ namespace LRCJQ
             return false;
         }
 
-        private string Step_Processor(string value)
+        private string UnescapeSlashes(string value)
         {
             // Double-escaped slashes are replaced first; otherwise "\\\\/" would leave a stray
             // backslash.
-            string input = value; input = input.Replace("\\\\/", "/"); input = input.Replace("\\/", "/"); return input;
+            return value.Replace("\\\\/", "/").Replace("\\/", "/");
         }
     }
 }
