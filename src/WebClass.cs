@@ -107,20 +107,20 @@ namespace LRCJQ
                 Match match = Regex.Match(xpath, @"(//.+?)(\]/.+?)?/text\(\)");
                 if (match.Success)
                 {
-                    string value = match.Groups[1].Value;
+                    string path = match.Groups[1].Value;
                     // The last group is the optional "]/..." part. It is empty when that part is
                     // absent.
-                    string str2 = match.Groups[match.Groups.Count - 1].Value;
-                    string str3 = "";
-                    if (!string.IsNullOrEmpty(value))
+                    string rest = match.Groups[match.Groups.Count - 1].Value;
+                    string attribute = "";
+                    if (!string.IsNullOrEmpty(path))
                     {
-                        str3 = "/@*";
+                        attribute = "/@*";
                     }
-                    if (string.IsNullOrEmpty(str2))
+                    if (string.IsNullOrEmpty(rest))
                     {
-                        return (value + str3);
+                        return (path + attribute);
                     }
-                    return (value + str2 + str3);
+                    return (path + rest + attribute);
                 }
             }
             return "";
@@ -143,10 +143,10 @@ namespace LRCJQ
                 // Mouse events take view coordinates: the element's page coordinates less the scroll.
                 var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.scrollIntoView(); JSON.stringify({'x' : document.documentElement.scrollLeft, 'y' : document.documentElement.scrollTop});");
                 Element_GetElementByXPath scroll = JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
-                Element_GetElementByXPath? rl = await WebClass.GetElementByXPath(frame, xpath);
+                Element_GetElementByXPath element = await WebClass.GetElementByXPath(frame, xpath);
                 //执行鼠标点击元素中间位置操作
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(element.x - scroll.x + (element.width / 2)), (int)(element.y - scroll.y + element.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(element.x - scroll.x + (element.width / 2)), (int)(element.y - scroll.y + element.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
                 MessageShow.Show("点击完成");
                 return true;
             }
@@ -225,8 +225,7 @@ namespace LRCJQ
                 }
                 else
                 {
-                    var 返回 = JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
-                    return 返回;
+                    return JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
                 }
             }
             catch
@@ -240,20 +239,20 @@ namespace LRCJQ
         /// </summary>
         public static async Task<string> GetXPathByXPath(WebBrowserEx wbe, string rowxpath, string xpath)
         {
-            string str = xpath;
-            str = str.Substring(str.LastIndexOf('/') + 1);
-            if (str.Length == 0)
+            string step = xpath;
+            step = step.Substring(step.LastIndexOf('/') + 1);
+            if (step.Length == 0)
             {
-                str = xpath;
+                step = xpath;
             }
-            string str2 = "";
-            if (str.Contains("@"))
+            string attribute = "";
+            if (step.Contains("@"))
             {
-                str2 = str.Substring(str.LastIndexOf('@') + 1);
+                attribute = step.Substring(step.LastIndexOf('@') + 1);
             }
-            string str3 = str.Contains("[") ? str.Substring(str.LastIndexOf('[')) : "";
-            string str4 = str.Contains("[") ? str.Substring(0, str.LastIndexOf('[')) : str;
-            int num = 0;
+            string predicate = step.Contains("[") ? step.Substring(step.LastIndexOf('[')) : "";
+            string stepName = step.Contains("[") ? step.Substring(0, step.LastIndexOf('[')) : step;
+            int found = 0;
             CefFrame frame = null;
             if (xpath == rowxpath)
             {
@@ -266,15 +265,14 @@ namespace LRCJQ
                 long[] frameIdentiferArray = wbe.GetFrameIdentifiers();
                 foreach (long identifer in frameIdentiferArray)
                 {
-                    CefFrame frame2 = wbe.GetFrame(identifer);
-                    // num stays 0 until something is returned, so in practice every frame is
+                    CefFrame candidate = wbe.GetFrame(identifer);
+                    // found stays 0 until something is returned, so in practice every frame is
                     // tried.
-                    bool flag = num == 0 || frame2.Name == "";
-                    if (flag)
+                    if (found == 0 || candidate.Name == "")
                     {
-                        frame = frame2;
-                        frame2.SetFocus(true);
-                        var result = XMLDoc.PathIsExist(frame2, "" + rowxpath + "/" + xpath + "");
+                        frame = candidate;
+                        candidate.SetFocus(true);
+                        var result = XMLDoc.PathIsExist(candidate, "" + rowxpath + "/" + xpath + "");
                         try
                         {
                             // A frame that does not answer within a second is passed over.
@@ -297,19 +295,19 @@ namespace LRCJQ
                                 continue;
                             }
 
-                            XmlElement xmlElement4 = XMLDoc.SelectSingleNode(wbe, rowxpath + "", frame);
+                            XmlElement rowElement = XMLDoc.SelectSingleNode(wbe, rowxpath + "", frame);
 
-                            XmlElement Element3;
-                            if (str2 != "")
+                            XmlElement element;
+                            if (attribute != "")
                             {
-                                Element3 = (XmlElement)xmlElement4.SelectSingleNode(xpath + "");
+                                element = (XmlElement)rowElement.SelectSingleNode(xpath + "");
 
-                                if (Element3 == null)
+                                if (element == null)
                                 {
-                                    System.Xml.XmlNodeList nodeList2 = xmlElement4.SelectNodes(xpath + "");
-                                    if (nodeList2.Count > 0 && Element3 == null)
+                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath + "");
+                                    if (nodes.Count > 0 && element == null)
                                     {
-                                        Element3 = (XmlElement)nodeList2[0];
+                                        element = (XmlElement)nodes[0];
                                     }
                                     else
                                     {
@@ -319,14 +317,14 @@ namespace LRCJQ
                             }
                             else
                             {
-                                Element3 = (XmlElement)xmlElement4.SelectSingleNode("./" + xpath + "");
+                                element = (XmlElement)rowElement.SelectSingleNode("./" + xpath + "");
 
-                                if (Element3 == null)
+                                if (element == null)
                                 {
-                                    System.Xml.XmlNodeList nodeList2 = xmlElement4.SelectNodes(xpath + "");
-                                    if (nodeList2.Count > 0 && Element3 == null)
+                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath + "");
+                                    if (nodes.Count > 0 && element == null)
                                     {
-                                        Element3 = (XmlElement)nodeList2[0];
+                                        element = (XmlElement)nodes[0];
                                     }
                                     else
                                     {
@@ -336,14 +334,14 @@ namespace LRCJQ
                             }
                             if (frame.Name == "")
                             {
-                                num++;
+                                found++;
 
                                 return rowxpath + "/" + xpath;
                             }
                             else
                             {
                                 frame.SetFocus(true);
-                                num++;
+                                found++;
 
                                 return rowxpath + "/" + xpath;
                             }
@@ -365,20 +363,20 @@ namespace LRCJQ
             frame.SetFocus(true);
             if (frame.Name == "" || frame.Name == WebBrowserEx.XpathFrameName)
             {
-                XmlElement xmlElement4 = XMLDoc.SelectSingleNode(wbe, rowxpath + "", frame);
+                XmlElement rowElement = XMLDoc.SelectSingleNode(wbe, rowxpath + "", frame);
 
-                XmlElement Element3;
-                Element3 = (XmlElement)xmlElement4.SelectSingleNode("" + xpath + "");
-                if (Element3 == null)
+                XmlElement element;
+                element = (XmlElement)rowElement.SelectSingleNode("" + xpath + "");
+                if (element == null)
                 {
-                    Element3 = (XmlElement)xmlElement4.SelectSingleNode("./" + xpath + "");
+                    element = (XmlElement)rowElement.SelectSingleNode("./" + xpath + "");
 
-                    if (Element3 == null)
+                    if (element == null)
                     {
-                        System.Xml.XmlNodeList nodeList2 = xmlElement4.SelectNodes("" + xpath + "");
-                        if (nodeList2.Count > 0 && Element3 == null)
+                        System.Xml.XmlNodeList nodes = rowElement.SelectNodes("" + xpath + "");
+                        if (nodes.Count > 0 && element == null)
                         {
-                            Element3 = (XmlElement)nodeList2[0];
+                            element = (XmlElement)nodes[0];
                         }
                         else
                         {
@@ -438,9 +436,9 @@ namespace LRCJQ
         public static async Task<string> GetElementByXPath(CefFrame frame, string list_xpath, string relative_xpath)
         {
             // relative_xpath must be a CSS selector, because it goes to querySelector.
-            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\")");
+            var result = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\")");
 
-            return result2.ToString();
+            return result.ToString();
         }
         //左键点击元素中心位置
         public static async Task<bool> ClickByXPath(CefFrame frame, string xpath)
@@ -457,12 +455,12 @@ namespace LRCJQ
 
                 debug.PrintLine(result);
                 Element_GetElementByXPath scroll = JsonHelper.Decode<Element_GetElementByXPath>(result.ToString());
-                Element_GetElementByXPath? rl = await WebClass.GetElementByXPath(frame, xpath);
+                Element_GetElementByXPath element = await WebClass.GetElementByXPath(frame, xpath);
 
                 //执行鼠标点击元素中间位置操作
-                frame.Browser.GetHost().SendMouseMoveEvent((int)(rl.x - scroll.x + rl.width / 2), (int)(rl.y - scroll.y + rl.height / 2), false, CefEventFlags.None);
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
-                frame.Browser.GetHost().SendMouseClickEvent((int)(rl.x - scroll.x + (rl.width / 2)), (int)(rl.y - scroll.y + rl.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseMoveEvent((int)(element.x - scroll.x + element.width / 2), (int)(element.y - scroll.y + element.height / 2), false, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(element.x - scroll.x + (element.width / 2)), (int)(element.y - scroll.y + element.height / 2), CefMouseButton.Left, false, 1, CefEventFlags.None);
+                frame.Browser.GetHost().SendMouseClickEvent((int)(element.x - scroll.x + (element.width / 2)), (int)(element.y - scroll.y + element.height / 2), CefMouseButton.Left, true, 1, CefEventFlags.None);
                 MessageShow.Show("点击完成");
                 return true;
             }
@@ -492,11 +490,11 @@ namespace LRCJQ
                     try
                     {
 
-                        var result2 = await frame.ExecuteJavaScriptAsync("var rect = document.evaluate(\"" + xpath + "[" + 循环i + "]\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.getBoundingClientRect();"
+                        var position = await frame.ExecuteJavaScriptAsync("var rect = document.evaluate(\"" + xpath + "[" + 循环i + "]\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.getBoundingClientRect();"
 
                         + "data = {'x' : rect.left + document.documentElement.scrollLeft,"
                + "'y' : rect.top + document.documentElement.scrollTop}");
-                        Element_WebLoadList 返回 = JsonHelper.Decode<Element_WebLoadList>(result2.ToString());
+                        Element_WebLoadList 返回 = JsonHelper.Decode<Element_WebLoadList>(position.ToString());
                         返回.text = node.OuterXml;
                         数据集.Add(返回);
                     }
@@ -684,9 +682,9 @@ for (var i = 0; i < elements.snapshotLength; i++) {
 
         public static async Task<string> GetElementList(CefFrame frame, string list_xpath, string relative_xpath)
         {
-            var result2 = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\").innerHTML");
+            var result = await frame.ExecuteJavaScriptAsync("document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\").innerHTML");
 
-            return result2.ToString();
+            return result.ToString();
         }
 
         /// <summary>
@@ -696,7 +694,6 @@ for (var i = 0; i < elements.snapshotLength; i++) {
         /// </summary>
         public static async Task<byte[]> GetImgByteForCef(CefFrame frame, string strXPath ,double addsize=0)
         {
-            byte[] result = null;
             //当前页面<iframe>
            
             frame.SetFocus(true);
@@ -709,10 +706,7 @@ for (var i = 0; i < elements.snapshotLength; i++) {
             MessageShow.Show(eleinfo.text);
             try
             {
-                var returnBytes = await WebSocketService.GetBitmap(((double)eleinfo.x -addsize), ((double)eleinfo.y - addsize), frame.Browser.GetHost().WindowHandle, ((double)eleinfo.width+ addsize), ((double)eleinfo.height+ addsize), frame, 1);
-
-                result = returnBytes;
-                return result;
+                return await WebSocketService.GetBitmap(eleinfo.x - addsize, eleinfo.y - addsize, frame.Browser.GetHost().WindowHandle, eleinfo.width + addsize, eleinfo.height + addsize, frame, 1);
             }
             catch
             {
@@ -735,9 +729,7 @@ for (var i = 0; i < elements.snapshotLength; i++) {
             // 将字节流解析为图像
             CPF.Drawing.IoC.Default.TryAdd<CPF.Drawing.IBitmapParseFactory>(new CPF.Skia.SkiaParseFactory());
             CPF.Drawing.IBitmapParseFactory parseFactory = CPF.Drawing.IoC.Default.Resolve<CPF.Drawing.IBitmapParseFactory>();
-            var 图 = (CPF.Drawing.Bitmap)parseFactory.Deserialize(ms);
-
-            return 图;
+            return (CPF.Drawing.Bitmap)parseFactory.Deserialize(ms);
         }
 
         public static CPF.Drawing.Image ConvertBytesImage(byte[] imageBytes)
@@ -749,9 +741,7 @@ for (var i = 0; i < elements.snapshotLength; i++) {
             // 将字节流解析为图像
             CPF.Drawing.IoC.Default.TryAdd<CPF.Drawing.IBitmapParseFactory>(new CPF.Skia.SkiaParseFactory());
             CPF.Drawing.IBitmapParseFactory parseFactory = CPF.Drawing.IoC.Default.Resolve<CPF.Drawing.IBitmapParseFactory>();
-            var 图 = (CPF.Drawing.Bitmap)parseFactory.Deserialize(ms);
-
-            return 图;
+            return (CPF.Drawing.Bitmap)parseFactory.Deserialize(ms);
         }
         /// <summary>
         /// Shows "操作完毕" whenever the script call returns, whatever the script itself did.
@@ -771,9 +761,9 @@ for (var i = 0; i < elements.snapshotLength; i++) {
             }
         }
         //在两层frame状态下，点击确定后，会处于一层解析状态，无法自主返回两层状态。这个函数会自动返回两层
-        public static async Task<CefFrame> GetFrameElement(WebBrowserEx wb, string xapth)
+        public static async Task<CefFrame> GetFrameElement(WebBrowserEx wb, string xpath)
         {
-            if (wb == null || xapth == null)
+            if (wb == null || xpath == null)
             {
                 return null;
             }
@@ -782,17 +772,17 @@ for (var i = 0; i < elements.snapshotLength; i++) {
             {
                 //当前页面的所有window标识符
                 long[] array = wb.GetFrameIdentifiers();
-                foreach (long num in array)
+                foreach (long identifier in array)
                 {
                     //获取当前页面的window
-                    CefFrame frame2 = wb.GetFrame(num);
+                    CefFrame frame = wb.GetFrame(identifier);
                     XmlNodeList nodes;
                     try
                     {
-                        nodes = await new XMLDoc().SelectNodes(frame2, xapth);
+                        nodes = await new XMLDoc().SelectNodes(frame, xpath);
                         if (nodes != null && nodes.Count > 0)
                         {
-                            return frame2;
+                            return frame;
                         }
                     }
                     catch (Exception ex)
@@ -801,20 +791,20 @@ for (var i = 0; i < elements.snapshotLength; i++) {
                     }
                 }
                 //获取当前页面的window
-                CefFrame frame2_1 = wb.GetFrame(array[array.Length -1]);
+                CefFrame lastFrame = wb.GetFrame(array[array.Length -1]);
                 XmlElement xmlElement;
                 try
                 {
-                    xmlElement = await frame2_1.ExistXpath(xapth);
-                    if (frame2_1 != null)
+                    xmlElement = await lastFrame.ExistXpath(xpath);
+                    if (lastFrame != null)
                     {
                         // Puts "自" after every slash. The frame is accepted only if XMLDoc
                         // resolves that changed form.
-                        string value = xapth.Replace("/", "/自");
-                        XmlNodeList nodes = await new XMLDoc().SelectNodes(frame2_1, value);
+                        string value = xpath.Replace("/", "/自");
+                        XmlNodeList nodes = await new XMLDoc().SelectNodes(lastFrame, value);
                         if (nodes != null && nodes.Count > 0)
                         {
-                            return frame2_1;
+                            return lastFrame;
                         }
                     }
                 }
@@ -823,19 +813,19 @@ for (var i = 0; i < elements.snapshotLength; i++) {
 
                 }
 
-                foreach (long num in array)
+                foreach (long identifier in array)
                 {
                     //获取当前页面的window
-                    CefFrame frame2 = wb.GetFrame(num);
-                    XmlNodeList nodes2;
+                    CefFrame frame = wb.GetFrame(identifier);
+                    XmlNodeList nodes;
                     try
                     {
-                        string value = xapth.Replace("/", "/自");
-                        nodes2 = await new XMLDoc().SelectNodes(frame2, value);
-                        if (nodes2 != null && nodes2.Count > 0)
+                        string value = xpath.Replace("/", "/自");
+                        nodes = await new XMLDoc().SelectNodes(frame, value);
+                        if (nodes != null && nodes.Count > 0)
                         {
 
-                            return frame2;
+                            return frame;
                         }
                     }
                     catch (Exception ex)
