@@ -13,9 +13,9 @@ namespace LRCJQ
     public class MyCpfCefLifeSpanHandler : CpfCefLifeSpanHandler
     {
         WebBrowserEx browser;
-        public MyCpfCefLifeSpanHandler(WebBrowserEx webBrowserEx1)
+        public MyCpfCefLifeSpanHandler(WebBrowserEx webBrowserEx)
         {
-            browser = webBrowserEx1;
+            browser = webBrowserEx;
         }
         protected override bool OnBeforePopup(CefBrowser browser, CefFrame frame, string targetUrl, string targetFrameName, CefWindowOpenDisposition targetDisposition, bool userGesture, CefPopupFeatures popupFeatures, CefWindowInfo windowInfo, ref CefClient client, CefBrowserSettings settings, ref CefDictionaryValue extraInfo, ref bool noJavascriptAccess)
         {

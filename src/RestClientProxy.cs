@@ -18,9 +18,9 @@ namespace LRCJQ
         /// </summary>
         public static RestClient SetRestClientProxy(this RestClient client)
         {
-            var s = Setting.Value;
-            if (s?.IsProxy != true) return client;
-            var proxy = new WebProxy(s.ProxyIP) { Credentials = string.IsNullOrEmpty(s.ProxyUser) ? null : new NetworkCredential(s.ProxyUser, s.ProxyPass) };
+            var setting = Setting.Value;
+            if (setting?.IsProxy != true) return client;
+            var proxy = new WebProxy(setting.ProxyIP) { Credentials = string.IsNullOrEmpty(setting.ProxyUser) ? null : new NetworkCredential(setting.ProxyUser, setting.ProxyPass) };
             return new RestClient(new RestClientOptions { CookieContainer = client.Options.CookieContainer, Proxy = proxy });
         }
 

@@ -14,12 +14,12 @@ namespace LRCJQ
         public static string XpathFrameName;
         protected override CpfCefClient OnCreateWebBrowser(CefBrowserSettings settings)
         {
-            var tmp = new CpfCefClient(settings.url, settings);
+            var client = new CpfCefClient(settings.url, settings);
            
             cefLoadHandler = new MyCpfCefLoadHandler();
-            tmp.lifeSpanHandler = new MyCpfCefLifeSpanHandler(this);
-            tmp.loadHandler = cefLoadHandler;
-            return tmp;
+            client.lifeSpanHandler = new MyCpfCefLifeSpanHandler(this);
+            client.loadHandler = cefLoadHandler;
+            return client;
         }
     
         /// <summary>

@@ -247,12 +247,12 @@ return JSON.stringify(o)}", page.RowXPath, fields.Select(f => new object[] { f.X
         /// ContentType as its extension; gives the local path, or LocalPrefix + name when IsLocalUrl,
         /// and the url itself when the file could not be had.
         /// </summary>
-        async Task<string> Download(TaskModel.DownloadModel d, string url)
+        async Task<string> Download(TaskModel.DownloadModel download, string url)
         {
-            string name = FormatClass.FormatStr(string.IsNullOrEmpty(d.Filename) ? "{i}" : d.Filename) + (string.IsNullOrEmpty(d.ContentType) ? "" : "." + d.ContentType.TrimStart('.'));
-            if (!string.IsNullOrEmpty(d.Path)) Directory.CreateDirectory(d.Path);
-            if (!await TryLoadAndSaveFile(url, name, d.Path)) return url;
-            return d.IsLocalUrl ? d.LocalPrefix + name : Path.Combine(d.Path + "", name);
+            string name = FormatClass.FormatStr(string.IsNullOrEmpty(download.Filename) ? "{i}" : download.Filename) + (string.IsNullOrEmpty(download.ContentType) ? "" : "." + download.ContentType.TrimStart('.'));
+            if (!string.IsNullOrEmpty(download.Path)) Directory.CreateDirectory(download.Path);
+            if (!await TryLoadAndSaveFile(url, name, download.Path)) return url;
+            return download.IsLocalUrl ? download.LocalPrefix + name : Path.Combine(download.Path + "", name);
         }
     }
 }
