@@ -272,7 +272,7 @@ namespace LRCJQ
                     {
                         frame = candidate;
                         candidate.SetFocus(true);
-                        var result = XMLDoc.PathIsExist(candidate, "" + rowxpath + "/" + xpath + "");
+                        var result = XMLDoc.PathIsExist(candidate, rowxpath + "/" + xpath);
                         try
                         {
                             // A frame that does not answer within a second is passed over.
@@ -300,11 +300,11 @@ namespace LRCJQ
                             XmlElement element;
                             if (attribute != "")
                             {
-                                element = (XmlElement)rowElement.SelectSingleNode(xpath + "");
+                                element = (XmlElement)rowElement.SelectSingleNode(xpath);
 
                                 if (element == null)
                                 {
-                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath + "");
+                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath);
                                     if (nodes.Count > 0 && element == null)
                                     {
                                         element = (XmlElement)nodes[0];
@@ -317,11 +317,11 @@ namespace LRCJQ
                             }
                             else
                             {
-                                element = (XmlElement)rowElement.SelectSingleNode("./" + xpath + "");
+                                element = (XmlElement)rowElement.SelectSingleNode("./" + xpath);
 
                                 if (element == null)
                                 {
-                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath + "");
+                                    System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath);
                                     if (nodes.Count > 0 && element == null)
                                     {
                                         element = (XmlElement)nodes[0];
@@ -366,14 +366,14 @@ namespace LRCJQ
                 XmlElement rowElement = XMLDoc.SelectSingleNode(wbe, rowxpath + "", frame);
 
                 XmlElement element;
-                element = (XmlElement)rowElement.SelectSingleNode("" + xpath + "");
+                element = (XmlElement)rowElement.SelectSingleNode(xpath);
                 if (element == null)
                 {
-                    element = (XmlElement)rowElement.SelectSingleNode("./" + xpath + "");
+                    element = (XmlElement)rowElement.SelectSingleNode("./" + xpath);
 
                     if (element == null)
                     {
-                        System.Xml.XmlNodeList nodes = rowElement.SelectNodes("" + xpath + "");
+                        System.Xml.XmlNodeList nodes = rowElement.SelectNodes(xpath);
                         if (nodes.Count > 0 && element == null)
                         {
                             element = (XmlElement)nodes[0];
@@ -390,7 +390,7 @@ namespace LRCJQ
 
             frame.SetFocus(true);
             // query_resultx and window.echoData must already exist in the page.
-            string js = "const rect = document.evaluate(\"" + rowxpath + "" + xpath + "\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue; x = rect.left + document.documentElement.scrollLeft;  y = rect.top + document.documentElement.scrollTop;"
+            string js = "const rect = document.evaluate(\"" + rowxpath + xpath + "\",document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue; x = rect.left + document.documentElement.scrollLeft;  y = rect.top + document.documentElement.scrollTop;"
                 + "query_resultx.push({'x' : rect.left + document.documentElement.scrollLeft,"
                         + "'y' : rect.top + document.documentElement.scrollTop }); window.echoData({'status' : query_resultx});";
             var jsResult = frame.ExecuteJavaScriptAsync(js);
@@ -676,7 +676,7 @@ for (var i = 0; i < elements.snapshotLength; i++) {
         /// </summary>
         public static void SetHighlightBorder(CefFrame frame, string list_xpath, string relative_xpath)
         {
-            frame.ExecuteJavaScriptAsync("" +
+            frame.ExecuteJavaScriptAsync(
             "document.evaluate(\"" + list_xpath + "\",document,null,window.XPathResult.UNORDERED_NODE_SNAPSHOT_TYPE,null).snapshotItem(0).querySelector(\"" + relative_xpath + "\").style.border = \"3px solid red\";");
         }
 
