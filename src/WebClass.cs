@@ -59,7 +59,7 @@ namespace LRCJQ
             }
         }
 
-        public static async Task<bool> ElementWrite(CefFrame frame, string xpath, string str, string inputtype)
+        public static async Task<bool> ElementWrite(CefFrame frame, string xpath, string value, string inputtype)
         {
             try
             {
@@ -68,11 +68,11 @@ namespace LRCJQ
                     // The mode named "id" writes through XPath, and every other mode uses
                     // querySelector. The value passes through JavaScriptStringEncode with quotes
                     // added, so it lands as a string literal, but the path does not.
-                    var result = await frame.ExecuteJavaScriptAsync("\r\ndocument.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.value=" + System.Web.HttpUtility.JavaScriptStringEncode(str, true) + ";\r\n");
+                    var result = await frame.ExecuteJavaScriptAsync("\r\ndocument.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.value=" + System.Web.HttpUtility.JavaScriptStringEncode(value, true) + ";\r\n");
                 }
                 else
                 {
-                    var result = await frame.ExecuteJavaScriptAsync("document.querySelector(\"" + xpath + "\").value=" + System.Web.HttpUtility.JavaScriptStringEncode(str, true) + ";");
+                    var result = await frame.ExecuteJavaScriptAsync("document.querySelector(\"" + xpath + "\").value=" + System.Web.HttpUtility.JavaScriptStringEncode(value, true) + ";");
                 }
                 return true;
             }
@@ -85,12 +85,12 @@ namespace LRCJQ
         /// Sets the value property of the first match, the same way ElementWrite does in XPath
         /// mode. No change event is fired.
         /// </summary>
-        public static async Task<bool> ElementSelect(CefFrame frame, string xpath, string str)
+        public static async Task<bool> ElementSelect(CefFrame frame, string xpath, string value)
         {
             try
             {
 
-                var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.value=" + System.Web.HttpUtility.JavaScriptStringEncode(str, true) + ";");
+                var result = await frame.ExecuteJavaScriptAsync("document.evaluate('" + xpath + "',document,null,XPathResult.FIRST_ORDERED_NODE_TYPE,null).singleNodeValue.value=" + System.Web.HttpUtility.JavaScriptStringEncode(value, true) + ";");
                 return true;
             }
             catch
