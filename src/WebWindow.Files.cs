@@ -59,8 +59,8 @@ namespace LRCJQ
                     // If ";base64," is absent, IndexOf gives -1 and the cut starts at index 7, so
                     // decoding fails and the method returns false.
                     arr[i] = arr[i].Substring(arr[i].IndexOf(";base64,") + 8);
-                    var dt = Convert.FromBase64String(arr[i]);
-                    System.IO.File.WriteAllBytes(System.IO.Path.Combine(strPath + "", fileName + ""), dt);
+                    var bytes = Convert.FromBase64String(arr[i]);
+                    System.IO.File.WriteAllBytes(System.IO.Path.Combine(strPath + "", fileName), bytes);
                 }
 
                 return true;
