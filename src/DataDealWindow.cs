@@ -298,32 +298,23 @@ namespace LRCJQ
             switch (type)
             {
                 case "文本检测提取":
-                    var textExtactControl = new ContentExtract();
-                    return textExtactControl;
+                    return new ContentExtract();
                 case "文本解析替换":
-                    var textReplaceControl = new ContentReplace();
-                    return textReplaceControl;
+                    return new ContentReplace();
                 case "文章提取器":
-                    var articleExtactControl = new ArticleExtract();
-                    return articleExtactControl;
+                    return new ArticleExtract();
                 case "内容截取":
-                    var contentExtactControl = new ContentExtract();
-                    return contentExtactControl;
+                    return new ContentExtract();
                 case "文本替换":
-                    var contentReplaceControl = new ContentReplace();
-                    return contentReplaceControl;
+                    return new ContentReplace();
                 case "编码转换":
-                    var encodingControl = new EncodingForm();
-                    return encodingControl;
+                    return new EncodingForm();
                 case "请求采集":
-                    var httpControl = new Http();
-                    return httpControl;
+                    return new Http();
                 case "javaScript解析":
-                    var scriptControl = new JavaScript();
-                    return scriptControl;
+                    return new JavaScript();
                 case "CSharp解析":
-                    var csharpControl = new CSharpCode();
-                    return csharpControl;
+                    return new CSharpCode();
                 // An unknown or empty name still yields a placeholder control so listRule keeps
                 // one entry per DataDealList element.
                 default:
