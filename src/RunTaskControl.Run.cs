@@ -5,7 +5,7 @@ namespace LRCJQ
     public partial class RunTaskControl
     {
         /// <summary>The runs of this run id that the grid shows.</summary>
-        List<HisTaskModel> dataGameRunRecord;
+        List<HisTaskModel> dataRunRecord;
         TextBlock labelSpecifyOrder = new TextBlock { Name = "labelSpecifyOrder" };
         TextBlock labelDataSource = new TextBlock { Name = "labelDataSource" };
 

@@ -23,19 +23,19 @@ namespace LRCJQ
         /// Embedded browser that runs the collection scripts; Start and the toolbar buttons drive
         /// it through script calls.
         /// </summary>
-        public WebWindow webWindow1;
+        public WebWindow webWindow;
         private string TaskName { get; set; }
         private string GroupName { get; set; }
         public TaskModel taskModel { get; set; }
 
-        private TextBox textBox2;
+        private TextBox textLog;
         public Button btnStart;
-        public Button btnPause;
+        public Button btnAddData;
         public DataGrid dataGridTable { get; set; }
-        public TabItem tabItem2 { get; set; }
+        public TabItem tabRunRecords { get; set; }
         public IList dataGather { get; set; }
 
-        private TabItem tabItem3;
+        private TabItem tabBackground;
 
         /// <summary>
         /// Identifies this control's run history entries; OnInitialized replaces it with the id
@@ -75,15 +75,15 @@ namespace LRCJQ
 
 
             // Create a Border first
-            Border border1 = new Border
+            Border border = new Border
             {
                 BorderColor = Colors.Transparent,
                 BorderThickness = new Thickness(1),
             };
-            border1.Child = mainPanel;
-            Children.Add(border1);
+            border.Child = mainPanel;
+            Children.Add(border);
 
-            Panel panelTop1 = new Panel
+            Panel panelTotals = new Panel
             {
                 Background = new SolidColorBrush(new Color(247, 247, 247)),
                 Height = 90,
@@ -93,8 +93,8 @@ namespace LRCJQ
                 Background = Brushes.White,
                 Height = 90,
             };
-            mainPanel.Children.Add(panelTop1);
-            panelTop1.Children.Add(labelSpecifyOrder); panelTop1.Children.Add(labelDataSource);
+            mainPanel.Children.Add(panelTotals);
+            panelTotals.Children.Add(labelSpecifyOrder); panelTotals.Children.Add(labelDataSource);
             mainPanel.Children.Add(panelTop);
 
             Panel panelRunScheduleType = new Panel
@@ -203,7 +203,6 @@ namespace LRCJQ
                     MessageBox.Show("请选择一个任务");
                     return;
                 }
-                TaskModel taskModel = this.taskModel;
                 mainwindow.IsModal = true;
                 MoreSet moreSet = new MoreSet(taskModel, GroupName);
                 moreSet.Title = "计划定时";
@@ -236,7 +235,6 @@ namespace LRCJQ
             };
             sp_RunTask.Children.Add(sp_RunCommand);
 
-            ControlTemplate vg1 = new levelTwoVideoGroup();
             btnStart = new Button
             {
                 Width = 30,
@@ -246,7 +244,7 @@ namespace LRCJQ
                 Foreground = Colors.White,
                 Text = "启动",
                 ToolTip = "启动",
-                ControlTemplate = vg1,
+                ControlTemplate = new levelTwoVideoGroup(),
             };
             sp_RunCommand.Children.Add(btnStart);
 
@@ -263,16 +261,15 @@ namespace LRCJQ
                     case "暂停":
                         btnStart.Text = "启动";
                         btnStart.ToolTip = "启动";
-                        webWindow1.BeginEvaluateScript("javascript:appCollection.Stop();");
-                        webWindow1.StopRun();
+                        webWindow.BeginEvaluateScript("javascript:appCollection.Stop();");
+                        webWindow.StopRun();
                         paused = true;
-                        string str = $"----{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----任务暂停----";
-                        this.WriteLog(str);
+                        this.WriteLog($"----{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----任务暂停----");
                         break;
                 }
             });
 
-            Label label5 = new Label
+            Label labelStartPause = new Label
             {
                 Bounds = new Rectangle(70, 5, 60, 30),
                 Content = "开始/暂停",
@@ -281,7 +278,7 @@ namespace LRCJQ
                 FontWeight = CPF.Text.FontWeight.Bold,
                 VerticalAlignment = VerticalAlignment.Bottom
             };
-            sp_RunCommand.Children.Add(label5);
+            sp_RunCommand.Children.Add(labelStartPause);
 
             StackPanel panelAndData = new StackPanel
             {
@@ -291,7 +288,7 @@ namespace LRCJQ
             };
             sp_RunTask.Children.Add(panelAndData);
 
-            btnPause = new Button
+            btnAddData = new Button
             {
                 IconFont = "\ue612",
                 Foreground = Colors.Gray,
@@ -300,53 +297,51 @@ namespace LRCJQ
                 Padding = new Thickness(0),
                 ToolTip = "添加导出数据"
             };
-            btnPause.Click.Subscribe((s, e) =>
+            btnAddData.Click.Subscribe((s, e) =>
             {
-                webWindow1.BeginEvaluateScript(@"$('#btnAddData').click();");
+                webWindow.BeginEvaluateScript(@"$('#btnAddData').click();");
                 TaskItem timerControlTask = dataGridTable.SelectedItem as TaskItem;
                 if (timerControlTask == null)
                 {
                     return;
                 }
-                string str = $"----- { DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----导出数据----";
-                WriteLog(str);
+                WriteLog($"----- { DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }----导出数据----");
             });
-            panelAndData.Children.Add(btnPause);
+            panelAndData.Children.Add(btnAddData);
 
             Panel panelAndDataTip = new Panel() { Padding = new Thickness { Top = 10, Left = 10 } };
             panelAndDataTip.Children.Add(new Label { Content = "导出数据", Foreground = Brushes.DarkSlateGray, FontSize = 14, FontWeight = CPF.Text.FontWeight.Bold });
             panelAndData.Children.Add(panelAndDataTip);
 
-            TabControl tabControl1 = new TabControl
+            TabControl tabControl = new TabControl
             {
                 HeaderPlacement = HeaderPlacement.Top,
                 HeaderHeight = 40,
                 HeaderPadding = new Thickness() { Bottom = 0 },
             };
 
-            TabItem tabItem1 = new TabItem
+            TabItem tabHandling = new TabItem
             {
                 Header = "处理台账",
                 BorderPadding = new Thickness(),
                 Padding = new Thickness(),
             };
-            tabItem1.ControlTemplate = new TabItemTemplate();
+            tabHandling.ControlTemplate = new TabItemTemplate();
 
-            ListView contentControl1 = new ListView
+            ListView listHandling = new ListView
             {
                 Background = new SolidColorBrush(new Color(65, 139, 250))
             };
-            ControlTemplate vg7 = new levelTwoVideoGroup();
-            contentControl1.ControlTemplate = vg7;
-            tabItem1.Children.Add(contentControl1);
+            listHandling.ControlTemplate = new levelTwoVideoGroup();
+            tabHandling.Children.Add(listHandling);
 
-            tabItem2 = new TabItem
+            tabRunRecords = new TabItem
             {
                 Header = "日志台账",
                 BorderPadding = new Thickness(),
                 Padding = new Thickness(),
             };
-            tabItem2.ControlTemplate = new TabItemTemplate();
+            tabRunRecords.ControlTemplate = new TabItemTemplate();
 
 
             dataGridTable = new DataGrid
@@ -372,41 +367,39 @@ namespace LRCJQ
             dataGridTable.AddDataColumn("执行时间", "TimeSpan", 150);
             dataGridTable.AddDataColumn("更新时间", "OperaDate", 150);
             dataGridTable.AddDataColumn("操作", "Cpt", 300, typeof(OperationCellTemplate));
-            ControlTemplate vgAdd = new levelTwoVideoGroup();
-            dataGridTable.ControlTemplate = vgAdd;
-            tabItem2.Children.Add(dataGridTable);
+            dataGridTable.ControlTemplate = new levelTwoVideoGroup();
+            tabRunRecords.Children.Add(dataGridTable);
 
-            tabItem3 = new TabItem
+            tabBackground = new TabItem
             {
                 Header = "后台窗口",
                 BorderPadding = new Thickness(),
                 Padding = new Thickness()
             };
-            tabItem3.ControlTemplate = new TabItemTemplate();
+            tabBackground.ControlTemplate = new TabItemTemplate();
 
             #region
-            TextBlock contentControl3 = new TextBlock
+            TextBlock textBackground = new TextBlock
             {
                 Text = "数据导出",
                 Background = Colors.Pink,
                 TextAlignment = TextAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
             };
-            ControlTemplate vg9 = new levelTwoVideoGroup();
-            contentControl3.ControlTemplate = vg9;
-            tabItem3.Children.Add(contentControl3);
+            textBackground.ControlTemplate = new levelTwoVideoGroup();
+            tabBackground.Children.Add(textBackground);
             #endregion
 
 
-            TabItem tabItem4 = new TabItem
+            TabItem tabLog = new TabItem
             {
                 Header = "运行日志",
                 BorderPadding = new Thickness(),
                 Padding = new Thickness()
             };
-            tabItem4.ControlTemplate = new TabItemTemplate();
+            tabLog.ControlTemplate = new TabItemTemplate();
 
-            textBox2 = new TextBox
+            textLog = new TextBox
             {
                 Text = "运行日志",
                 Background = Brushes.White,
@@ -417,24 +410,23 @@ namespace LRCJQ
                 SelectionBackgroundColor = new Color(231, 240, 252),
 
             };
-            ControlTemplate vg16 = new levelTwoVideoGroup();
-            textBox2.ControlTemplate = vg16;
-            tabItem4.Children.Add(textBox2);
-            tabControl1.Children.Add(tabItem1);
-            tabControl1.Children.Add(tabItem2);
-            tabControl1.Children.Add(tabItem3);
-            tabControl1.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName, () => GroupName) });
-            tabControl1.Children.Add(tabItem4);
-            tabControl1.SelectionChanged += (s, e) => { if (tabItem2.IsSelected) RefreshTable(true); };
+            textLog.ControlTemplate = new levelTwoVideoGroup();
+            tabLog.Children.Add(textLog);
+            tabControl.Children.Add(tabHandling);
+            tabControl.Children.Add(tabRunRecords);
+            tabControl.Children.Add(tabBackground);
+            tabControl.Children.Add(new TabItem { Header = "数据导出", Content = new DataManage.ExportPages(() => TaskName, () => GroupName) });
+            tabControl.Children.Add(tabLog);
+            tabControl.SelectionChanged += (s, e) => { if (tabRunRecords.IsSelected) RefreshTable(true); };
 
             //任务组名称和任务名称为0时的初始值，避免报空错误
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + ".lrc";
             if (File.Exists(filePath) == true)
             {
-                TaskModel taskModel2 = JsonHelper.ReadJson<TaskModel>(filePath);
-                if (taskModel2 != null)
+                TaskModel savedModel = JsonHelper.ReadJson<TaskModel>(filePath);
+                if (savedModel != null)
                 {
-                    taskModel = taskModel2;
+                    taskModel = savedModel;
                 }
             }
             #region 设置任务属性值
@@ -447,10 +439,10 @@ namespace LRCJQ
             taskModel.TaskName = TaskName;
             #endregion
 
-            mainPanel.Children.Add(tabControl1);
-            string strwuse = Encoding.UTF8.GetString(Properties.Resources.web);
-            webWindow1 = new WebWindow(strwuse);
-            mainPanel.Children.Add(webWindow1);
+            mainPanel.Children.Add(tabControl);
+            string webHtml = Encoding.UTF8.GetString(Properties.Resources.web);
+            webWindow = new WebWindow(webHtml);
+            mainPanel.Children.Add(webWindow);
         }
         /// <summary>
         /// PageSize is fixed at 5000 and has no setter.
@@ -486,7 +478,7 @@ namespace LRCJQ
             {
                 this.RunId = GetIDByName(GroupName, TaskName);
 
-                tabItem3.Header = TaskName;
+                tabBackground.Header = TaskName;
                 btnStart.IsEnable = taskModel.TaskState;
 
                 // Multi-threaded tasks cannot be started from the start button, whatever TaskState
@@ -496,11 +488,11 @@ namespace LRCJQ
                     btnStart.IsEnable = false;
                 }
 
-                webWindow1.LoadURL(taskModel.StartUrl);
+                webWindow.LoadURL(taskModel.StartUrl);
 
                 // Any Schedule other than "Timer", including null, is shown as planned collection.
                 labelRunScheduleType.Text = taskModel.Schedule == "Timer" ? "定时采集" : "计划采集";
-                textBox2.Text = $"{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }  任务加载成功";
+                textLog.Text = $"{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }  任务加载成功";
 
                 // The task is saved whole, with its schedule fields and names.
                 TaskModel saveTk = new TaskModel
@@ -547,7 +539,7 @@ namespace LRCJQ
         {
             Update(() =>
             {
-                textBox2.Text += Environment.NewLine + str;
+                textLog.Text += Environment.NewLine + str;
             });
         }
 
@@ -563,19 +555,19 @@ namespace LRCJQ
             // transparent.
             if (taskModel.IsFlash == false)
             {
-                webWindow1.Opacity = 0.1;
+                webWindow.Opacity = 0.1;
                 string text = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "Resources/catching.html");
-                webWindow1.LoadHTML(text);
+                webWindow.LoadHTML(text);
             }
             else
             {
-                webWindow1.Opacity = 1;
-                webWindow1.LoadURL(taskModel.StartUrl);
+                webWindow.Opacity = 1;
+                webWindow.LoadURL(taskModel.StartUrl);
             }
             #endregion
 
             #region 启动模式
-            textBox2.Text = $"{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }  开始采集";
+            textLog.Text = $"{ DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }  开始采集";
             switch (taskModel.AcquisitionType)
             {
                 case "单线程采集":
@@ -587,47 +579,47 @@ namespace LRCJQ
                         {
                             // Waits TimesDelay milliseconds between load checks; the loop has no
                             // limit while the page never finishes loading.
-                            if (webWindow1.IsLoaded == false)
+                            if (webWindow.IsLoaded == false)
                             {
                                 await Task.Delay(taskModel.TimesDelay);
                                 continue;
                             }
-                            TaskItem t2 = dataGridTable.SelectedItem as TaskItem;
-                            if (t2 != null)
+                            TaskItem selectedTask = dataGridTable.SelectedItem as TaskItem;
+                            if (selectedTask != null)
                             {
-                                t2.State = "采集中";
+                                selectedTask.State = "采集中";
                             }
                             // The script result is URL-encoded, so it is decoded as UTF-8 before
                             // comparing with "Error".
-                            var resulttext = await webWindow1.EvaluateScript("appCollection.GetRequiredData();");
-                            string error = resulttext.Result;
-                            string shtml = HttpUtility.UrlDecode(error, Encoding.UTF8);
+                            var resulttext = await webWindow.EvaluateScript("appCollection.GetRequiredData();");
+                            string result = resulttext.Result;
+                            string shtml = HttpUtility.UrlDecode(result, Encoding.UTF8);
                             this.Update(() =>
                             {
-                                webWindow1.GoBack();
+                                webWindow.GoBack();
                             });
 
                             // On "Error" (or a "Stop" left by an earlier 暂停) the start URL is reloaded and the loop
                             // tries again after the delay, with no retry limit.
                             if (shtml == "Error" || shtml == "Stop" && !paused)
                             {
-                                if (t2 != null)
+                                if (selectedTask != null)
                                 {
-                                    t2.State = "重新采集";
+                                    selectedTask.State = "重新采集";
                                 }
                                 //根据配置的XPath路径跳转到起始页面
                                 this.Update(() =>
                                 {
-                                    webWindow1.LoadURL(taskModel.StartUrl);
+                                    webWindow.LoadURL(taskModel.StartUrl);
                                 });
                             }
                             else
                             {
                                 // 起始页有内容：按任务的设置采集（提取数据库/任务组名.s3db，表名为任务名），采集完可再启动；暂停的不记任务完成
-                                if (!paused) await webWindow1.Collect(taskModel, GroupName);
-                                if (t2 != null)
+                                if (!paused) await webWindow.Collect(taskModel, GroupName);
+                                if (selectedTask != null)
                                 {
-                                    t2.State = "停止采集";
+                                    selectedTask.State = "停止采集";
                                 }
                                 this.Update(() => { btnStart.Text = "启动"; btnStart.ToolTip = "启动"; });
                                 if (!paused) WriteLog($"----{DateTime.Now:yyyy-MM-dd HH:mm:ss}----任务完成----");
@@ -644,51 +636,51 @@ namespace LRCJQ
                     {
                         this.Update(() =>
                         {
-                            webWindow1.BeginEvaluateScript("py.CopyTestTask();");
+                            webWindow.BeginEvaluateScript("py.CopyTestTask();");
                             //以模拟任务启动
-                            webWindow1.BeginEvaluateScript("qq_dispatcher();");
+                            webWindow.BeginEvaluateScript("qq_dispatcher();");
                         });
                         //多个线程启动－》类似于启动（线程数）个相同的任务组
                         //按行启动
                         for (int i = 0; i < taskModel.DataTable4.Count; i++)
                         {
-                            TaskItem t5 = taskModel.DataTable4[i];
+                            TaskItem row = taskModel.DataTable4[i];
                             // Per-row counters are reset so one row's success or failure count
                             // does not carry over to the next.
                             taskModel.TimesOneNumbers = 0;
                             taskModel.no_data_stop = 0;
-                            t5.State = "采集中";
+                            row.State = "采集中";
                             //以模拟任务继续启动
                             //字符串'SimulationReset|Url'
-                            string str6 = $"SimulationReset|{t5.StartUrl}";
+                            string resetCommand = $"SimulationReset|{row.StartUrl}";
                             //以uri编码发送
-                            webWindow1.BeginEvaluateScript($"platform.encodeTransfer('{HttpUtility.UrlEncode(str6)}');");
+                            webWindow.BeginEvaluateScript($"platform.encodeTransfer('{HttpUtility.UrlEncode(resetCommand)}');");
                             // A row ends on its first non-error result or after 5 errors; e.g.
                             // five "Error" results move on to the next row with the row still
                             // marked for retry.
                             while (taskModel.TimesOneNumbers == 0 && taskModel.no_data_stop < 5)
                             {
-                                var resulttext = await webWindow1.EvaluateScript("appCollection.GetRequiredData();");
-                                string error = resulttext.Result;
-                                string shtml = HttpUtility.UrlDecode(error, Encoding.UTF8);
+                                var resulttext = await webWindow.EvaluateScript("appCollection.GetRequiredData();");
+                                string result = resulttext.Result;
+                                string shtml = HttpUtility.UrlDecode(result, Encoding.UTF8);
                                 this.Update(() =>
                                 {
-                                    webWindow1.GoBack();
+                                    webWindow.GoBack();
                                 });
                                 if (shtml == "Error")
                                 {
-                                    t5.State = "重新采集";
+                                    row.State = "重新采集";
                                     taskModel.no_data_stop += 1;
                                     //根据配置的XPath路径跳转到起始页面
                                     this.Update(() =>
                                     {
-                                        webWindow1.LoadURL(t5.StartUrl);
+                                        webWindow.LoadURL(row.StartUrl);
                                     });
                                 }
                                 else
                                 {
                                     taskModel.TimesOneNumbers = 1;
-                                    t5.State = "停止采集";
+                                    row.State = "停止采集";
                                 }
                             }
                         }
@@ -723,13 +715,13 @@ namespace LRCJQ
         /// </summary>
         public void LoadDataGrid()
         {
-            taskItemFilter tq = new taskItemFilter { controlT = JsonHelper.ReadJson<taskmodelMager>(TaskFile()) };
+            taskItemFilter filter = new taskItemFilter { controlT = JsonHelper.ReadJson<taskmodelMager>(TaskFile()) };
             _taskItem = JsonHelper.ReadJson<TaskItem>(TaskFile()) ?? new TaskItem();
 
             if ((_taskItem.chkfilter) && (_taskItem.ChkSelect == true))
             {//添加确认升降级
 
-                taskModel.DataTable1 = taskModel.DataTable1.CommonFilter(tq.FilterTaskGather, 1);
+                taskModel.DataTable1 = taskModel.DataTable1.CommonFilter(filter.FilterTaskGather, 1);
                 taskModel.TotalItems = taskModel.DataTable1.Count;
             }
             else
@@ -739,7 +731,7 @@ namespace LRCJQ
 
             if ((_taskItem.chkfilter1) && (_taskItem.ChkSelect1 == true))
             {//添加确认地址
-                taskModel.DataTable2 = taskModel.DataTable2.CommonFilter(tq.FilterTaskGather, 2);
+                taskModel.DataTable2 = taskModel.DataTable2.CommonFilter(filter.FilterTaskGather, 2);
                 taskModel.TotalItems1 = taskModel.DataTable2.Count;
             }
             else
@@ -749,7 +741,7 @@ namespace LRCJQ
 
             if ((_taskItem.chkfilter2) && (_taskItem.ChkSelect2 == true))
             {//添加确认凭证
-                taskModel.DataTable3 = taskModel.DataTable3.CommonFilter(tq.FilterTaskGather, 3);
+                taskModel.DataTable3 = taskModel.DataTable3.CommonFilter(filter.FilterTaskGather, 3);
                 taskModel.TotalItems2 = taskModel.DataTable3.Count;
             }
             else
@@ -767,25 +759,25 @@ namespace LRCJQ
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + "~" + TaskName + ".lrc";
             if (File.Exists(filePath) == true)
             {
-                List<HisTaskModel> t1 = JsonHelper.ReadJsonList<HisTaskModel>(filePath);
+                List<HisTaskModel> history = JsonHelper.ReadJsonList<HisTaskModel>(filePath);
                 // FindAll returns an empty list rather than null, so an existing file with no
                 // matching entries still continues.
-                List<HisTaskModel> t2 = t1.FindAll(s => s.TaskId == this.RunId);
-                if (t2 != null)
+                List<HisTaskModel> runs = history.FindAll(s => s.TaskId == this.RunId);
+                if (runs != null)
                 {
-                    dataGameRunRecord = t2;
+                    dataRunRecord = runs;
                 }
                 else
                 {
-                    dataGameRunRecord = null;
+                    dataRunRecord = null;
                 }
             }
             else
             {
-                dataGameRunRecord = null;
+                dataRunRecord = null;
             }
 
-            if (dataGameRunRecord == null)
+            if (dataRunRecord == null)
             {
                 return;
             }
@@ -793,7 +785,7 @@ namespace LRCJQ
             //总量刷新
             labelDataSource.Text = taskModel.TotalItems.ToString();
 
-            TaskModel t3 = new TaskModel()
+            TaskModel snapshot = new TaskModel()
             {
                 TaskTimerNumber = taskModel.TaskTimerNumber,
                 TaskRuns = taskModel.TaskRuns,
@@ -804,29 +796,29 @@ namespace LRCJQ
                 DATA2 = taskModel.DataTable2.Count.ToString(),
                 DATA3 = taskModel.DataTable3.Count.ToString()
             };
-            string filePath2 = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + ".lrc";
-            JsonHelper.WriteJson<TaskModel>(taskModel, filePath2);
+            string taskFilePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + ".lrc";
+            JsonHelper.WriteJson<TaskModel>(taskModel, taskFilePath);
             if (dataGather == null)
             {
                 dataGather = new List<TaskModel>();
             }
             // dataGather keeps growing for the life of the control; each refresh adds one
             // snapshot.
-            dataGather.Add(t3);
-            string filePath3 = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + "@" + TaskName + ".lrc";
-            JsonHelper.WritePageJson(10, 1, dataGather, filePath3);
+            dataGather.Add(snapshot);
+            string snapshotPath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + "@" + TaskName + ".lrc";
+            JsonHelper.WritePageJson(10, 1, dataGather, snapshotPath);
 
             IList filterData = null;
             //表格部分
             if (isSelected == false)
             {
-                dataGridTable.Datas = dataGameRunRecord;
+                dataGridTable.Datas = dataRunRecord;
                 return;
             }
             //筛选保存部分
             SaveDataFilterForm saveDataFilterForm = JsonHelper.ReadJson<SaveDataFilterForm>(AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + TaskName + "/" + TaskName + "" + ".lrc");
-            taskItemFilter taskTr = new taskItemFilter();
-            taskmodelMager tskm = new taskmodelMager()
+            taskItemFilter filter = new taskItemFilter();
+            taskmodelMager filterSettings = new taskmodelMager()
             {
                 _StartNumbers = saveDataFilterForm.TaskFilterToNumbers,
                 _EndNumbers = saveDataFilterForm.TaskFilterToNumbere,
@@ -840,17 +832,17 @@ namespace LRCJQ
                 ExcludeStr = saveDataFilterForm.TaskFilterNotInclude,
                 IsRegex = saveDataFilterForm.IsRegex
             };
-            taskTr.controlT = tskm;
-            taskTr.urlCombine(taskModel.StartUrl);
+            filter.controlT = filterSettings;
+            filter.urlCombine(taskModel.StartUrl);
 
             // A URL regex, when set, replaces the general filter.
-            if (string.IsNullOrEmpty(taskTr.controlT.UrlRegexFilter) == true)
+            if (string.IsNullOrEmpty(filter.controlT.UrlRegexFilter) == true)
             {
-                filterData = dataGameRunRecord.CommonFilter(taskTr.FilterTaskGather, 0);
+                filterData = dataRunRecord.CommonFilter(filter.FilterTaskGather, 0);
             }
             else
             {
-                filterData = dataGameRunRecord.CommonFilter(taskTr.FilterTaskGatherByUrlRegex, 0);
+                filterData = dataRunRecord.CommonFilter(filter.FilterTaskGatherByUrlRegex, 0);
             }
             if (filterData != null)
             {
@@ -858,7 +850,7 @@ namespace LRCJQ
             }
             else
             {
-                dataGridTable.Datas = dataGameRunRecord;
+                dataGridTable.Datas = dataRunRecord;
             }
         }
 

@@ -42,7 +42,7 @@ namespace LRCJQ.Tests
 
         public void Dispose()
         {
-            foreach (var panel in Panels()) panel.webWindow1.webBrowser1.Dispose();
+            foreach (var panel in Panels()) panel.webWindow.webBrowser1.Dispose();
             listener.Close();
             ui.Dispose();
             if (main != null) Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "任务组/" + group, true);
@@ -80,7 +80,7 @@ namespace LRCJQ.Tests
         /// <summary>The title of the panel's page, null before its browser has one.</summary>
         protected static string Title(RunTaskControl panel)
         {
-            try { return panel.webWindow1.EvaluateScript("document.title").Result.Result; }
+            try { return panel.webWindow.EvaluateScript("document.title").Result.Result; }
             catch (AggregateException) { return null; }
         }
 
@@ -142,7 +142,7 @@ namespace LRCJQ.Tests
             int hits = Hits("/one");
             panel.taskModel.RequestInterval = 2000;
             ui.Execute("click 启动");
-            await Until(() => WebWindowTests.Get<bool>(panel.webWindow1, "isRun"));
+            await Until(() => WebWindowTests.Get<bool>(panel.webWindow, "isRun"));
             ui.Execute("click 暂停");
             await Until(() => Hits("/one") == hits + 2);
             await Task.Delay(1000);
