@@ -16,8 +16,8 @@ namespace LRCJQ
     public class MoreSet : Window
     {
         private Panel panelTop;
-        private Panel panel1;
-        private Panel Panal4;
+        private Panel panelStartTime;
+        private Panel panelHisDate;
         private Panel panelEveryDay;
         private Panel panelEveryWeek;
         private Panel panelEveryMonth;
@@ -105,7 +105,7 @@ namespace LRCJQ
             panelTop.Children.Add(rbtnTimer);
             panelTop.Children.Add(rbtnInterval);
 
-            panel1 = new Panel
+            panelStartTime = new Panel
             {
                 Height = 90,
                 Bounds = new Rectangle(10, 90, 340, 90),
@@ -118,7 +118,7 @@ namespace LRCJQ
                 Content = "第一次运行时间：",
                 Bounds = new Rectangle(0, 10, 90, 30),
             };
-            panel1.Children.Add(labelStartTime);
+            panelStartTime.Children.Add(labelStartTime);
 
             TimePicker timePickerStartTime = new TimePicker
             {
@@ -127,11 +127,10 @@ namespace LRCJQ
                 Padding = new Thickness { Vertical = 5, Horizontal = 10, },
                 BorderThickness = new Thickness() { Horizontal = 1, Vertical = 2 },
             };
-            levelTwoVideoGroup vg1 = new levelTwoVideoGroup();
-            timePickerStartTime.ControlTemplate = vg1;
+            timePickerStartTime.ControlTemplate = new levelTwoVideoGroup();
             timePickerStartTime.Bind(TimePicker.TimeSpanProperty, _taskModel, nameof(_taskModel.ScheduleStartTime), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
 
-            panel1.Children.Add(timePickerStartTime);
+            panelStartTime.Children.Add(timePickerStartTime);
 
             panelEveryDay = new Panel
             {
@@ -156,8 +155,7 @@ namespace LRCJQ
                 Padding = new Thickness { Vertical = 5, Horizontal = 10, },
                 BorderThickness = new Thickness() { Horizontal = 1, Vertical = 2 },
             };
-            levelTwoVideoGroup vgAfterminutes = new levelTwoVideoGroup();
-            timePickerAfterminutes.ControlTemplate = vgAfterminutes;
+            timePickerAfterminutes.ControlTemplate = new levelTwoVideoGroup();
             timePickerAfterminutes.Bind(TimePicker.TimeSpanProperty, _taskModel, nameof(_taskModel.ScheduleAfterminutes), BindingMode.TwoWay, StringToTimeSpan, TimeSpanToString);
             panelEveryDay.Children.Add(timePickerAfterminutes);
 
@@ -255,7 +253,7 @@ namespace LRCJQ
             panelEveryMonth.Children.Add(panelMonth);
             panelEveryMonth.Children.Add(cbbMonths);
 
-            Panal4 = new Panel
+            panelHisDate = new Panel
             {
                 Height = 160,
                 Bounds = new Rectangle(10, 280, 340, 60),
@@ -268,7 +266,7 @@ namespace LRCJQ
                 Content = "历史数据有效期：",
                 Bounds = new Rectangle(0, 10, 90, 30),
             };
-            Panal4.Children.Add(labelHisDate);
+            panelHisDate.Children.Add(labelHisDate);
 
             DatePicker datePickerHisDate = new DatePicker
             {
@@ -276,10 +274,9 @@ namespace LRCJQ
                 Padding = new Thickness { Vertical = 5, Horizontal = 10, },
                 BorderThickness = new Thickness() { Horizontal = 1, Vertical = 2 },
             };
-            levelTwoVideoGroup vg2 = new levelTwoVideoGroup();
-            datePickerHisDate.ControlTemplate = vg2;
+            datePickerHisDate.ControlTemplate = new levelTwoVideoGroup();
             datePickerHisDate.Bind(DatePicker.SelectedDateProperty, _taskModel, nameof(_taskModel.ScheduleHisDate), BindingMode.TwoWay);
-            Panal4.Children.Add(datePickerHisDate);
+            panelHisDate.Children.Add(datePickerHisDate);
 
             Panel panelAway = new Panel
             {
@@ -297,18 +294,18 @@ namespace LRCJQ
             btnOK.Click.Subscribe((s, e) =>
             {
                 #region 获取运行类型，对应 定时采集、计划采集
-                string SelectedGroupName1 = "ScheduleType";
+                string SelectedGroupName = "ScheduleType";
                 //获取当前选择的radiobutton
-                string SelectedCheckValue1 = ScheduleType;
+                string SelectedScheduleValue = ScheduleType;
                 #endregion
 
                 #region 获取定时启动方式
-                if (SelectedCheckValue1 == "Timer")
+                if (SelectedScheduleValue == "Timer")
                 {
                     //手工设置值 timer 或 interval
-                    _taskModel.Schedule = SelectedCheckValue1;
+                    _taskModel.Schedule = SelectedScheduleValue;
                     //手工重置采集类型
-                    _taskModel.ScheduleType = SelectedGroupName1;
+                    _taskModel.ScheduleType = SelectedGroupName;
 
                     //定时运行时
                     //获取当前选择的radiobutton
@@ -370,19 +367,16 @@ namespace LRCJQ
                         _taskModel.RepeatType = SelectedCheckValue;
 
                         //手工修改每月的哪几天
-                        string d1 = cbbMonths.SelectedText;
-                        d1 = d1 + " 号";
-
-                        _taskModel.ScheduleMonths = d1;
+                        _taskModel.ScheduleMonths = cbbMonths.SelectedText + " 号";
                     }
                 }
-                else if (SelectedCheckValue1 == "Interval")
+                else if (SelectedScheduleValue == "Interval")
                 {
                     //保存值 timer 或 interval
-                    _taskModel.Schedule = SelectedCheckValue1;
+                    _taskModel.Schedule = SelectedScheduleValue;
                     //计划采集时
                     //手工重置采集类型
-                    _taskModel.ScheduleType = SelectedGroupName1;
+                    _taskModel.ScheduleType = SelectedGroupName;
                 }
                 #endregion
                 string filePath = AppDomain.CurrentDomain.BaseDirectory + "任务组/" + GroupName + "/" + _taskModel.TaskName + "/" + _taskModel.TaskName + ".lrc";
@@ -414,11 +408,11 @@ namespace LRCJQ
             panelAway.Children.Add(panelCancel);
             mainPanel.Children.Add(panelTitle);
             mainPanel.Children.Add(panelTop);
-            mainPanel.Children.Add(panel1);
+            mainPanel.Children.Add(panelStartTime);
             mainPanel.Children.Add(panelEveryDay);
             mainPanel.Children.Add(panelEveryWeek);
             mainPanel.Children.Add(panelEveryMonth);
-            mainPanel.Children.Add(Panal4);
+            mainPanel.Children.Add(panelHisDate);
             mainPanel.Children.Add(panelAway);
         }
         /// <summary>
