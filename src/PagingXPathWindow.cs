@@ -35,7 +35,7 @@ namespace LRCJQ
 
             mainPanel.Children.Add(new Label { Content = "生成分页XPath路径", Foreground = new SolidColorBrush(new Color(56, 98, 161)), FontSize = 12, FontWeight = CPF.Text.FontWeight.Bold });
 
-            ContentControl cpt1 = new ContentControl
+            ContentControl labelPagingXPath = new ContentControl
             {
                 Content = "点击下一页的XPath路径：",
                 Margin = new Thickness(0, 10, 0, 0),
@@ -48,11 +48,10 @@ namespace LRCJQ
                 Border = new Pen() { Brush = Colors.GhostWhite, Thickness = 1 },
                 DataContext = PagingXPath,
             };
-            ControlTemplate vg1 = new levelTwoVideoGroup();
-            txtPagingXPath.ControlTemplate = vg1;
+            txtPagingXPath.ControlTemplate = new levelTwoVideoGroup();
             mainPanel.Bind(StackPanel.DataContextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
             txtPagingXPath.Bind(TextBox.TextProperty, this, nameof(PagingXPath), BindingMode.TwoWay);
-            StackPanel panelK = new StackPanel
+            StackPanel panelButtons = new StackPanel
             {
                 Margin = new Thickness { Horizontal = 10, Vertical = 10 },
                 Orientation = Orientation.Horizontal,
@@ -75,7 +74,7 @@ namespace LRCJQ
                 }
                 this.Close();
             });
-            Button btnCancel3 = new Button
+            Button btnCancel = new Button
             {
                 Width = 100,
                 Height = 30,
@@ -85,18 +84,18 @@ namespace LRCJQ
                 Padding = new Thickness { Horizontal = 30, Vertical = 4 },
                 Content = "取消"
             };
-            btnCancel3.Click.Subscribe((s, e) =>
+            btnCancel.Click.Subscribe((s, e) =>
             {
                 PagingXPath = null;
                 this.Close();
             });
-            panelK.Children.Add(btnDecide);
-            panelK.Children.Add(btnCancel3);
+            panelButtons.Children.Add(btnDecide);
+            panelButtons.Children.Add(btnCancel);
 
-            mainPanel.Children.Add(cpt1);
+            mainPanel.Children.Add(labelPagingXPath);
             mainPanel.Children.Add(txtPagingXPath);
 
-            mainPanel.Children.Add(panelK);
+            mainPanel.Children.Add(panelButtons);
 
             this.Children.Add(mainPanel);
         }

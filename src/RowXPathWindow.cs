@@ -36,7 +36,7 @@ namespace LRCJQ
 
             mainPanel.Children.Add(new Label { Content = "请输入行标签XPath路径", Foreground = new SolidColorBrush(new Color(56, 98, 161)), FontSize = 12, FontWeight = CPF.Text.FontWeight.Bold });
 
-            ContentControl cpt1 = new ContentControl
+            ContentControl labelRowXPath = new ContentControl
             {
                 Content = "行标签XPath路径：",
                 Margin = new Thickness(0, 10, 0, 0),
@@ -49,10 +49,9 @@ namespace LRCJQ
                 Text = _page.RowXPath,
                 Border = new Pen() { Brush = Colors.GhostWhite, Thickness = 1 }
             };
-            ControlTemplate vg1 = new levelTwoVideoGroup();
-            txtRowXPath.ControlTemplate = vg1;
+            txtRowXPath.ControlTemplate = new levelTwoVideoGroup();
 
-            StackPanel panelK = new StackPanel
+            StackPanel panelButtons = new StackPanel
             {
                 Margin = new Thickness { Horizontal = 10, Vertical = 10 },
                 Orientation = Orientation.Horizontal,
@@ -76,7 +75,7 @@ namespace LRCJQ
                 _page.RowXPath = txtRowXPath.Text;
                 this.Close();
             });
-            Button btnCancel2 = new Button
+            Button btnCancel = new Button
             {
                 Width = 100,
                 Height = 30,
@@ -86,17 +85,17 @@ namespace LRCJQ
                 Padding = new Thickness { Horizontal = 30, Vertical = 4 },
                 Content = "取消"
             };
-            btnCancel2.Click.Subscribe((s, e) =>
+            btnCancel.Click.Subscribe((s, e) =>
             {
                 this.Close();
             });
-            panelK.Children.Add(btnDecide);
-            panelK.Children.Add(btnCancel2);
+            panelButtons.Children.Add(btnDecide);
+            panelButtons.Children.Add(btnCancel);
 
-            mainPanel.Children.Add(cpt1);
+            mainPanel.Children.Add(labelRowXPath);
             mainPanel.Children.Add(txtRowXPath);
 
-            mainPanel.Children.Add(panelK);
+            mainPanel.Children.Add(panelButtons);
 
             this.Children.Add(mainPanel);
         }
