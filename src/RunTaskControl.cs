@@ -715,7 +715,7 @@ namespace LRCJQ
         /// </summary>
         public void LoadDataGrid()
         {
-            taskItemFilter filter = new taskItemFilter { controlT = JsonHelper.ReadJson<taskmodelMager>(TaskFile()) };
+            taskItemFilter filter = new taskItemFilter { Settings = JsonHelper.ReadJson<taskmodelMager>(TaskFile()) };
             _taskItem = JsonHelper.ReadJson<TaskItem>(TaskFile()) ?? new TaskItem();
 
             if ((_taskItem.chkfilter) && (_taskItem.ChkSelect == true))
@@ -832,11 +832,11 @@ namespace LRCJQ
                 ExcludeStr = saveDataFilterForm.TaskFilterNotInclude,
                 IsRegex = saveDataFilterForm.IsRegex
             };
-            filter.controlT = filterSettings;
+            filter.Settings = filterSettings;
             filter.urlCombine(taskModel.StartUrl);
 
             // A URL regex, when set, replaces the general filter.
-            if (string.IsNullOrEmpty(filter.controlT.UrlRegexFilter) == true)
+            if (string.IsNullOrEmpty(filter.Settings.UrlRegexFilter) == true)
             {
                 filterData = dataRunRecord.CommonFilter(filter.FilterTaskGather, 0);
             }

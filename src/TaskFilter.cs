@@ -39,7 +39,7 @@ namespace LRCJQ.Common
     /// <summary>Tests the rows of a task's tables and run history against a filter.</summary>
     public class taskItemFilter
     {
-        public taskmodelMager controlT { get; set; }
+        public taskmodelMager Settings { get; set; }
         Uri baseUrl;
 
         /// <summary>Relative row URLs are read against the task's start URL.</summary>
@@ -52,7 +52,7 @@ namespace LRCJQ.Common
         /// </summary>
         public bool FilterTaskGather(object row, int index)
         {
-            var f = controlT;
+            var f = Settings;
             if (f == null) return true;
             var his = row as HisTaskModel;
             var item = row as TaskItem;
@@ -71,10 +71,10 @@ namespace LRCJQ.Common
         public bool FilterTaskGatherByUrlRegex(object row, int index)
         {
             var url = Url(row as TaskItem);
-            return url != null && Regex.IsMatch(url.AbsoluteUri, controlT.UrlRegexFilter);
+            return url != null && Regex.IsMatch(url.AbsoluteUri, Settings.UrlRegexFilter);
         }
 
-        bool Has(string text, string part) => controlT.IsRegex ? Regex.IsMatch(text, part) : text.Contains(part);
+        bool Has(string text, string part) => Settings.IsRegex ? Regex.IsMatch(text, part) : text.Contains(part);
 
         Uri Url(TaskItem item) =>
             item?.StartUrl == null ? null : baseUrl != null ? new Uri(baseUrl, item.StartUrl) : Uri.TryCreate(item.StartUrl, UriKind.Absolute, out var u) ? u : null;

@@ -241,7 +241,7 @@ namespace LRCJQ.Tests
             };
             List<int> Pass(taskmodelMager settings, bool byUrl = false)
             {
-                var filter = new taskItemFilter { controlT = settings };
+                var filter = new taskItemFilter { Settings = settings };
                 filter.urlCombine("http://h/list/");
                 return rows.CommonFilter(byUrl ? filter.FilterTaskGatherByUrlRegex : filter.FilterTaskGather, 0).Select(r => r is HisTaskModel h ? h.RunNumber : r.Number).ToList();
             }
