@@ -489,7 +489,7 @@ namespace LRCJQ
                 t.Save();
                 // The prompt names the tasks whose browsers are open; they are closed only once 退出
                 // is chosen, so choosing cancel leaves every tab working.
-                var result1 = t.cprobDriverDispose(false);
+                var result1 = t.DisposeBrowser(false);
                 if (!string.IsNullOrEmpty(result1)) t1.Add(result1);
                 forms.Add(t);
             }
@@ -498,7 +498,7 @@ namespace LRCJQ
             var result = await new MessageBoxEx($"请确认：{{{string.Join("，", t1)}}}将退出采集。").ShowDialog(this, "退出", "取消");
             if (result == null) return;
             if (result != "退出") return;
-            forms.ForEach(t => t.cprobDriverDispose());
+            forms.ForEach(t => t.DisposeBrowser());
             // This ends the process at once, with no further window closing.
             Environment.Exit(0);
 

@@ -88,7 +88,7 @@ namespace LRCJQ
         /// <summary>
         /// 关闭任务的浏览器（dispose 为 false 时不关）；浏览器在运行时返回任务名，否则返回空串
         /// </summary>
-        public string cprobDriverDispose(bool dispose = true)
+        public string DisposeBrowser(bool dispose = true)
         {
             if (cefPage.GetFrameCount() == 0)
                 return "";
