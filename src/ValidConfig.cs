@@ -42,9 +42,9 @@ namespace LRCJQ
 				page = value;
 			}
 		}
-		public ValidConfig(TaskModel.Page _page1)
+		public ValidConfig(TaskModel.Page taskPage)
 		{
-			page = _page1;
+			page = taskPage;
 			InitializeComponent();
 		}
 		protected override void InitializeComponent()
