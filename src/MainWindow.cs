@@ -485,7 +485,7 @@ namespace LRCJQ
                 t.Save();
                 // The prompt names the tasks whose browsers are open; they are closed only once 退出
                 // is chosen, so choosing cancel leaves every tab working.
-                var openTask = t.cprobDriverDispose(false);
+                var openTask = t.DisposeBrowser(false);
                 if (!string.IsNullOrEmpty(openTask)) openTasks.Add(openTask);
                 forms.Add(t);
             }
@@ -494,7 +494,7 @@ namespace LRCJQ
             var result = await new MessageBoxEx($"请确认：{{{string.Join("，", openTasks)}}}将退出采集。").ShowDialog(this, "退出", "取消");
             if (result == null) return;
             if (result != "退出") return;
-            forms.ForEach(t => t.cprobDriverDispose());
+            forms.ForEach(t => t.DisposeBrowser());
             // This ends the process at once, with no further window closing.
             Environment.Exit(0);
 
