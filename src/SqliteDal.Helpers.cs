@@ -7,7 +7,7 @@ namespace LRCJQ
         /// <summary>
         /// 1 when the constructor created a new database file, 0 when it was there already.
         /// </summary>
-        public int intNEWold;
+        public int intNewFile;
 
         protected string SQLStr;
 

@@ -360,8 +360,7 @@ namespace LRCJQ
                 using (SQLiteCommand cmd = new SQLiteCommand(strSql.ToString(), conn))
                 {
                     AttachParameters(cmd, dicParameters);
-                    var i = cmd.ExecuteScalar();
-                    return i == null ? false : true;
+                    return cmd.ExecuteScalar() != null;
                 }
             }
         }

@@ -12,35 +12,35 @@ namespace LRCJQ
         /// <summary>
         /// 创建数据库
         /// </summary>
-        /// <param name="filePath">数据库文件路径</param>
-        public SqliteDal_CJDB(string filePath)
+        /// <param name="dbName">数据库名称</param>
+        public SqliteDal_CJDB(string dbName)
         {
 
-            // filePath is a name without extension. The file lives under the "提取数据库" subfolder of
+            // dbName is a name without extension. The file lives under the "提取数据库" subfolder of
             // database_folder.
-            m_Conn = "Data Source=" + DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db";
+            m_Conn = "Data Source=" + DBclassHelper.database_folder + "/提取数据库/" + dbName + ".s3db";
 
             try
             {
-                // A new file gets intNEWold = 1 and an existing one gets 0. If creation fails, the
+                // A new file gets intNewFile = 1 and an existing one gets 0. If creation fails, the
                 // flag is left as it was. No tables are created here.
-                if (!DBclassHelper.DBpath_Exist_database(".s3db", "提取数据库/" + filePath))
+                if (!DBclassHelper.DBpath_Exist_database(".s3db", "提取数据库/" + dbName))
                 {
                     Directory.CreateDirectory(DBclassHelper.database_folder + "/提取数据库");
-                    SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db");
-                    if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/提取数据库/" + filePath + ".s3db"))
+                    SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/提取数据库/" + dbName + ".s3db");
+                    if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/提取数据库/" + dbName + ".s3db"))
                     {
-                        MessageShow.Show("创建成功 ： " + filePath + " 数据库文件");
-                        this.intNEWold = 1;
+                        MessageShow.Show("创建成功 ： " + dbName + " 数据库文件");
+                        this.intNewFile = 1;
                     }
                     else
                     {
-                        MessageShow.Show("创建失败 ： " + filePath + " 数据库文件");
+                        MessageShow.Show("创建失败 ： " + dbName + " 数据库文件");
                     }
                 }
                 else
                 {
-                    this.intNEWold = 0;
+                    this.intNewFile = 0;
                 }
             }
             catch (Exception e)

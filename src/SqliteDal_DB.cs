@@ -13,26 +13,26 @@ namespace LRCJQ
         /// <summary>
         /// 创建数据库
         /// </summary>
-        /// <param name="sConn">数据库名称</param>
-        public SqliteDal_DB(string sConn)
+        /// <param name="dbName">数据库名称</param>
+        public SqliteDal_DB(string dbName)
         {
 
             // The connection string is set even when the file does not exist and is never created.
-            m_Conn = "Data Source=" + DBclassHelper.database_folder + "/" + sConn + ".s3db";
+            m_Conn = "Data Source=" + DBclassHelper.database_folder + "/" + dbName + ".s3db";
             try
             {
-                if (!DBclassHelper.FileExist(DBclassHelper.database_folder + "/" + sConn + ".s3db"))
+                if (!DBclassHelper.FileExist(DBclassHelper.database_folder + "/" + dbName + ".s3db"))
                 {
                     // Only the name "数据库" is created on demand. Any other missing database just
-                    // shows a message, and intNEWold stays untouched.
-                    if (sConn == "数据库")
+                    // shows a message, and intNewFile stays untouched.
+                    if (dbName == "数据库")
                     {
                         Directory.CreateDirectory(DBclassHelper.database_folder);
-                        SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/" + sConn + ".s3db" );
-                        if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/" + sConn + ".s3db"))
+                        SQLiteConnection.CreateFile(DBclassHelper.database_folder + "/" + dbName + ".s3db" );
+                        if (DBclassHelper.FileExist(DBclassHelper.database_folder + "/" + dbName + ".s3db"))
                         {
-                            MessageShow.Show("创建成功 ： " + sConn + " 数据库文件");
-                            this.intNEWold = 1;
+                            MessageShow.Show("创建成功 ： " + dbName + " 数据库文件");
+                            this.intNewFile = 1;
                             // Runs only for a newly created file. The tables are created and
                             // seeded once, and existing files are never migrated.
                             SQLStr = "create table 配置表 (编号 INTEGER ,模块路径 varchar(255) ,区域编号 varchar(20) ,类型 varchar(20) ,值 varchar(255) ,模块值 varchar(255))  ";
@@ -73,17 +73,17 @@ namespace LRCJQ
                         }
                         else
                         {
-                            MessageShow.Show("创建失败 ： " + sConn + " 数据库文件");
+                            MessageShow.Show("创建失败 ： " + dbName + " 数据库文件");
                         }
                     }
                     else
                     {
-                        MessageShow.Show(sConn + ".s3db" + "-当前DB路径不存在！");
+                        MessageShow.Show(dbName + ".s3db" + "-当前DB路径不存在！");
                     }
                 }
                 else
                 {
-                    this.intNEWold = 0;
+                    this.intNewFile = 0;
                 }
             }
             catch (Exception e)

@@ -18,8 +18,8 @@ public class SqliteDalTests
         DBclassHelper.database_folder = Directory.CreateTempSubdirectory().FullName;
         var dal = new SqliteDal_CJDB("数据1");
         Assert.True(File.Exists(Path.Combine(DBclassHelper.database_folder, "提取数据库", "数据1.s3db")));
-        Assert.Equal(1, dal.intNEWold);
-        Assert.Equal(0, new SqliteDal_CJDB("数据1").intNEWold);
+        Assert.Equal(1, dal.intNewFile);
+        Assert.Equal(0, new SqliteDal_CJDB("数据1").intNewFile);
 
         dal.CreateTable("t1", new List<string> { "name", "url" });
         dal.Insert("t1", D("name", "a", "url", "u1"));
@@ -52,13 +52,13 @@ public class SqliteDalTests
         File.WriteAllText(Constant.App.BasePath + "win/界面设置/主界面.txt", "btnRun\t启动\trun\n");
 
         var db = new SqliteDal_DB("数据库");
-        Assert.Equal(1, db.intNEWold);
+        Assert.Equal(1, db.intNewFile);
         var expected = new[] { "配置表", "网页临时数据表1", "网页临时数据表2", "网页临时数据表3", "网页临时数据表4", "网页临时数据表5", "网页临时数据表6", "网页临时数据表7", "文件管理", "界面设置" };
         Assert.Equal(expected.OrderBy(x => x), db.GetTableNames().OrderBy(x => x));
         Assert.Equal(2L, db.ExecuteScalar("select count(*) from 配置表"));
         var uit = db.GetDataTable("select * from 界面设置"); var ui = uit.Rows[0]; Assert.Equal(1, uit.Rows.Count);
         Assert.Equal(("主界面", "btnRun", "启动", "run"), ((string)ui["UI名称"], (string)ui["元素名称"], (string)ui["text文字"], (string)ui["tag数据"]));
-        Assert.Equal(0, new SqliteDal_DB("数据库").intNEWold);
+        Assert.Equal(0, new SqliteDal_DB("数据库").intNewFile);
     }
 
     [Fact]
