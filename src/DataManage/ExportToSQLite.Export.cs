@@ -38,9 +38,9 @@ namespace LRCJQ.DataManage
                 await export.BaseHelper.ExecuteNonQueryAsync(export.ListCmds[i].SQL);
                 if (this.progressBar != null) this.progressBar.Value = 20 + 80 * (i + 1) / export.ListCmds.Count;
             }
-            string str1 = CPFApplication.Current.Language["Success"];
-            string str2 = CPFApplication.Current.Language["Help173"] + export.ListCmds.Count;
-            MessageBox.Shared.Show(CPFApplication.MainWindow, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Success);
+            string caption = CPFApplication.Current.Language["Success"];
+            string message = CPFApplication.Current.Language["Help173"] + export.ListCmds.Count;
+            MessageBox.Shared.Show(CPFApplication.MainWindow, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Success);
         }
     }
 }

@@ -291,10 +291,10 @@ namespace LRCJQ.DataManage
             }
             if (string.IsNullOrEmpty(path))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["SelPlzFile"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["SelPlzFile"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             string fileName = System.IO.Path.GetFileNameWithoutExtension(path);
@@ -306,10 +306,10 @@ namespace LRCJQ.DataManage
                 string name = dt.Rows[i]["name"].ToString();
                 if (string.Equals(fileName, name, StringComparison.OrdinalIgnoreCase))
                 {
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help174"] + fileName;
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Warning"];
+                    string message = CPF.CPFApplication.Current.Language["Help174"] + fileName;
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     TextBox txt2 = this.fillInDataPanel.FindName("txtTargetTableName") as TextBox;
                     txt2.Text = string.Empty;
                     return;
@@ -323,19 +323,19 @@ namespace LRCJQ.DataManage
                 this.SqliteDal.InsertData(fileName, path, txt.Text);
                 if (string.IsNullOrEmpty(txt.Text))
                 {
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Success"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help175"] + fileName;
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Success);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Success"];
+                    string message = CPF.CPFApplication.Current.Language["Help175"] + fileName;
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Success);
                     // The empty-name branch reports the file name in place of the table name.
                     txt.Text = string.Empty;
                 }
                 else
                 {
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Success"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help175"] + txt.Text;
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Success);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Success"];
+                    string message = CPF.CPFApplication.Current.Language["Help175"] + txt.Text;
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Success);
                 }
             }
             if (this.selConfigComboBox != null)
@@ -378,10 +378,10 @@ namespace LRCJQ.DataManage
 
             if (string.IsNullOrEmpty(path))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["SelNeedDB"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["SelNeedDB"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -389,10 +389,10 @@ namespace LRCJQ.DataManage
             // database at that path.
             if (!File.Exists(path))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help183"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help183"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -400,10 +400,10 @@ namespace LRCJQ.DataManage
             // here stops even if the preselected setting has one.
             if (string.IsNullOrEmpty((this.selConfigComboBox.SelectedItem as SQLiteModel).TableName))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help184"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help184"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -425,10 +425,10 @@ namespace LRCJQ.DataManage
             // warned and progress stays where it was.
             if (selCnt == 0)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help185"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help185"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             else if (this.progressBar != null)
             {
@@ -476,18 +476,18 @@ namespace LRCJQ.DataManage
             }
             if (string.IsNullOrEmpty(filePath))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help177"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help177"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             if (string.IsNullOrEmpty(tableName))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help178"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help178"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             using (SQLiteConnection connection = new SQLiteConnection(sqlitePath))
@@ -505,17 +505,17 @@ namespace LRCJQ.DataManage
                     catch (SQLiteException ex)
                     {
                         // A refused CREATE (a table of that name already in the file) is a warning.
-                        Window w1 = CPFApplication.MainWindow;
-                        string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                        MessageBox.Shared.Show(w1, ex.Message, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        Window owner = CPFApplication.MainWindow;
+                        string caption = CPF.CPFApplication.Current.Language["Warning"];
+                        MessageBox.Shared.Show(owner, ex.Message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
                 }
             }
-            Window w2 = CPFApplication.MainWindow;
-            string str3 = CPF.CPFApplication.Current.Language["Success"];
-            string str4 = CPF.CPFApplication.Current.Language["Help179"];
-            MessageBox.Shared.Show(w2, str4, str3, MessageBoxButtons.OK, MessageBoxIcon.Success);
+            Window mainWindow = CPFApplication.MainWindow;
+            string successCaption = CPF.CPFApplication.Current.Language["Success"];
+            string successMessage = CPF.CPFApplication.Current.Language["Help179"];
+            MessageBox.Shared.Show(mainWindow, successMessage, successCaption, MessageBoxButtons.OK, MessageBoxIcon.Success);
             // Refreshes the table list so the new table can be chosen at once.
             if(this.tableComboBox != null)
             {
@@ -604,10 +604,10 @@ namespace LRCJQ.DataManage
 
             if (this.selectedSqliteModel == null)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help180"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help180"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             CPF.Controls.Button btn = a as CPF.Controls.Button;
@@ -620,17 +620,17 @@ namespace LRCJQ.DataManage
                 if (this.selectedSqliteModel.XFields != null && this.selectedSqliteModel.XFields.Count > 0)
                 {
                     this.IListData = this.selectedSqliteModel.XFields;
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Success"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help181"];
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Success);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Success"];
+                    string message = CPF.CPFApplication.Current.Language["Help181"];
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Success);
                 }
                 else
                 {
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help182"];
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Warning"];
+                    string message = CPF.CPFApplication.Current.Language["Help182"];
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
         }

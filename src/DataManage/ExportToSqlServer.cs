@@ -311,10 +311,10 @@ namespace LRCJQ.DataManage
             }
             if (string.IsNullOrEmpty(ConncetionString))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help167"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help167"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             this.sqlHelper.ConnectionString = ConncetionString;
@@ -322,10 +322,10 @@ namespace LRCJQ.DataManage
             // A null or column-less result is treated as a failed connection.
             if (rdatabases == null || rdatabases.Columns.Count == 0)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help168"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help168"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             foreach (SQLServerModel model in this.listSQLServerModel)
@@ -337,10 +337,10 @@ namespace LRCJQ.DataManage
                 if (string.Equals(ConncetionString, connstr, StringComparison.OrdinalIgnoreCase)
                     && string.Equals(TableName, table, StringComparison.OrdinalIgnoreCase))
                 {
-                    Window w1 = CPFApplication.MainWindow;
-                    string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                    string str2 = CPF.CPFApplication.Current.Language["Help169"];
-                    MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    Window owner = CPFApplication.MainWindow;
+                    string caption = CPF.CPFApplication.Current.Language["Warning"];
+                    string message = CPF.CPFApplication.Current.Language["Help169"];
+                    MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }
@@ -350,10 +350,10 @@ namespace LRCJQ.DataManage
             ExportSettings.Save();
             txtConnectionString.Text = string.Empty;
             txtTableName.Text = string.Empty;
-            Window w1s = CPFApplication.MainWindow;
-            string str1s = CPF.CPFApplication.Current.Language["Success"];
-            string str2s = CPF.CPFApplication.Current.Language["Help4"];
-            MessageBox.Shared.Show(w1s, str2s, str1s, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            Window mainWindow = CPFApplication.MainWindow;
+            string successCaption = CPF.CPFApplication.Current.Language["Success"];
+            string successMessage = CPF.CPFApplication.Current.Language["Help4"];
+            MessageBox.Shared.Show(mainWindow, successMessage, successCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             var client1 = DataPorterHelp.SqlSugarSQLServerHelper(ConncetionString);
             this.IlistCombobox1 = client1.DbMaintenance.GetDataBaseList();
             this.selectDatabaseComboBox.ItemsSource = this.IlistCombobox1;
@@ -392,10 +392,10 @@ namespace LRCJQ.DataManage
 
             if (this.selectedSqlServerModel == null)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["SelNeedDB"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["SelNeedDB"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             CPF.Controls.Button btn = a as CPF.Controls.Button;
@@ -405,10 +405,10 @@ namespace LRCJQ.DataManage
                 this.selectedSqlServerModel.XFields = new List<MappingField>();
                 ExportGo export = SetExportGo(this.selectedSqlServerModel);
                 this.IListData = this.selectedSqlServerModel.XFields;
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Success"];
-                string str2 = CPF.CPFApplication.Current.Language["Help170"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Info);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Success"];
+                string message = CPF.CPFApplication.Current.Language["Help170"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Info);
             }
         }
 
@@ -445,18 +445,18 @@ namespace LRCJQ.DataManage
                 {
                     if (this.selectDatabaseComboBox.SelectedIndex == -1)
                     {
-                        Window w1 = CPFApplication.MainWindow;
-                        string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                        string str2 = CPF.CPFApplication.Current.Language["SelNeedDB"];
-                        MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        Window owner = CPFApplication.MainWindow;
+                        string caption = CPF.CPFApplication.Current.Language["Warning"];
+                        string message = CPF.CPFApplication.Current.Language["SelNeedDB"];
+                        MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
                     if (this.databasesComboBox.SelectedIndex == -1)
                     {
-                        Window w1 = CPFApplication.MainWindow;
-                        string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                        string str2 = CPF.CPFApplication.Current.Language["SelNeedTableSqlserver"];
-                        MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        Window owner = CPFApplication.MainWindow;
+                        string caption = CPF.CPFApplication.Current.Language["Warning"];
+                        string message = CPF.CPFApplication.Current.Language["SelNeedTableSqlserver"];
+                        MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
 
@@ -565,18 +565,18 @@ namespace LRCJQ.DataManage
             string tbName = txtTableName.Text;
             if (string.IsNullOrEmpty(cs))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["SelNeedDBSQLServerPath"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["SelNeedDBSQLServerPath"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             if (string.IsNullOrEmpty(tbName))
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["SelNeedTableName"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["SelNeedTableName"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -590,18 +590,18 @@ namespace LRCJQ.DataManage
             }
             catch (Microsoft.Data.SqlClient.SqlException)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help168"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help168"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             if (!isExist)
             {
-                Window w1 = CPFApplication.MainWindow;
-                string str1 = CPF.CPFApplication.Current.Language["Warning"];
-                string str2 = CPF.CPFApplication.Current.Language["Help171"] + tbName + CPF.CPFApplication.Current.Language["Help172"];
-                MessageBox.Shared.Show(w1, str2, str1, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Window owner = CPFApplication.MainWindow;
+                string caption = CPF.CPFApplication.Current.Language["Warning"];
+                string message = CPF.CPFApplication.Current.Language["Help171"] + tbName + CPF.CPFApplication.Current.Language["Help172"];
+                MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -649,10 +649,10 @@ namespace LRCJQ.DataManage
                 this.progressBar.Value = 100;
             }
 
-            string datast = CPF.CPFApplication.Current.Language["Success"];
+            string successCaption = CPF.CPFApplication.Current.Language["Success"];
             // The reported count is the number of commands run.
-            string datast1 = CPF.CPFApplication.Current.Language["Help173"] + export.ListCmds.Count;
-            CPF.Dialogs.MessageBox.Shared.Show(this.exportWizard, datast1, datast, MessageBoxButtons.OK, MessageBoxIcon.Info);
+            string successMessage = CPF.CPFApplication.Current.Language["Help173"] + export.ListCmds.Count;
+            CPF.Dialogs.MessageBox.Shared.Show(this.exportWizard, successMessage, successCaption, MessageBoxButtons.OK, MessageBoxIcon.Info);
             // Moves the wizard to its next page after the success message.
             this.exportWizard.ToNext(false);
         }
