@@ -54,9 +54,9 @@ namespace LRCJQ.DataManage
         }
         
         /// <summary>
-        /// 数据库列表下拉框
+        /// 表下拉框
         /// </summary>
-        private CPF.Controls.ComboBox databasesComboBox;
+        private CPF.Controls.ComboBox tableComboBox;
 
         /// <summary>
         /// 选择的表
@@ -185,29 +185,29 @@ namespace LRCJQ.DataManage
                         txtTargetTableName.Text = (this.selConfigComboBox.SelectedItem as SQLServerModel)?.TableName;
                     }
                 }
-                CPF.Controls.ComboBox cbbDatabases = this.fillInDataPanel.FindName("cbbQuickBackup") as CPF.Controls.ComboBox;
-                if (cbbDatabases != null)
+                CPF.Controls.ComboBox cbbSettings = this.fillInDataPanel.FindName("cbbQuickBackup") as CPF.Controls.ComboBox;
+                if (cbbSettings != null)
                 {
                     // Lists saved settings shown by "name" and keyed by "id".
-                    cbbDatabases.ItemsSource = this.listSQLServerModel;
-                    cbbDatabases.DisplayMemberPath = "name";
-                    cbbDatabases.ValueMemberPath = "id";
+                    cbbSettings.ItemsSource = this.listSQLServerModel;
+                    cbbSettings.DisplayMemberPath = "name";
+                    cbbSettings.ValueMemberPath = "id";
                 }
                 // Fixed driver choices, each used both as key and as display text; the third entry
                 // differs from the first only by a leading tab.
-                List<KeyValuePairModel> list1 = new List<KeyValuePairModel>();
+                List<KeyValuePairModel> drivers = new List<KeyValuePairModel>();
                 KeyValuePairModel kvp1 = new KeyValuePairModel("com.microsoft.jdbc.sqlserver.SQLServerDriver", "com.microsoft.jdbc.sqlserver.SQLServerDriver");
                 KeyValuePairModel kvp2 = new KeyValuePairModel("net.sourceforge.jtds.jdbc.Driver", "net.sourceforge.jtds.jdbc.Driver");
                 KeyValuePairModel kvp3 = new KeyValuePairModel("\tcom.microsoft.jdbc.sqlserver.SQLServerDriver", "\tcom.microsoft.jdbc.sqlserver.SQLServerDriver");
                 KeyValuePairModel kvp4 = new KeyValuePairModel("com.microsoft.sqlserver.jdbc.SQLServerDriver", "com.microsoft.sqlserver.jdbc.SQLServerDriver");
-                list1.Add(kvp1);
-                list1.Add(kvp2);
-                list1.Add(kvp3);
-                list1.Add(kvp4);
+                drivers.Add(kvp1);
+                drivers.Add(kvp2);
+                drivers.Add(kvp3);
+                drivers.Add(kvp4);
                 CPF.Controls.ComboBox cbbSpecificType = this.fillInDataPanel.FindName("cbbSpecificType") as CPF.Controls.ComboBox;
                 if (cbbSpecificType != null)
                 {
-                    cbbSpecificType.ItemsSource = list1;
+                    cbbSpecificType.ItemsSource = drivers;
                     cbbSpecificType.ValueMemberPath = "Key";
                     cbbSpecificType.DisplayMemberPath = "Value";
                 }
@@ -230,16 +230,16 @@ namespace LRCJQ.DataManage
                         this.ApplyQuickBackup(s as CPF.Controls.ComboBox);
                     });
                 }
-                CPF.Controls.ComboBox cbbDatabases1 = this.fillInDataPanel.FindName("cbbDatabases") as CPF.Controls.ComboBox;
-                if (cbbDatabases1 != null)
+                CPF.Controls.ComboBox cbbDatabases = this.fillInDataPanel.FindName("cbbDatabases") as CPF.Controls.ComboBox;
+                if (cbbDatabases != null)
                 {
-                    this.selectDatabaseComboBox = cbbDatabases1;
+                    this.selectDatabaseComboBox = cbbDatabases;
                     this.AttachDatabaseHandler();
                 }
                 CPF.Controls.ComboBox cbbTable = this.fillInDataPanel.FindName("cbbTable") as CPF.Controls.ComboBox;
                 if (cbbTable != null)
                 {
-                    this.databasesComboBox = cbbTable;
+                    this.tableComboBox = cbbTable;
                     cbbTable.Commands.Add(nameof(CPF.Controls.ComboBox.SelectedIndex), this.OnTableSelected);
                 }
                 CPF.Controls.Button btnConnect = this.fillInDataPanel.FindName("btnConnect") as CPF.Controls.Button;
@@ -262,15 +262,15 @@ namespace LRCJQ.DataManage
         /// Maps the Chinese or English label for connection string to the model's member name;
         /// other text is returned unchanged.
         /// </summary>
-        private string MapColumnName(string a)
+        private string MapColumnName(string label)
         {
-            switch (a)
+            switch (label)
             {
                 case "连接字符串":
                 case "connection string":
                     return "ConncetionString";
                 default:
-                    return a;
+                    return label;
             }
         }
 
@@ -292,16 +292,16 @@ namespace LRCJQ.DataManage
             CPF.Controls.ComboBox cbbSpecificType = this.fillInDataPanel.FindName("cbbSpecificType") as CPF.Controls.ComboBox;
             CPF.Controls.TextBox txtConnectionString = this.fillInDataPanel.FindName("txtSQLServerPath") as CPF.Controls.TextBox;
             CPF.Controls.TextBox txtTableName = this.fillInDataPanel.FindName("txtTargetTableName") as CPF.Controls.TextBox;
-            string ConncetionString = txtConnectionString.Text;
-            string TableName = txtTableName.Text;
+            string connectionString = txtConnectionString.Text;
+            string tableName = txtTableName.Text;
             if (cbbSpecificType != null)
             {
-                string val1 = cbbSpecificType.SelectedValue as string;
-                if(!string.IsNullOrEmpty(val1))
+                string driver = cbbSpecificType.SelectedValue as string;
+                if(!string.IsNullOrEmpty(driver))
                 {
                     // A chosen driver is appended, so "Server=x" becomes
                     // "Server=x;Driver=net.sourceforge.jtds.jdbc.Driver".
-                    ConncetionString += string.Format(";Driver={0}", val1);
+                    connectionString += string.Format(";Driver={0}", driver);
                 }
             }
             else
@@ -309,7 +309,7 @@ namespace LRCJQ.DataManage
                 // Without the driver combo box the command stops before any check.
                 return;
             }
-            if (string.IsNullOrEmpty(ConncetionString))
+            if (string.IsNullOrEmpty(connectionString))
             {
                 Window owner = CPFApplication.MainWindow;
                 string caption = CPF.CPFApplication.Current.Language["Warning"];
@@ -317,7 +317,7 @@ namespace LRCJQ.DataManage
                 MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            this.sqlHelper.ConnectionString = ConncetionString;
+            this.sqlHelper.ConnectionString = connectionString;
             DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsFirstDataBasesAsync(this.MapColumnName("连接字符串"));
             // A null or column-less result is treated as a failed connection.
             if (rdatabases == null || rdatabases.Columns.Count == 0)
@@ -334,8 +334,8 @@ namespace LRCJQ.DataManage
                 string table = model.TableName;
                 // The duplicate check compares the connection string with its appended driver
                 // part, and both parts ignore case.
-                if (string.Equals(ConncetionString, connstr, StringComparison.OrdinalIgnoreCase)
-                    && string.Equals(TableName, table, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(connectionString, connstr, StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(tableName, table, StringComparison.OrdinalIgnoreCase))
                 {
                     Window owner = CPFApplication.MainWindow;
                     string caption = CPF.CPFApplication.Current.Language["Warning"];
@@ -346,7 +346,7 @@ namespace LRCJQ.DataManage
             }
             // The checked connection and table become the chosen setting, saved; the inputs are
             // cleared before the database list is loaded.
-            this.listSQLServerModel.Add(this.selectedSqlServerModel = new SQLServerModel { ConncetionString = ConncetionString, TableName = TableName });
+            this.listSQLServerModel.Add(this.selectedSqlServerModel = new SQLServerModel { ConncetionString = connectionString, TableName = tableName });
             ExportSettings.Save();
             txtConnectionString.Text = string.Empty;
             txtTableName.Text = string.Empty;
@@ -354,8 +354,8 @@ namespace LRCJQ.DataManage
             string successCaption = CPF.CPFApplication.Current.Language["Success"];
             string successMessage = CPF.CPFApplication.Current.Language["Help4"];
             MessageBox.Shared.Show(mainWindow, successMessage, successCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            var client1 = DataPorterHelp.SqlSugarSQLServerHelper(ConncetionString);
-            this.IlistCombobox1 = client1.DbMaintenance.GetDataBaseList();
+            var client = DataPorterHelp.SqlSugarSQLServerHelper(connectionString);
+            this.IlistCombobox1 = client.DbMaintenance.GetDataBaseList();
             this.selectDatabaseComboBox.ItemsSource = this.IlistCombobox1;
         }
 
@@ -386,7 +386,7 @@ namespace LRCJQ.DataManage
         /// Rebuilds the field mapping of the preselected setting from all collected records and
         /// shows it.
         /// </summary>
-        private async void RefreshFields(CpfObject a, Object args)
+        private async void RefreshFields(CpfObject sender, Object args)
         {
             if (this.mappingPanel == null) return;
 
@@ -398,7 +398,7 @@ namespace LRCJQ.DataManage
                 MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            CPF.Controls.Button btn = a as CPF.Controls.Button;
+            CPF.Controls.Button btn = sender as CPF.Controls.Button;
             if (btn != null)
             {
                 // Cleared first so the mapping holds only fields from this load.
@@ -415,30 +415,30 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// 按钮连接切换数据库
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private async void ToggleConnection(CpfObject a, Object b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private async void ToggleConnection(CpfObject sender, Object e)
         {
             // The button text decides the mode: the "Help38" text unlocks both combo boxes to
             // change choices, any other text confirms them and loads columns.
-            if (a is CPF.Controls.Button)
+            if (sender is CPF.Controls.Button)
             {
-                if (string.Equals((a as CPF.Controls.Button).Content as string, CPF.CPFApplication.Current.Language["Help38"]))
+                if (string.Equals((sender as CPF.Controls.Button).Content as string, CPF.CPFApplication.Current.Language["Help38"]))
                 {
                     this.selectDatabaseComboBox.IsEnabled = true;
-                    this.databasesComboBox.IsEnabled = true;
-                    (a as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help14"];
+                    this.tableComboBox.IsEnabled = true;
+                    (sender as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help14"];
                     this.selectDatabaseComboBox.Background = Color.White;
-                    this.databasesComboBox.Background = Color.White;
+                    this.tableComboBox.Background = Color.White;
                     // Keeps each combo box at least 95 wide so its text stays readable once
                     // enabled.
                     if (this.selectDatabaseComboBox.ActualSize.Width < 95)
                     {
                         this.selectDatabaseComboBox.Width = 95;
                     }
-                    if (this.databasesComboBox.ActualSize.Width < 95)
+                    if (this.tableComboBox.ActualSize.Width < 95)
                     {
-                        this.databasesComboBox.Width = 95;
+                        this.tableComboBox.Width = 95;
                     }
                 }
                 else
@@ -451,7 +451,7 @@ namespace LRCJQ.DataManage
                         MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
-                    if (this.databasesComboBox.SelectedIndex == -1)
+                    if (this.tableComboBox.SelectedIndex == -1)
                     {
                         Window owner = CPFApplication.MainWindow;
                         string caption = CPF.CPFApplication.Current.Language["Warning"];
@@ -461,7 +461,7 @@ namespace LRCJQ.DataManage
                     }
 
                     string databaseName = this.selectDatabaseComboBox.SelectedItem as string;
-                    string name = this.databasesComboBox.SelectedItem as string;
+                    string name = this.tableComboBox.SelectedItem as string;
                     // When the database is the one already connected, the earlier table index is
                     // restored; otherwise the first item is selected.
                     if (string.Equals(connectedDatabase, databaseName))
@@ -469,46 +469,46 @@ namespace LRCJQ.DataManage
                         // Asks for the columns of the given database and table and keeps their
                         // COLUMN_NAME values as the page's data.
                         DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
-                        List<string> list2 = new List<string>();
+                        List<string> columns = new List<string>();
                         foreach (DataRow row in rdatabases.Rows)
                         {
-                            list2.Add(row["COLUMN_NAME"].ToString());
+                            columns.Add(row["COLUMN_NAME"].ToString());
                         }
-                        this.IListData = list2;
-                        this.databasesComboBox.SelectedIndex = selectedTableIndex;
+                        this.IListData = columns;
+                        this.tableComboBox.SelectedIndex = selectedTableIndex;
 
-                        if (this.databasesComboBox.ActualSize.Width < 95)
+                        if (this.tableComboBox.ActualSize.Width < 95)
                         {
-                            this.databasesComboBox.Width = 95;
+                            this.tableComboBox.Width = 95;
                         }
                         this.selectDatabaseComboBox.IsEnabled = false;
-                        this.databasesComboBox.IsEnabled = false;
-                        (a as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help38"];
+                        this.tableComboBox.IsEnabled = false;
+                        (sender as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help38"];
                         // Locked combo boxes get a translucent grey so they look read-only.
                         this.selectDatabaseComboBox.Background = new Color(236, 240, 241, 123);
-                        this.databasesComboBox.Background = new Color(236, 240, 241, 123);
+                        this.tableComboBox.Background = new Color(236, 240, 241, 123);
                         this.selectedTableName = name;
                     }
                     else
                     {
                         DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
-                        List<string> list3 = new List<string>();
+                        List<string> columns = new List<string>();
                         foreach (DataRow row in rdatabases.Rows)
                         {
-                            list3.Add(row["COLUMN_NAME"].ToString());
+                            columns.Add(row["COLUMN_NAME"].ToString());
                         }
-                        this.IListData = list3;
-                        this.databasesComboBox.SelectedIndex = 0;
+                        this.IListData = columns;
+                        this.tableComboBox.SelectedIndex = 0;
 
-                        if (this.databasesComboBox.ActualSize.Width < 95)
+                        if (this.tableComboBox.ActualSize.Width < 95)
                         {
-                            this.databasesComboBox.Width = 95;
+                            this.tableComboBox.Width = 95;
                         }
                         this.selectDatabaseComboBox.IsEnabled = false;
-                        this.databasesComboBox.IsEnabled = false;
-                        (a as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help38"];
+                        this.tableComboBox.IsEnabled = false;
+                        (sender as CPF.Controls.Button).Content = CPF.CPFApplication.Current.Language["Help38"];
                         this.selectDatabaseComboBox.Background = new Color(236, 240, 241, 123);
-                        this.databasesComboBox.Background = new Color(236, 240, 241, 123);
+                        this.tableComboBox.Background = new Color(236, 240, 241, 123);
                         this.selectedTableName = name;
                     }
                 }
@@ -519,13 +519,13 @@ namespace LRCJQ.DataManage
         /// Applies a saved setting: fills connection and table text, then loads columns for the
         /// table chosen in cbbTable or else the setting's table.
         /// </summary>
-        private void ApplyQuickBackup(CPF.Controls.ComboBox a)
+        private void ApplyQuickBackup(CPF.Controls.ComboBox comboBox)
         {
-            if (a != null && this.fillInDataPanel != null)
+            if (comboBox != null && this.fillInDataPanel != null)
             {
                 // A selection that is not a SQLServerModel throws here, before the null check
                 // below.
-                var val = (a.SelectedItem as SQLServerModel).ConncetionString;
+                var val = (comboBox.SelectedItem as SQLServerModel).ConncetionString;
                 if (val != null)
                 {
                     TextBox txtSQLServerPath = this.fillInDataPanel.FindName("txtSQLServerPath") as CPF.Controls.TextBox;
@@ -538,12 +538,12 @@ namespace LRCJQ.DataManage
                     if(!string.IsNullOrEmpty(tbName))
                     {
                         this.selectedTableName = tbName;
-                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper((a.SelectedItem as SQLServerModel).ConncetionString).GetTableColumns(tbName);
+                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper((comboBox.SelectedItem as SQLServerModel).ConncetionString).GetTableColumns(tbName);
                     }
                     else
                     {
                         this.selectedTableName = SQLServerModel.query(val, "TableName");
-                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper((a.SelectedItem as SQLServerModel).ConncetionString).GetTableColumns(SQLServerModel.query(val, "TableName"));
+                        this.IListData = DataPorterHelp.SqlSugarSQLServerHelper((comboBox.SelectedItem as SQLServerModel).ConncetionString).GetTableColumns(SQLServerModel.query(val, "TableName"));
                     }
                 }
             }
@@ -553,7 +553,7 @@ namespace LRCJQ.DataManage
         /// Exports all records into the target table: the table must exist, its rows are deleted,
         /// then each insert command runs while the bar advances.
         /// </summary>
-        private async void ExportData(CpfObject a, Object b)
+        private async void ExportData(CpfObject sender, Object e)
         {
             //验证填写连接字符串与表名
             if (this.fillInDataPanel == null) return;
@@ -612,30 +612,30 @@ namespace LRCJQ.DataManage
             //清空表数据
             await export.BaseHelper.ExecuteNonQueryAsync(string.Format("DELETE FROM [{0}]", tbName.Replace("]", "]]")));
 
-            int totalSecons = 0;
+            int step = 0;
             if (this.progressBar != null)
             {
                 // Step per page by integer division: 4 commands give 25, and more than 100
                 // commands give 0, so the bar moves only at the end.
-                totalSecons = export.ListCmds.Count > 0 ? 100 / export.ListCmds.Count : 100;
+                step = export.ListCmds.Count > 0 ? 100 / export.ListCmds.Count : 100;
                 this.progressBar.Value = 0;
             }
             int i = 0;
             // Starts from the first command's page so the bar moves only when a later command's
             // page differs.
-            int pindex = export.ListCmds.Count > 0 ? export.ListCmds[0].Page : 0;
+            int page = export.ListCmds.Count > 0 ? export.ListCmds[0].Page : 0;
             foreach (var item in export.ListCmds)
             {
                 if (this.progressBar != null)
                 {
-                    if (item.Page != pindex)
+                    if (item.Page != page)
                     {
                         // Capped at 100 so rounding can never push the bar past its maximum.
-                        if (this.progressBar.Value + totalSecons <= 100)
-                            this.progressBar.Value = this.progressBar.Value + totalSecons;
+                        if (this.progressBar.Value + step <= 100)
+                            this.progressBar.Value = this.progressBar.Value + step;
                         else
                             this.progressBar.Value = 100;
-                        pindex = item.Page;
+                        page = item.Page;
                     }
                 }
                 // Commands run one at a time and in order; a failed command ends the export with
@@ -660,11 +660,11 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// Walks up the parents and returns the first Panel, or null at the root.
         /// </summary>
-        private CPF.UIElement FindParentPanel(CPF.UIElement a)
+        private CPF.UIElement FindParentPanel(CPF.UIElement element)
         {
-            if (a.Parent != null)
+            if (element.Parent != null)
             {
-                var parent = a.Parent;
+                var parent = element.Parent;
                 if (parent is CPF.Controls.Panel)
                 {
                     return parent as CPF.Controls.Panel;
@@ -677,12 +677,12 @@ namespace LRCJQ.DataManage
             return null;
         }
 
-        private string FormatValue(float a)
+        private string FormatValue(float value)
         {
-            return a.ToString();
+            return value.ToString();
         }
 
-        private void OnDatabaseSelected(CpfObject a, Object b)
+        private void OnDatabaseSelected(CpfObject sender, Object e)
         {
         }
 
@@ -690,16 +690,16 @@ namespace LRCJQ.DataManage
         /// Stores the chosen table and its index, so ToggleConnection can restore it, and loads its
         /// columns.
         /// </summary>
-        private void OnTableSelected(CpfObject a, Object b)
+        private void OnTableSelected(CpfObject sender, Object e)
         {
-            if (a is CPF.Controls.ComboBox)
+            if (sender is CPF.Controls.ComboBox)
             {
-                if ((a as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
+                if ((sender as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
                 {
-                    var val = (a as CPF.Controls.ComboBox).SelectedItem as string;
+                    var val = (sender as CPF.Controls.ComboBox).SelectedItem as string;
                     if (!string.IsNullOrEmpty(val))
                     {
-                        this.selectedTableIndex = (a as CPF.Controls.ComboBox).SelectedIndex;
+                        this.selectedTableIndex = (sender as CPF.Controls.ComboBox).SelectedIndex;
                         this.selectedTableName = val;
                         // Reads the columns on the checked connection, now on the chosen database.
                         this.IListData = DataPorterHelp.SqlSugarSQLServerHelper(this.sqlHelper.ConnectionString).GetTableColumns(val);
@@ -710,15 +710,15 @@ namespace LRCJQ.DataManage
 
         /// <summary>
         /// Stores the chosen database on the wizard and loads that server's tables into
-        /// databasesComboBox.
+        /// tableComboBox.
         /// </summary>
-        private void OnDatabaseChanged(CpfObject a, Object b)
+        private void OnDatabaseChanged(CpfObject sender, Object e)
         {
-            if (a is CPF.Controls.ComboBox)
+            if (sender is CPF.Controls.ComboBox)
             {
-                if ((a as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
+                if ((sender as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
                 {
-                    var val = (a as CPF.Controls.ComboBox).SelectedItem as string;
+                    var val = (sender as CPF.Controls.ComboBox).SelectedItem as string;
                     if (!string.IsNullOrEmpty(val))
                     {
                         this.exportWizard.DatabaseName = val;
@@ -726,10 +726,10 @@ namespace LRCJQ.DataManage
                         // The checked connection goes to the chosen database, whose tables are listed.
                         this.sqlHelper.ConnectionString = this.ConnectionOf(this.connectedDatabase = val);
                         this.IlistCombobox1 = DataPorterHelp.SqlSugarSQLServerHelper(this.sqlHelper.ConnectionString).DbMaintenance.GetTableInfoList(false);
-                        this.databasesComboBox.ItemsSource = this.IlistCombobox1;
+                        this.tableComboBox.ItemsSource = this.IlistCombobox1;
                         // Selects the first table, which raises that combo box's selection
                         // handler.
-                        this.databasesComboBox.SelectedIndex = 0;
+                        this.tableComboBox.SelectedIndex = 0;
                     }
                 }
             }
