@@ -371,7 +371,7 @@ namespace LRCJQ.DataManage
         /// Checks the chosen target before export: a path, an existing file and a table name, then
         /// matches record fields to the table's columns and, when any match, exports the records.
         /// </summary>
-        private void PrepareExport(CpfObject a, Object b)
+        private void PrepareExport(CpfObject sender, Object e)
         {
             // An empty path on the chosen item falls back to the preselected setting's path.
             string path = string.IsNullOrEmpty((this.selConfigComboBox.SelectedItem as SQLiteModel).Path) ? this.selectedSqliteModel?.Path : (this.selConfigComboBox.SelectedItem as SQLiteModel).Path;
@@ -407,19 +407,19 @@ namespace LRCJQ.DataManage
                 return;
             }
 
-            ExportGo export = ExportToSQLite.InitExportGo(this.selectedSqliteModel as IExportBase);
+            ExportGo export = ExportToSQLite.InitExportGo(this.selectedSqliteModel);
             int selCnt = 0;
             this.connectionString = string.Format("Data Source={0}", path);
             string tbname = string.IsNullOrEmpty((this.selConfigComboBox.SelectedItem as SQLiteModel).TableName) ? this.selectedSqliteModel?.TableName : (this.selConfigComboBox.SelectedItem as SQLiteModel).TableName;
             this.SelectedTableName = tbname;
             // The chosen item is used for field matching, and the preselected setting only when
             // the chosen item is not a SQLiteModel.
-            IExportBase new1 = (this.selConfigComboBox.SelectedItem as SQLiteModel) as IExportBase;
-            if(new1 == null)
+            IExportBase target = this.selConfigComboBox.SelectedItem as SQLiteModel;
+            if(target == null)
             {
-                new1 = this.selectedSqliteModel as IExportBase;
+                target = this.selectedSqliteModel;
             }
-            selCnt = MatchFields(export, new1, DataPorterHelp.GetTableColumns(this.connectionString, this.SelectedTableName));
+            selCnt = MatchFields(export, target, DataPorterHelp.GetTableColumns(this.connectionString, this.SelectedTableName));
 
             // Zero matched fields means no column of the table receives data, so the user is
             // warned and progress stays where it was.
@@ -441,7 +441,7 @@ namespace LRCJQ.DataManage
         /// <summary>
         /// Only the first chosen file is used; a cancelled dialog leaves the path unchanged.
         /// </summary>
-        private async void SelectFile(CpfObject a, Object args)
+        private async void SelectFile(CpfObject sender, Object args)
         {
             string[] files = await CPF.Dialogs.CommonDialog.ShowOpenFileDialog(CPFApplication.MainWindow, CPFApplication.Current.Language["Help176"]);
             if (files != null && files.Length > 0)
@@ -458,14 +458,14 @@ namespace LRCJQ.DataManage
         /// Makes a new table holding only an auto-increment ID column in the file typed on the page
         /// that contains the button.
         /// </summary>
-        private void CreateTable(CpfObject a, Object args)
+        private void CreateTable(CpfObject sender, Object args)
         {
             string filePath = string.Empty;
             string sqlitePath = string.Empty;
             string tableName = string.Empty;
             // The text boxes are looked up in the nearest Panel above the clicked button, not in
             // fillInDataPanel.
-            UIElement panel = this.FindParentPanel(a as UIElement);
+            UIElement panel = this.FindParentPanel(sender as UIElement);
             if (panel != null)
             {
                 TextBox txt = (panel.FindName("txtSqllitePath") as CPF.Controls.TextBox);
@@ -529,11 +529,11 @@ namespace LRCJQ.DataManage
         /// Applies a saved setting: sets the path, loads the file's tables, and loads columns for
         /// the selected table or else the setting's own table.
         /// </summary>
-        private void ApplyQuickBackup(ComboBox a)
+        private void ApplyQuickBackup(ComboBox comboBox)
         {
-            if (a != null && this.fillInDataPanel != null)
+            if (comboBox != null && this.fillInDataPanel != null)
             {
-                var val = (a.SelectedItem as SQLiteModel);
+                var val = (comboBox.SelectedItem as SQLiteModel);
                 if (val != null)
                 {
                     TextBox txtSqllitePath = this.fillInDataPanel.FindName("txtSqllitePath") as CPF.Controls.TextBox;
@@ -569,14 +569,14 @@ namespace LRCJQ.DataManage
         /// Reloads tables and columns whenever the path text changes; the connection string is
         /// stored even when the file does not exist.
         /// </summary>
-        private void OnPathChanged(CpfObject a, Object b)
+        private void OnPathChanged(CpfObject sender, Object e)
         {
-            if (a is CPF.Controls.TextBox)
+            if (sender is CPF.Controls.TextBox)
             {
-                string connStr = (a as CPF.Controls.TextBox).Text;
-                this.connectionString = string.Format("Data Source={0}", connStr);
+                string path = (sender as CPF.Controls.TextBox).Text;
+                this.connectionString = string.Format("Data Source={0}", path);
                 // Stops before opening a missing file so the SQLite provider does not create it.
-                if (!File.Exists(connStr)) return;
+                if (!File.Exists(path)) return;
 
                 this.IlistComboboxTable = DataPorterHelp.GetTablesFromSqliteDB(this.connectionString);
                 if (this.tableComboBox != null) this.tableComboBox.ItemsSource = this.IlistComboboxTable;
@@ -598,7 +598,7 @@ namespace LRCJQ.DataManage
         /// Rebuilds the field mapping of the preselected setting from all collected records and
         /// shows it.
         /// </summary>
-        private async void RefreshFields(CpfObject a, Object b)
+        private async void RefreshFields(CpfObject sender, Object e)
         {
             if (this.mappingPanel == null) return;
 
@@ -610,7 +610,7 @@ namespace LRCJQ.DataManage
                 MessageBox.Shared.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            CPF.Controls.Button btn = a as CPF.Controls.Button;
+            CPF.Controls.Button btn = sender as CPF.Controls.Button;
             if (btn != null)
             {
                 // Clears the old mapping first so fields left from an earlier load do not stay.
@@ -639,11 +639,11 @@ namespace LRCJQ.DataManage
         /// Walks up the parents and returns the first Panel, or null at the root; the argument
         /// itself must not be null.
         /// </summary>
-        private CPF.UIElement FindParentPanel(CPF.UIElement a)
+        private CPF.UIElement FindParentPanel(CPF.UIElement element)
         {
-            if (a.Parent != null)
+            if (element.Parent != null)
             {
-                var parent = a.Parent;
+                var parent = element.Parent;
                 if (parent is CPF.Controls.Panel)
                 {
                     return parent as CPF.Controls.Panel;
@@ -656,25 +656,25 @@ namespace LRCJQ.DataManage
             return null;
         }
 
-        private string FormatValue(float a)
+        private string FormatValue(float value)
         {
-            return a.ToString();
+            return value.ToString();
         }
 
-        private void OnTableComboSelected(CpfObject a, Object b)
+        private void OnTableComboSelected(CpfObject sender, Object e)
         {
         }
 
         /// <summary>
         /// Shows the columns of the chosen table using the last stored connection string.
         /// </summary>
-        private void OnTableSelected(CpfObject a, Object b)
+        private void OnTableSelected(CpfObject sender, Object e)
         {
-            if (a != null && a is CPF.Controls.ComboBox)
+            if (sender != null && sender is CPF.Controls.ComboBox)
             {
-                if ((a as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
+                if ((sender as CPF.Controls.ComboBox).SelectedItem != null && this.fillInDataPanel != null)
                 {
-                    var val = (a as CPF.Controls.ComboBox).SelectedItem as string;
+                    var val = (sender as CPF.Controls.ComboBox).SelectedItem as string;
                     if (!string.IsNullOrEmpty(val))
                     {
                         this.IListData = DataPorterHelp.GetTableColumns(this.connectionString, val);
@@ -687,7 +687,7 @@ namespace LRCJQ.DataManage
         /// Replaces the selected setting with the combo box item only when one is already set and
         /// an item is chosen, then rebuilds the connection string from the path text.
         /// </summary>
-        private void ApplySelectedConfig(CPF.CpfObject a, object b)
+        private void ApplySelectedConfig(CPF.CpfObject sender, object e)
         {
             if (sqliteModel != null)
             {
