@@ -187,18 +187,18 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		private void SelectExportPath(CpfObject a, object b)
+		private void SelectExportPath(CpfObject sender, object value)
 		{
 			// This writes to _htmlModel, which stays null while the list is empty and no setting
 			// has been added.
-			_htmlModel.ExportPath = b.ToString();
+			_htmlModel.ExportPath = value.ToString();
 		}
 
-		private async void Generate(CpfObject a, object b)
+		private async void Generate(CpfObject sender, object value)
 		{
 			// The image-folder pick starts generation; the export path must already be chosen on
 			// _htmlModel.
-			_htmlModel.ImgExportPath = b.ToString();
+			_htmlModel.ImgExportPath = value.ToString();
 			// Page flipping stays disabled until generation finishes, then the wizard jumps to its
 			// third page.
 			wizard.IsFlipOverButtonEnabled = false;
@@ -256,7 +256,7 @@ namespace LRCJQ.DataManage
 			return text;
 		}
 
-		private void UpdateConfig(CpfObject a, object b)
+		private void UpdateConfig(CpfObject sender, object e)
 		{
 			if (_htmlModel.ListHTMLSetting != null && _htmlModel.ListHTMLSetting.Count != 0)
 			{
@@ -281,7 +281,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		private void DeleteConfig(CpfObject a, object b)
+		private void DeleteConfig(CpfObject sender, object e)
 		{
 			if (_htmlModel.ListHTMLSetting != null && _htmlModel.ListHTMLSetting.Count != 0)
 			{
@@ -306,7 +306,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		private void ExportHtml(CpfObject a, object b)
+		private void ExportHtml(CpfObject sender, object e)
 		{
 			string path = HTMLData.GetExportDirectory(cbbSelConfig.Text.Trim() ?? "");
 			if (HTMLData.DirectoryExists(path) || Directory.CreateDirectory(path) != null)

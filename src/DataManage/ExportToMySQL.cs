@@ -302,7 +302,7 @@ namespace LRCJQ.DataManage
 		/// <summary>
 		/// Unlike ExportToHTML, this overwrites the config without asking for confirmation.
 		/// </summary>
-		private void UpdateConfig(CpfObject a, object b)
+		private void UpdateConfig(CpfObject sender, object e)
 		{
 			if (_mySQLModel.ListMappingField != null && _mySQLModel.ListMappingField.Count != 0)
 			{
@@ -322,7 +322,7 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		private void DeleteConfig(CpfObject a, object b)
+		private void DeleteConfig(CpfObject sender, object e)
 		{
 			if (_mySQLModel.ListMappingField != null && _mySQLModel.ListMappingField.Count != 0)
 			{
@@ -347,7 +347,7 @@ namespace LRCJQ.DataManage
 		/// Builds a map from SQL name to SQL text for the MatchTag dialog. A name that appears
 		/// twice keeps the SQL of its first entry, because FirstOrDefault is used for each one.
 		/// </summary>
-		private void MatchTags(CpfObject a, object b)
+		private void MatchTags(CpfObject sender, object args)
 		{
 			string configPath = Convert.ToString(ctb_SelConfig.Text);
 			if (IsNotEmpty(configPath))
@@ -450,14 +450,14 @@ namespace LRCJQ.DataManage
 			}
 		}
 
-		private void SelectExportPath(CpfObject a, object b)
+		private void SelectExportPath(CpfObject sender, object value)
 		{
-			_mySQLModel.ExportPath = b.ToString();
+			_mySQLModel.ExportPath = value.ToString();
 		}
 
-		private async void Generate(CpfObject a, object b)
+		private async void Generate(CpfObject sender, object value)
 		{
-			_mySQLModel.ImgExportPath = b.ToString();
+			_mySQLModel.ImgExportPath = value.ToString();
 			wizard.IsFlipOverButtonEnabled = false;
 			if (!await WriteTaskRows())
 			{
@@ -705,32 +705,32 @@ namespace LRCJQ.DataManage
 			return text;
 		}
 
-		private void ModifyExportPath(CpfObject a, object b)
+		private void ModifyExportPath(CpfObject sender, object value)
 		{
 			if (File.Exists(ctb_SelConfig.Text))
 			{
-				JsonHelper.ModifyExportPath(ctb_SelConfig.Text, b.ToString());
+				JsonHelper.ModifyExportPath(ctb_SelConfig.Text, value.ToString());
 			}
 		}
 
-		private void ModifyImgExportPath(CpfObject a, object b)
+		private void ModifyImgExportPath(CpfObject sender, object value)
 		{
 			if (File.Exists(ctb_SelConfig.Text))
 			{
-				JsonHelper.ModifyImgExportPath(ctb_SelConfig.Text, b.ToString());
+				JsonHelper.ModifyImgExportPath(ctb_SelConfig.Text, value.ToString());
 			}
 		}
 
-		private void ModifyPointsField(CpfObject a, object b)
+		private void ModifyPointsField(CpfObject sender, object value)
 		{
 			if (File.Exists(ctb_SelConfig.Text))
 			{
 				TableConfigModel tableConfig = JsonHelper.GetModelToJson(ctb_SelConfig.Text);
 				// Changing the points field requires a query whose ExportTitle equals the chosen
 				// value.
-				if (Enumerable.Any(Enumerable.Where(tableConfig.ListSqlForDataTable, (ExeSql t) => t.ExportTitle == b.ToString())))
+				if (Enumerable.Any(Enumerable.Where(tableConfig.ListSqlForDataTable, (ExeSql t) => t.ExportTitle == value.ToString())))
 				{
-					JsonHelper.ModifyPointsField(ctb_SelConfig.Text, b.ToString());
+					JsonHelper.ModifyPointsField(ctb_SelConfig.Text, value.ToString());
 				}
 				else
 				{

@@ -14,9 +14,9 @@ namespace System.Data.SQLite
         /// Always throws ArgumentNullException, with the given name followed by "cannot be null!"
         /// as the message.
         /// </summary>
-        private void CheckItemNotNull(string a)
+        private void CheckItemNotNull(string name)
         {
-            throw new ArgumentNullException(a + " cannot be null!");
+            throw new ArgumentNullException(name + " cannot be null!");
         }
 
         public int IndexOf(SQLiteColumn item) { return _items.IndexOf(item); }
