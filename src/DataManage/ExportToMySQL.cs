@@ -25,9 +25,9 @@ namespace LRCJQ.DataManage
 
 		private int _selIndex;
 
-		private ComboBox ctb_Combobox1;
+		private ComboBox ctb_DbOption;
 
-		private ComboBox ctb_Combobox2;
+		private ComboBox ctb_Table;
 
 		private ExportWizard wizard;
 
@@ -130,14 +130,14 @@ namespace LRCJQ.DataManage
 								{
 									{ nameof(ComboBox.SelectedIndex), (s, e) => LoadTables((ComboBox)s) }
 								}
-							}.Assign(out ctb_Combobox1))
+							}.Assign(out ctb_DbOption))
 							.AddChild(new Label { Text = "选择数据表" })
 							.AddChild(new ComboBox
 							{
 								PlaceholderText = "请选择数据表选项...",
 								Width = "100%",
 								DisplayMemberPath = "SheetName"
-							}.Assign(out ctb_Combobox2))
+							}.Assign(out ctb_Table))
 							.AddChild(new PasswordBox
 							{
 								PlaceholderText = "请输入连接MySQL密码，无密码请空白...",
@@ -222,7 +222,7 @@ namespace LRCJQ.DataManage
 			// mapping rows to it.
 			IListData = new MysqlModels().GetDataList("", ColData).DefaultView;
 			dtGrid = GetDataTableToConfig(IListData);
-			ctb_Combobox1.ItemsSource = dtGrid.DefaultView;
+			ctb_DbOption.ItemsSource = dtGrid.DefaultView;
 			// Each row of dtGrid must have a "sql" column, or this line throws.
 			IListItems1 = dtGrid.Rows.Cast<DataRow>().Select((DataRow t) => t["sql"].ToString()).ToList();
 		}
@@ -349,7 +349,7 @@ namespace LRCJQ.DataManage
 		/// </summary>
 		private void MatchTags(CpfObject sender, object args)
 		{
-			string configPath = Convert.ToString(ctb_SelConfig.Text);
+			string configPath = ctb_SelConfig.Text;
 			if (IsNotEmpty(configPath))
 			{
 				Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -422,31 +422,31 @@ namespace LRCJQ.DataManage
 		/// Only the texts "SQL Server" and "MySql" load tables; any other text leaves the table
 		/// list unchanged.
 		/// </summary>
-		private void LoadTables(ComboBox _Combobox2)
+		private void LoadTables(ComboBox options)
 		{
-			string a = _Combobox2.Text ?? "";
-			if (!(a == "SQL Server"))
+			string kind = options.Text ?? "";
+			if (!(kind == "SQL Server"))
 			{
-				if (a == "MySql")
+				if (kind == "MySql")
 				{
-					mysqlhelper = new MySqlHelper(ConnStringHelper.GetConnString(_Combobox2.Text));
+					mysqlhelper = new MySqlHelper(ConnStringHelper.GetConnString(options.Text));
 					string commandText = "select table_name, table_comment from information_schema.`TABLES` WHERE table_schema =@dBName";
 					IList list = mysqlhelper.GetDataTableSheetRows(commandText);
 					IlistComboboxTable = list;
-					ctb_Combobox2.DisplayMemberPath = "TABLE_NAME";
-					ctb_Combobox2.ItemsSource = IlistComboboxTable;
+					ctb_Table.DisplayMemberPath = "TABLE_NAME";
+					ctb_Table.ItemsSource = IlistComboboxTable;
 				}
 			}
 			else
 			{
-				mysqlhelper = new MySqlHelper(ConnStringHelper.GetConnString(_Combobox2.Text));
+				mysqlhelper = new MySqlHelper(ConnStringHelper.GetConnString(options.Text));
 				// The SQL Server query reads table comments from the MS_Description extended
 				// property, since INFORMATION_SCHEMA has no comment column.
 				string commandText = " SELECT TABLE_NAME,TABLE_COMMENT = (SELECT value FROM sys.extended_properties WHERE major_id= object_id AND minor_id=0 AND name='MS_Description') FROM INFORMATION_SCHEMA.TABLES  WHERE TABLE_CATALOG =@dBName";
 				IList list = mysqlhelper.GetTableInfo(commandText);
 				IlistComboboxTable = list;
-				ctb_Combobox2.DisplayMemberPath = "TABLE_NAME";
-				ctb_Combobox2.ItemsSource = IlistComboboxTable;
+				ctb_Table.DisplayMemberPath = "TABLE_NAME";
+				ctb_Table.ItemsSource = IlistComboboxTable;
 			}
 		}
 
@@ -629,8 +629,8 @@ namespace LRCJQ.DataManage
 					{
 						// Only fields that already exist in the config's mappings are added to the
 						// grid view.
-						MappingField a2 = tableConfig.ListSqlForDataTable.SelectMany((ExeSql t) => t.ListMappingField).FirstOrDefault((MappingField t) => t.FieldName == mf.FieldName);
-						if (a2 != null)
+						MappingField configured = tableConfig.ListSqlForDataTable.SelectMany((ExeSql t) => t.ListMappingField).FirstOrDefault((MappingField t) => t.FieldName == mf.FieldName);
+						if (configured != null)
 						{
 							DataRowView row = dataView.AddNew();
 							row["FieldId"] = mf.Id;
@@ -684,25 +684,24 @@ namespace LRCJQ.DataManage
 
 		private string RenderImage(float targetHeight)
 		{
-			int num = 2050;
-			RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)(float.Parse(double.Parse(num * 192 / 96 + "") + "") * 1.2f), (int)(float.Parse(double.Parse(targetHeight * 192 / 96 + "") + "") * 1.2f));
+			int width = 2050;
+			RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)(float.Parse(double.Parse(width * 192 / 96 + "") + "") * 1.2f), (int)(float.Parse(double.Parse(targetHeight * 192 / 96 + "") + "") * 1.2f));
 			renderTargetBitmap.DpiX = 192.0;
 			renderTargetBitmap.DpiY = 192.0;
 			if (!System.IO.Directory.Exists(FileHelper<object>.getImageFilePath()))
 			{
 				System.IO.Directory.CreateDirectory(FileHelper<object>.getImageFilePath());
 			}
-			string text = FileHelper<object>.getImageFilePath() + "\\" + (DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".png");
-			Rect rect = new Rect(0f, 0f, 200f, 200f * targetHeight / num);
+			string file = FileHelper<object>.getImageFilePath() + "\\" + (DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".png");
+			Rect rect = new Rect(0f, 0f, 200f, 200f * targetHeight / width);
 			uiXaml.Render(renderTargetBitmap, rect, rect);
-			if (File.Exists(text))
+			if (File.Exists(file))
 			{
-				FileAttributes fileAttributes = FileAttributes.Normal;
-				File.SetAttributes(text, fileAttributes);
-				File.Delete(text);
+				File.SetAttributes(file, FileAttributes.Normal);
+				File.Delete(file);
 			}
-			renderTargetBitmap.SavePng(text);
-			return text;
+			renderTargetBitmap.SavePng(file);
+			return file;
 		}
 
 		private void ModifyExportPath(CpfObject sender, object value)
