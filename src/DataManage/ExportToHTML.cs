@@ -227,10 +227,10 @@ namespace LRCJQ.DataManage
 
 		private string RenderImage(float targetHeight)
 		{
-			int num = 2050;
+			int width = 2050;
 			// Sizes are scaled from 96 to 192 DPI, then by 1.2: a width of 2050 gives 4100 * 1.2 =
 			// 4920 pixels.
-			RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)(float.Parse(double.Parse(num * 192 / 96 + "") + "") * 1.2f), (int)(float.Parse(double.Parse(targetHeight * 192 / 96 + "") + "") * 1.2f));
+			RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)(float.Parse(double.Parse(width * 192 / 96 + "") + "") * 1.2f), (int)(float.Parse(double.Parse(targetHeight * 192 / 96 + "") + "") * 1.2f));
 			renderTargetBitmap.DpiX = 192.0;
 			renderTargetBitmap.DpiY = 192.0;
 			if (!System.IO.Directory.Exists(FileHelper<object>.getImageFilePath()))
@@ -239,21 +239,20 @@ namespace LRCJQ.DataManage
 			}
 			// The file name is built from the time down to the millisecond, so two renders in the
 			// same millisecond share one name.
-			string text = FileHelper<object>.getImageFilePath() + "\\" + (DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".png");
+			string file = FileHelper<object>.getImageFilePath() + "\\" + (DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".png");
 			// The height is scaled by the same ratio as the width: for targetHeight 1025, the rect
 			// is 200 by 100.
-			Rect rect = new Rect(0f, 0f, 200f, 200f * targetHeight / num);
+			Rect rect = new Rect(0f, 0f, 200f, 200f * targetHeight / width);
 			uiXaml.Render(renderTargetBitmap, rect, rect);
-			if (File.Exists(text))
+			if (File.Exists(file))
 			{
 				// Attributes are reset to Normal first because File.Delete fails on a read-only
 				// file.
-				FileAttributes fileAttributes = FileAttributes.Normal;
-				File.SetAttributes(text, fileAttributes);
-				File.Delete(text);
+				File.SetAttributes(file, FileAttributes.Normal);
+				File.Delete(file);
 			}
-			renderTargetBitmap.SavePng(text);
-			return text;
+			renderTargetBitmap.SavePng(file);
+			return file;
 		}
 
 		private void UpdateConfig(CpfObject sender, object e)
@@ -311,9 +310,9 @@ namespace LRCJQ.DataManage
 			string path = HTMLData.GetExportDirectory(cbbSelConfig.Text.Trim() ?? "");
 			if (HTMLData.DirectoryExists(path) || Directory.CreateDirectory(path) != null)
 			{
-				string text = GetUniqueFileName(HTMLData.GetFileName(cbbSelConfig.Text.Trim()) + ".html", path);
-				string thtml = TargetUrlPath(text);
-				LRCJQ.Common.ExportToHTML.inistance.OpenHtml(thtml);
+				string file = GetUniqueFileName(HTMLData.GetFileName(cbbSelConfig.Text.Trim()) + ".html", path);
+				string url = TargetUrlPath(file);
+				LRCJQ.Common.ExportToHTML.inistance.OpenHtml(url);
 				LRCJQ.Common.ExportToHTML.inistance.addTree(cbbSelConfig.Text.Trim());
 				OVERMessage.Show("导出成功");
 				return;
@@ -323,27 +322,27 @@ namespace LRCJQ.DataManage
 			// present, this returns a2.html.
 			static string GetUniqueFileName(string tfileName, string tfilePath)
 			{
-				string path2 = Path.Combine(tfilePath, tfileName);
+				string candidate = Path.Combine(tfilePath, tfileName);
 				int num2 = tfileName.LastIndexOf('.');
 				// A dot at index 0 is not taken as an extension, so ".html" is treated as a name
 				// with no extension.
-				string arg2 = ((num2 > 0) ? tfileName.Substring(num2) : "");
+				string extension = ((num2 > 0) ? tfileName.Substring(num2) : "");
 				string name = ((num2 > 0) ? tfileName.Substring(0, num2) : tfileName);
-				if (!File.Exists(path2))
+				if (!File.Exists(candidate))
 				{
-					return path2;
+					return candidate;
 				}
 				num2 = 1;
 				while (true)
 				{
-					path2 = Path.Combine(tfilePath, $"{name}{num2}{arg2}");
-					if (!File.Exists(path2))
+					candidate = Path.Combine(tfilePath, $"{name}{num2}{extension}");
+					if (!File.Exists(candidate))
 					{
 						break;
 					}
 					num2++;
 				}
-				return path2;
+				return candidate;
 			}
 		}
 	}
