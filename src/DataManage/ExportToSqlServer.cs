@@ -318,9 +318,9 @@ namespace LRCJQ.DataManage
                 return;
             }
             this.sqlHelper.ConnectionString = connectionString;
-            DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsFirstDataBasesAsync(this.MapColumnName("连接字符串"));
+            DataTable schema = await this.sqlHelper.GetSchemaColumnsFirstDataBasesAsync(this.MapColumnName("连接字符串"));
             // A null or column-less result is treated as a failed connection.
-            if (rdatabases == null || rdatabases.Columns.Count == 0)
+            if (schema == null || schema.Columns.Count == 0)
             {
                 Window owner = CPFApplication.MainWindow;
                 string caption = CPF.CPFApplication.Current.Language["Warning"];
@@ -468,9 +468,9 @@ namespace LRCJQ.DataManage
                     {
                         // Asks for the columns of the given database and table and keeps their
                         // COLUMN_NAME values as the page's data.
-                        DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
+                        DataTable schema = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
                         List<string> columns = new List<string>();
-                        foreach (DataRow row in rdatabases.Rows)
+                        foreach (DataRow row in schema.Rows)
                         {
                             columns.Add(row["COLUMN_NAME"].ToString());
                         }
@@ -491,9 +491,9 @@ namespace LRCJQ.DataManage
                     }
                     else
                     {
-                        DataTable rdatabases = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
+                        DataTable schema = await this.sqlHelper.GetSchemaColumnsDataBasesAsync(new string[2] { databaseName, name });
                         List<string> columns = new List<string>();
-                        foreach (DataRow row in rdatabases.Rows)
+                        foreach (DataRow row in schema.Rows)
                         {
                             columns.Add(row["COLUMN_NAME"].ToString());
                         }
